@@ -1,0 +1,41 @@
+using System;
+using System.Drawing.Design;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+using Protein;
+using Protein.Graphics;
+using Protein.ComponentModel;
+
+namespace Game
+{
+    public class ExternalMovementInteractionProperty : InteractionProperty
+    {
+        public Delegate Execute;
+
+        public ExternalMovementInteractionProperty(InteractionObject owner, Delegate theDelegate) : base(owner)
+        {
+            Execute = theDelegate;
+            owner.AddProperty(this, true);
+        }
+
+        public override ulong GetId()
+        {
+            return (ulong)InteractionAbility.ExternalMovement;
+        }
+
+        public struct Context
+        {
+            public Vector2 Movement;
+
+            public void Reset()
+            {
+                Movement = Vector2.Zero;
+            }
+        }
+
+        public delegate void Delegate(InteractionObject sender, ref Context context);
+    }
+}

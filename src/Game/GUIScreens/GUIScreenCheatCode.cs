@@ -1,0 +1,39 @@
+using Microsoft.Xna.Framework;
+using Protein;
+
+namespace Game
+{
+    public class GUIScreenCheatCode
+    {
+        public GUIScreenCheatCode(GUIManager manager)
+        {
+        }
+
+        public void OnActivate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
+        {
+            PlayerIndex controller1 = LogicalPlayerHandler.Instance[LogicalPlayerIndex.One];
+            GuideProxy.Instance.BeginShowKeyboardInput(controller1, LOC.Instance[(HashString)"loc_enter_cheatcode"], LOC.Instance[(HashString)"loc_enter_cheatcode"], new System.AsyncCallback(OnEndKeyboardInput), (object)null);
+        }
+
+        private void OnEndKeyboardInput(System.IAsyncResult result)
+        {
+            string _text = GuideProxy.Instance.EndShowKeyboardInput(result);
+            if (string.IsNullOrEmpty(_text))
+            {
+                return;
+            }
+
+            switch (new HashString(_text).GetHashCode())
+            {
+                case 484780502:
+                case 1956797891:
+                    Protein.Commandline.SetParam("-UnlockLevel", true);
+                    break;
+
+                case 281528200:
+                    GUIScreenLeaderboardStatistic.Available = true;
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Game
+{
+    public enum PowerupTypes
+    {
+        None,
+        Punk,
+        Shot,
+        BouncyShot,
+        SmartShot,
+        Bomb,
+        DisableEnemies,
+        WaterResistent,
+        ExtraLive,
+    }
+}

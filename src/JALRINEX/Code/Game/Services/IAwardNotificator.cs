@@ -1,0 +1,12 @@
+namespace Game
+{
+    public interface IAwardNotificator
+    {
+        void ShowAward(Award award);
+    }
+
+    public interface IAwardNotificatorService
+    {
+        IAwardNotificator AwardNotification { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Game.CustomUITypeEditors
+{
+    public class GUIStyleDataUITypeEditor
+    {
+    }
+}

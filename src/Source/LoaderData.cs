@@ -1,0 +1,19 @@
+using Protein;
+
+
+namespace Game
+{
+  public class LoaderData
+  {
+    public enum GamePart
+    {
+      Unknown,
+      Boot,
+      Menu,
+      Ingame,
+    }
+
+    public HashString FileName = "n/a";
+    public GamePart Part;
+  }
+}

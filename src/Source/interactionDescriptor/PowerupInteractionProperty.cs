@@ -1,0 +1,31 @@
+using Protein;
+
+namespace Game
+{
+	public class PowerupInteractionProperty : InteractionProperty
+	{
+		#region Constructions
+		public PowerupInteractionProperty (InteractionObject owner, Delegate theDelegate)
+			: base(owner)
+		{
+			Execute = theDelegate;
+
+			owner.AddProperty(this, true);
+		}
+		public override ulong GetId ()
+		{
+			return 512ul;
+		}
+		#endregion
+	
+	
+		#region Properties
+		public Delegate Execute;
+		#endregion
+
+
+		#region Delegate and Context
+		public delegate PowerupTypes Delegate (InteractionObject sender);
+		#endregion
+	}
+}

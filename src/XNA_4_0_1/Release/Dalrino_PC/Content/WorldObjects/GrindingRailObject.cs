@@ -1,0 +1,47 @@
+using Protein;
+using Protein.Attributes;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+
+namespace Game
+{
+    [GameObject("GrindTrail")]
+    public class GrindTrailObject : GameObject
+    {
+        public PhysicTrail Trail;
+        public HashString FrameName = HashString.Empty;
+        public Vector4 Tint = Vector4.One;
+        public bool SupportLeave = false;
+        public PaintBlendMode Blending = PaintBlendMode.Blend;
+        public PaintDepthStencilMode DepthStencilMode = PaintDepthStencilMode.ZReadOnly;
+        public PaintSamplerStateMode SamplerMode = PaintSamplerStateMode.AnisotropicClamp;
+        public bool TintLayer = false;
+
+        protected override bool ValidateTrail(Trail trail)
+        {
+            return trail is PhysicTrail;
+        }
+    }
+
+    public class GrindTrailObjectReader : ContentTypeReader<GrindTrailObject>
+    {
+        protected override GrindTrailObject Read(ContentReader input, GrindTrailObject existingInstance)
+        {
+            if (existingInstance == null)
+            {
+                existingInstance = new GrindTrailObject();
+            }
+            input.ReadRawObject<GameObject>(existingInstance);
+            existingInstance.Trail = input.ReadObject<PhysicTrail>();
+            existingInstance.FrameName = input.ReadObject<HashString>();
+            existingInstance.Tint = input.ReadVector4();
+            existingInstance.SupportLeave = input.ReadBoolean();
+            existingInstance.Blending = (PaintBlendMode)input.ReadInt32();
+            existingInstance.DepthStencilMode = (PaintDepthStencilMode)input.ReadInt32();
+            existingInstance.SamplerMode = (PaintSamplerStateMode)input.ReadInt32();
+            existingInstance.TintLayer = input.ReadBoolean();
+
+            return existingInstance;
+        }
+    }
+}
