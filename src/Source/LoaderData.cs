@@ -11,6 +11,8 @@ namespace Game
       Boot,
       Menu,
       Ingame,
+      SuccessMenu = Menu,
+      IngameLevel = Ingame,
     }
 
     public HashString FileName = "n/a";

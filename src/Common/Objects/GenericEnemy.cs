@@ -36,11 +36,11 @@ namespace Game
         }
 
         [Description("Name of SpriteFrame to replay when the object is moving.")]
-        [Editor(typeof(CustomUITypeEditors.FrameNameUITypeEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Protein.CustomUITypeEditors.FrameNameUITypeEditor), typeof(UITypeEditor))]
         [ContentSerializer(Optional = true)]
         public HashString MoveFrameName { get; set; }
 
-        [Editor(typeof(CustomUITypeEditors.FrameNameUITypeEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Protein.CustomUITypeEditors.FrameNameUITypeEditor), typeof(UITypeEditor))]
         [ContentSerializer(Optional = true)]
         [Description("Name of SpriteFrame to replay when the object is dying.")]
         public HashString DieFrameName { get; set; }

@@ -26,7 +26,7 @@ namespace Game
 
         [Description("UID of GameObject where is visibility is monitored.")]
         [ContentSerializer(Optional = true)]
-        [Editor(typeof(CustomUITypeEditors.TargetUIDUITypeEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Protein.CustomUITypeEditors.TargetUIDUITypeEditor), typeof(UITypeEditor))]
         public HashString Target
         {
             get;

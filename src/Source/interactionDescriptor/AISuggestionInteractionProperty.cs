@@ -22,6 +22,8 @@ namespace Game
 
 		#endregion
 		
+		public Delegate Execute;
+
 		#region Delegate and Context
 		public struct Context
 		{

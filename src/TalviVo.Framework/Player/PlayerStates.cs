@@ -84,7 +84,7 @@ namespace Game
             Owner.PlayAnimation(frameName, loopType);
         }
 
-        protected void SwitchState(string name, object activateData)
+        protected void SwitchState(string name, object activateData = null)
         {
             Owner.StateHandler.Switch(name, activateData);
         }

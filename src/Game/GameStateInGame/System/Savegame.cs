@@ -198,7 +198,7 @@ namespace Game
       State = SavegameState.None;
     }
 
-    public void SaveAsync(SaveCompletedEventHandler handler)
+    public void SaveAsync(SaveCompletedEventHandler handler = null)
     {
       // save device must exist, must be ready and must be enabled
       if (_saveDevice == null || !IsReady || !Enabled)

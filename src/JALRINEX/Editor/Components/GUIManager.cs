@@ -456,7 +456,7 @@ namespace Game
             }
         }
 
-        public void Connect(HashString groupId, GUIShowGroupDelegate showMethod, GUIShowCompleteGroupDelegate showCompleteMethod, GUIUpdateGroupDelegate updateMethod)
+        public void Connect(HashString groupId, GUIShowGroupDelegate showMethod, GUIShowCompleteGroupDelegate showCompleteMethod = null, GUIUpdateGroupDelegate updateMethod = null)
         {
             GUIGroup g = GetGroup(groupId);
             if (g != null)

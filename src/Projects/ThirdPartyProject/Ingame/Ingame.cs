@@ -173,7 +173,7 @@ namespace Game
             _stateHandler.Draw();
         }
 
-        public void Switch(HashString targetStateName, object activateData, GameStateChangeDelegate changeDelegate, IGameStateTransition enterTransition, IGameStateTransition leaveTransition)
+        public void Switch(HashString targetStateName, object activateData = null, GameStateChangeDelegate changeDelegate = null, IGameStateTransition enterTransition = null, IGameStateTransition leaveTransition = null)
         {
             _stateHandler.Switch(targetStateName, activateData, changeDelegate, enterTransition, leaveTransition);
         }

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 
 namespace Game
 {
-    public delegate void GUIWidgetIntValueChangeDelegate(GUIIntValueWidget source);
 
     [CreatorBrowsable]
     public class GUIIntValueWidget : GUITextWidget

@@ -323,7 +323,7 @@ namespace Game
                 fcontext.Depth = GameObject.GetDepth( LayerId, this.LayerDepth - 0.01f );
                 fcontext.DepthStencilMode = DepthStencilMode;
                 fcontext.HAlign = TextHAlign;
-                fcontext.Pass = Game.Passes.Foreground0;
+                fcontext.Pass = Passes.Foreground0;
                 fcontext.SamplerMode = PaintSamplerStateMode.LinearClamp;
                 fcontext.Scale = TextScale * ping_;
                 fcontext.Squeezing = Squeezing.Down;

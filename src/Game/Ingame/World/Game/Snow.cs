@@ -143,7 +143,7 @@ namespace Game
                 position.Y += World.Camera.ViewRectangle.Center.Y - ( World.Camera.ViewRectangle.Height * 0.5f );
 
                 Painter.DrawSprite( PaintJobTransformMode.World, Texture, _animators[p.Animator].Frame.TexFrame, position, Depth, new Color( Tint ),
-                    0f, _animators[p.Animator].Frame.Pivot, Scale, Flipping, Blending, DepthStencilMode, SamplerMode, Game.Passes.Standard );
+                    0f, _animators[p.Animator].Frame.Pivot, Scale, Flipping, Blending, DepthStencilMode, SamplerMode, Passes.Standard );
             }
         }
 

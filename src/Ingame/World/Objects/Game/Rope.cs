@@ -134,7 +134,7 @@ namespace Game
                     float scale_x = u / Animator.Frame.TexFrame.Width;
 
                     Painter.DrawSprite( PaintJobTransformMode.World, Animator.Texture, Animator.Frame.TexFrame, pp0, Depth, Color.White,
-                                        rbeta, Animator.Frame.Pivot, new Vector2( scale_x, 0.4f ), SpriteEffects.None, Blending, DepthStencilMode, SamplerMode, Game.Passes.Standard );
+                                        rbeta, Animator.Frame.Pivot, new Vector2( scale_x, 0.4f ), SpriteEffects.None, Blending, DepthStencilMode, SamplerMode, Passes.Standard );
                 }
             }
         }

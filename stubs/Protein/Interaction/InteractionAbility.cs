@@ -1,0 +1,30 @@
+// SKELETON (generated): replace with the real stand-in
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.GamerServices;
+using Protein;
+using Protein.Graphics;
+using System.Drawing.Design;
+
+namespace Protein {
+public static partial class InteractionAbility {
+	public const ulong AISuggestion = 0;
+	public const ulong Death = 0;
+	public const ulong EnemyFight = 0;
+	public const ulong EnemyHitByProjectile = 0;
+	public const ulong ExternalMovement = 0;
+	public const ulong Hit = 0;
+	public const ulong PlayerFight = 0;
+	public const ulong PlayerGroundPound = 0;
+	public const ulong Water = 0;
+}
+}

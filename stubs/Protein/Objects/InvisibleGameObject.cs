@@ -1,0 +1,26 @@
+// SKELETON (generated): replace with the real stand-in
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.GamerServices;
+using Protein;
+using Protein.Graphics;
+using System.Drawing.Design;
+
+namespace Protein {
+public partial class InvisibleGameObject : GameObject {
+	public InvisibleGameObject() { }
+	public ContentManager Content { get; set; }
+	public RectangleF HitBox { get; set; }
+	public string EditorCaption { get; set; }
+	public virtual void Editor_Execute() { throw new NotImplementedException(); }
+}
+}

@@ -1,0 +1,28 @@
+// SKELETON (generated): replace with the real stand-in
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.GamerServices;
+using Protein;
+using Protein.Graphics;
+using System.Drawing.Design;
+
+namespace Protein {
+public partial class StateHandler {
+	public StateHandler() { }
+	public HashString Current { get; set; }
+	public float ElapsedMilliseconds { get; set; }
+	public float ElapsedSeconds { get; set; }
+	public void Register(HashString name, Action<object> activate, Action deactivate = null, Action<GameTime> update = null, Action draw = null) { throw new NotImplementedException(); }
+	public void Switch(HashString name, object data = null) { throw new NotImplementedException(); }
+	public void Update(GameTime gt) { throw new NotImplementedException(); }
+}
+}
