@@ -1,0 +1,458 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Protein;
+
+namespace Game
+{
+	/// <summary>
+	/// What the player does with the level objects it touches: each partner's interaction property is executed when
+	/// the player has the matching ability, and the result is applied to the player and its statistic.
+	/// </summary>
+	public partial class Player
+	{
+		/// <summary>Milliseconds taken off the completion time for each time collectable.</summary>
+		private const float TimeCollectableBonus = 1000.0f;
+
+		private const ulong TransportAbility = 1ul;
+		private const ulong CollectAbility = 2ul;
+		private const ulong SpaceWarpAbility = 64ul;
+		private const ulong TeleportAbility = 256ul;
+		private const ulong PowerupAbility = 512ul;
+		private const ulong PlayerContactAbility = 16384ul;
+		private const ulong BounceAbility = 32768ul;
+		private const ulong GrindAbility = 65536ul;
+		private const ulong SwingAbility = 131072ul;
+
+		/// <summary>What the player can always do with level objects.</summary>
+		private const ulong BaseAbilities = CollectAbility | SpaceWarpAbility | TeleportAbility | PowerupAbility |
+			PlayerContactAbility | BounceAbility | GrindAbility | SwingAbility | InteractionAbility.Death |
+			InteractionAbility.ExternalMovement;
+
+		private PlayerFightInteractionProperty _fightProperty;
+		private InteractionObject _transport;
+		private List<InteractionObject> _contacts = new List<InteractionObject>();
+		private List<InteractionObject> _previousContacts = new List<InteractionObject>();
+		private bool _waterResistent;
+		private bool _teleporting;
+		private bool _switched;
+
+		private void InitializeInteraction()
+		{
+			Interaction = new InteractionObject(this, World.Map.Interaction);
+			_fightProperty = new PlayerFightInteractionProperty(Interaction, DispatchPlayerFightInteraction);
+		}
+
+		private void ResetInteraction()
+		{
+			_transport = null;
+			Elevator = null;
+			_contacts.Clear();
+			_previousContacts.Clear();
+			_waterResistent = false;
+			_teleporting = false;
+
+			Interaction.DeactivateAbility(ulong.MaxValue);
+			Interaction.ActivateAbility(BaseAbilities);
+			Interaction.ActivateProperty(ulong.MaxValue);
+			Interaction.Enabled = true;
+			UpdateInteractionBounds();
+			InteractionResult.Clear();
+		}
+
+		private void UpdateInteractionBounds()
+		{
+			Interaction.Bounds = Protein.Graphics.Sprite.GetBounds(Animator.Frame, Animator.InteractionRectangle, Position, Scale, Rotation, Flipping);
+		}
+
+		private void UpdateInteraction(GameTime gameTime)
+		{
+			UpdateInteractionBounds();
+			World.InteractionHandler.Intersect(Interaction, InteractionResult);
+
+			_switched = false;
+			for (int i = 0; i < _states.Count && !_switched; ++i)
+			{
+				_switched = _states[i].HandleInteraction(gameTime);
+			}
+
+			HandleDeath();
+			HandleTransport();
+			HandleContacts();
+
+			for (int i = 0; i < InteractionResult.Count; ++i)
+			{
+				InteractionObject other = InteractionResult[i];
+				HandleCollect(other);
+				HandlePunkCollect(other);
+				HandlePowerup(other);
+				HandleEnemyFight(other);
+				HandleBounce(other);
+				HandleTeleport(other);
+				HandleSpaceWarp(other);
+				HandleSwing(other, gameTime);
+				HandleWater(other);
+				HandleExternalMovement(other);
+			}
+		}
+
+		private void Switch(string name, object data)
+		{
+			if (!_switched)
+			{
+				_switched = true;
+				StateHandler.Switch(name, data);
+			}
+		}
+
+		private bool CanUse(InteractionObject other, ulong ability)
+		{
+			return Interaction.HasAbility(ability) && other.GetProperty(ability) != null;
+		}
+
+		#region Death, stun and fight
+
+		/// <summary>
+		/// The player dies; the die state brings it back to the last checkpoint.
+		/// </summary>
+		private void Kill()
+		{
+			if (StateHandler.Current != "die")
+			{
+				_switched = false;
+				Switch("die", null);
+			}
+		}
+
+		private void HandleDeath()
+		{
+			DeathInteractionProperty.Context context = DeathInteractionProperty.Context.Empty;
+			if (!DeathInteractionProperty.CheckDeath(Interaction, InteractionResult, ref context))
+				return;
+
+			if (context.KillPlayer)
+			{
+				Kill();
+			}
+			else if (context.StunPlayer && Balancing.StunEnabled && StateHandler.Current != "stun")
+			{
+				Switch("stun", null);
+			}
+		}
+
+		/// <summary>
+		/// An enemy touched the player. A player that is fighting itself (falling on the enemy, gliding into it) wins.
+		/// </summary>
+		private void DispatchPlayerFightInteraction(InteractionObject sender, ref PlayerFightInteractionProperty.Context context)
+		{
+			if (Interaction.HasAbility(InteractionAbility.EnemyFight))
+				return;
+
+			Kill();
+		}
+
+		private void HandleEnemyFight(InteractionObject other)
+		{
+			if (!CanUse(other, InteractionAbility.EnemyFight))
+				return;
+
+			var fight = other.GetProperty(InteractionAbility.EnemyFight) as EnemyFightInteractionProperty;
+			if (fight == null)
+				return;
+
+			EnemyFightInteractionProperty.Context context;
+			context.PartnerMovement = Movement;
+			fight.Execute(Interaction, ref context);
+
+			// jumping on an enemy bounces off its head; a glide goes through
+			if (StateHandler.Current != "glide")
+				Switch("bounce", Balancing.BounceForce);
+		}
+
+		#endregion
+
+		#region Collectables and powerups
+
+		private void HandleCollect(InteractionObject other)
+		{
+			if (!CanUse(other, CollectAbility))
+				return;
+
+			var collect = (CollectInteractionProperty)other.GetProperty(CollectAbility);
+			CollectInteractionProperty.Context context = new CollectInteractionProperty.Context();
+			context.PartnerMovement = Movement;
+			collect.Execute(Interaction, ref context);
+
+			Collected(other, context.Out_Category, context.Out_Score);
+		}
+
+		private void HandlePunkCollect(InteractionObject other)
+		{
+			if (!CanUse(other, PlayerAbility.Punk))
+				return;
+
+			var collect = (PunkCollectInteractionProperty)other.GetProperty(PlayerAbility.Punk);
+			PunkCollectInteractionProperty.Context context = new PunkCollectInteractionProperty.Context();
+			context.PartnerMovement = Movement;
+			collect.Execute(Interaction, ref context);
+
+			Collected(other, context.Out_Category, context.Out_Score);
+		}
+
+		private void Collected(InteractionObject other, CollectableCategory category, int score)
+		{
+			Statistic.Player.Score += score;
+
+			switch (category)
+			{
+				case CollectableCategory.Rare:
+					Statistic.World.RareCollectables.Collect(other.Owner.UID);
+					break;
+
+				case CollectableCategory.Time:
+					Statistic.World.TimeCollectablesFound += 1;
+					Statistic.Bonustime += TimeCollectableBonus;
+					break;
+			}
+		}
+
+		private void HandlePowerup(InteractionObject other)
+		{
+			if (!CanUse(other, PowerupAbility))
+				return;
+
+			var powerup = (PowerupInteractionProperty)other.GetProperty(PowerupAbility);
+			PowerupTypes type = powerup.Execute(Interaction);
+
+			switch (type)
+			{
+				case PowerupTypes.None:
+					return;
+
+				case PowerupTypes.Punk:
+					Interaction.ActivateAbility(PlayerAbility.Punk);
+					break;
+
+				case PowerupTypes.WaterResistent:
+					_waterResistent = true;
+					break;
+			}
+
+			_switched = false;
+			Switch("powerup", null);
+		}
+
+		#endregion
+
+		#region Level mechanics
+
+		/// <summary>
+		/// A standing or walking player rides the elevator it touches; it is told when the player gets on and off.
+		/// </summary>
+		private void HandleTransport()
+		{
+			InteractionObject transport = null;
+			if (Interaction.HasAbility(TransportAbility))
+			{
+				for (int i = 0; i < InteractionResult.Count && transport == null; ++i)
+				{
+					InteractionObject other = InteractionResult[i];
+					if (other.GetProperty(TransportAbility) != null && other.Owner is ElevatorBase)
+						transport = other;
+				}
+			}
+
+			if (_transport != null && _transport != transport)
+			{
+				var leave = _transport.GetProperty(TransportAbility) as TransportInteractionProperty;
+				if (leave != null)
+				{
+					TransportInteractionProperty.Context context;
+					context.Action = TransportInteractionProperty.Action.Leave;
+					leave.Execute(Interaction, context);
+				}
+			}
+
+			if (transport != null)
+			{
+				TransportInteractionProperty.Context context;
+				context.Action = transport == _transport ? TransportInteractionProperty.Action.Transport : TransportInteractionProperty.Action.Enter;
+				var property = (TransportInteractionProperty)transport.GetProperty(TransportAbility);
+				Position += property.Execute(Interaction, context);
+			}
+
+			_transport = transport;
+			Elevator = transport != null ? (ElevatorBase)transport.Owner : null;
+		}
+
+		/// <summary>
+		/// Tells objects with a player-contact property when the player enters, touches and leaves them.
+		/// </summary>
+		private void HandleContacts()
+		{
+			List<InteractionObject> previous = _previousContacts;
+			_previousContacts = _contacts;
+			_contacts = previous;
+			_contacts.Clear();
+
+			bool action = Input.GetClicked("action");
+
+			if (Interaction.HasAbility(PlayerContactAbility))
+			{
+				for (int i = 0; i < InteractionResult.Count; ++i)
+				{
+					InteractionObject other = InteractionResult[i];
+					var contact = other.GetProperty(PlayerContactAbility) as PlayerContactInteractionProperty;
+					if (contact == null)
+						continue;
+
+					_contacts.Add(other);
+
+					PlayerContactInteractionProperty.Context context;
+					context.Action = _previousContacts.Contains(other) ? PlayerContactInteractionProperty.Action.Contact : PlayerContactInteractionProperty.Action.Enter;
+					context.ActionButtonPressed = action;
+					contact.Execute(Interaction, context);
+				}
+			}
+
+			for (int i = 0; i < _previousContacts.Count; ++i)
+			{
+				InteractionObject other = _previousContacts[i];
+				if (_contacts.Contains(other))
+					continue;
+
+				var contact = other.GetProperty(PlayerContactAbility) as PlayerContactInteractionProperty;
+				if (contact != null)
+				{
+					PlayerContactInteractionProperty.Context context;
+					context.Action = PlayerContactInteractionProperty.Action.Leave;
+					context.ActionButtonPressed = action;
+					contact.Execute(Interaction, context);
+				}
+			}
+		}
+
+		private void HandleBounce(InteractionObject other)
+		{
+			if (!CanUse(other, BounceAbility) || Acceleration.Y < 0.0f)
+				return;
+
+			var bounce = (BounceInteractionProperty)other.GetProperty(BounceAbility);
+			BounceInteractionProperty.Context context;
+			context.Force = Balancing.BounceForce;
+			bounce.Execute(Interaction, ref context);
+
+			Switch("bounce", context.Force);
+		}
+
+		private void HandleTeleport(InteractionObject other)
+		{
+			if (_teleporting || !CanUse(other, TeleportAbility))
+				return;
+
+			var teleport = (TeleportInteractionProperty)other.GetProperty(TeleportAbility);
+			TeleportInteractionProperty.Context context = TeleportInteractionProperty.Context.Empty;
+			if (!teleport.Execute(Interaction, ref context))
+				return;
+
+			IIngameStateService ingame = Game.Services.GetService(typeof(IIngameStateService)) as IIngameStateService;
+			if (context.Transition && ingame != null)
+			{
+				_teleporting = true;
+				ingame.Switch("game", null, data => Teleport(context),
+					GameStateTransitionPreset.CreateFastFadeIn(Game.GraphicsDevice), GameStateTransitionPreset.CreateFastFadeOut(Game.GraphicsDevice));
+			}
+			else
+			{
+				Teleport(context);
+			}
+		}
+
+		private void Teleport(TeleportInteractionProperty.Context context)
+		{
+			_teleporting = false;
+			Position = context.Target;
+			Movement = Vector2.Zero;
+			Acceleration = Vector2.Zero;
+			if (World.Camera != null)
+				World.Camera.SetPosition(context.Target + context.CameraOffset);
+		}
+
+		private void HandleSpaceWarp(InteractionObject other)
+		{
+			if (!CanUse(other, SpaceWarpAbility))
+				return;
+
+			var warp = (SpaceWarpInteractionProperty)other.GetProperty(SpaceWarpAbility);
+			SpaceWarpInteractionProperty.Context context = new SpaceWarpInteractionProperty.Context();
+			context.IsWarpButtonPressed = Input.GetPressed("warp");
+			warp.Execute(Interaction, context);
+		}
+
+		/// <summary>
+		/// Passing through a rope swings it.
+		/// </summary>
+		private void HandleSwing(InteractionObject other, GameTime gameTime)
+		{
+			if (!CanUse(other, SwingAbility))
+				return;
+
+			var swing = (SwingInteractionProperty)other.GetProperty(SwingAbility);
+			SwingInteractionProperty.Context context = new SwingInteractionProperty.Context();
+			context.Reset();
+			context.Position = Position;
+			context.Movement = Movement;
+			context.Acceleration = Acceleration;
+			if (swing.Execute(Interaction, ref context) && context.Rope != null)
+				context.Rope.Impulse(context.RopePosition, Acceleration);
+		}
+
+		/// <summary>
+		/// Falling into water: the player swims if it can, or drowns.
+		/// </summary>
+		private void HandleWater(InteractionObject other)
+		{
+			if (!CanUse(other, PlayerAbility.Swimming) || StateHandler.Current == "swim")
+				return;
+
+			var water = other.GetProperty(PlayerAbility.Swimming) as WaterInteractionProperty;
+			if (water != null)
+			{
+				WaterInteractionProperty.Context context = new WaterInteractionProperty.Context();
+				water.Execute(Interaction, ref context);
+			}
+
+			if (Balancing.SwimEnabled || _waterResistent)
+			{
+				SwimDataCache.StartingAcceleration = Acceleration;
+				Switch("swim", SwimDataCache);
+			}
+			else
+			{
+				Kill();
+			}
+		}
+
+		/// <summary>
+		/// An object that moves the player throws it like a catapult.
+		/// </summary>
+		private void HandleExternalMovement(InteractionObject other)
+		{
+			if (!CanUse(other, InteractionAbility.ExternalMovement))
+				return;
+
+			var external = (ExternalMovementInteractionProperty)other.GetProperty(InteractionAbility.ExternalMovement);
+			ExternalMovementInteractionProperty.Context context = new ExternalMovementInteractionProperty.Context();
+			context.Reset();
+			external.Execute(Interaction, ref context);
+
+			if (context.Movement != Vector2.Zero)
+			{
+				CatapultDataCache.Acceleration = context.Movement;
+				Switch("catapult", CatapultDataCache);
+			}
+		}
+
+		#endregion
+	}
+}
