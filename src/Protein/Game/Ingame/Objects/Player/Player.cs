@@ -252,10 +252,10 @@ namespace Game
 			for (int i = 0; i < _states.Count; ++i)
 				_states[i].Reset();
 
-			StateHandler.Switch("idle", null);
-
 			ResetInteraction();
 			CollisionResult.Clear();
+
+			StateHandler.Switch("idle", null);
 
 			if (World.Camera != null)
 				World.Camera.SetPosition(checkpoint != null ? checkpoint.CameraSpawnPosition : CameraTarget);
@@ -287,8 +287,7 @@ namespace Game
 
 			if (UseCollision)
 			{
-				RectangleF bounds = Protein.Graphics.Sprite.GetBounds(Animator.Frame, Animator.CollisionRectangle, Position, Scale, Rotation, Flipping);
-				World.CollisionHandler.Query(bounds, CollisionType.Normal, Movement, CollisionResult);
+				World.CollisionHandler.Query(CollisionBounds, CollisionType.Normal, Movement, CollisionResult);
 				Movement = CollisionResult.Movement;
 			}
 			else
@@ -306,6 +305,11 @@ namespace Game
 		#endregion
 
 		#region Gravity and collision
+
+		private RectangleF CollisionBounds
+		{
+			get { return Protein.Graphics.Sprite.GetBounds(Animator.Frame, Animator.CollisionRectangle, Position, Scale, Rotation, Flipping); }
+		}
 
 		/// <summary>
 		/// Switches gravity on or off until the matching <see cref="PopUseGravity"/>; returns the previous setting.

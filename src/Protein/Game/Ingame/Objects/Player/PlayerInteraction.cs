@@ -247,17 +247,27 @@ namespace Game
 		#region Level mechanics
 
 		/// <summary>
-		/// A standing or walking player rides the elevator it touches; it is told when the player gets on and off.
+		/// A player that lands on an elevator stands on its top and rides along; the elevator is told when the player
+		/// gets on and off. Rising players pass through it.
 		/// </summary>
 		private void HandleTransport()
 		{
 			InteractionObject transport = null;
-			if (Interaction.HasAbility(TransportAbility))
+			RectangleF bounds = CollisionBounds;
+			if (Interaction.HasAbility(TransportAbility) || Acceleration.Y >= 0.0f)
 			{
 				for (int i = 0; i < InteractionResult.Count && transport == null; ++i)
 				{
 					InteractionObject other = InteractionResult[i];
-					if (other.GetProperty(TransportAbility) != null && other.Owner is ElevatorBase)
+					ElevatorBase elevator = other.Owner as ElevatorBase;
+					if (elevator == null || other.GetProperty(TransportAbility) == null)
+						continue;
+
+					float top = other.Bounds.Top;
+					bool standing = other == _transport
+						? Math.Abs(bounds.Bottom - top) <= 8.0f + Math.Abs(elevator.Movement.Y)
+						: bounds.Bottom >= top - 1.0f && bounds.Bottom - Math.Max(Movement.Y, 0.0f) <= top + 1.0f;
+					if (standing)
 						transport = other;
 				}
 			}
@@ -278,7 +288,10 @@ namespace Game
 				TransportInteractionProperty.Context context;
 				context.Action = transport == _transport ? TransportInteractionProperty.Action.Transport : TransportInteractionProperty.Action.Enter;
 				var property = (TransportInteractionProperty)transport.GetProperty(TransportAbility);
-				Position += property.Execute(Interaction, context);
+				Vector2 carry = property.Execute(Interaction, context);
+
+				// carried sideways, standing on the top
+				Position = new Vector2(Position.X + carry.X, Position.Y + transport.Bounds.Top - bounds.Bottom);
 			}
 
 			_transport = transport;
