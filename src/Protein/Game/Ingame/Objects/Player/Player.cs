@@ -299,6 +299,7 @@ namespace Game
 			Statistic.Player.MovementTotal += Movement.Length();
 
 			UpdateInteraction(gameTime);
+			UpdateShooting();
 			UpdateCamera(dt);
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Protein;
+using Protein.Graphics;
 
 namespace Game
 {
@@ -13,6 +14,10 @@ namespace Game
 	{
 		/// <summary>Milliseconds taken off the completion time for each time collectable.</summary>
 		private const float TimeCollectableBonus = 1000.0f;
+
+		/// <summary>Speed a shot leaves the muzzle with, facing right (pixels per second).</summary>
+		private static readonly Vector2 ShotForce = new Vector2(900.0f, -150.0f);
+		private const int ShotPoolSize = 8;
 
 		private const ulong TransportAbility = 1ul;
 		private const ulong CollectAbility = 2ul;
@@ -34,6 +39,7 @@ namespace Game
 		private List<InteractionObject> _contacts = new List<InteractionObject>();
 		private List<InteractionObject> _previousContacts = new List<InteractionObject>();
 		private bool _waterResistent;
+		private Type _shot;
 		private bool _teleporting;
 		private bool _switched;
 
@@ -41,6 +47,9 @@ namespace Game
 		{
 			Interaction = new InteractionObject(this, World.Map.Interaction);
 			_fightProperty = new PlayerFightInteractionProperty(Interaction, DispatchPlayerFightInteraction);
+
+			World.CreatePool(typeof(PlayerShotSimple), ShotPoolSize);
+			World.CreatePool(typeof(PlayerShotBouncy), ShotPoolSize);
 		}
 
 		private void ResetInteraction()
@@ -50,6 +59,7 @@ namespace Game
 			_contacts.Clear();
 			_previousContacts.Clear();
 			_waterResistent = false;
+			_shot = null;
 			_teleporting = false;
 
 			Interaction.DeactivateAbility(ulong.MaxValue);
@@ -68,7 +78,19 @@ namespace Game
 		private void UpdateInteraction(GameTime gameTime)
 		{
 			UpdateInteractionBounds();
+
+			// A player that is not rising looks for elevators to land on; a swimmer keeps its water.
+			bool landing = Acceleration.Y >= 0.0f && Interaction.HasAbility(BaseAbilities) &&
+				!Interaction.HasAbility(TransportAbility) && StateHandler.Current != "grind";
+			if (landing)
+				Interaction.ActivateAbility(TransportAbility);
+			if (StateHandler.Current == "swim")
+				Interaction.ActivateAbility(PlayerAbility.Swimming);
+
 			World.InteractionHandler.Intersect(Interaction, InteractionResult);
+
+			if (landing)
+				Interaction.DeactivateAbility(TransportAbility);
 
 			_switched = false;
 			for (int i = 0; i < _states.Count && !_switched; ++i)
@@ -236,10 +258,36 @@ namespace Game
 				case PowerupTypes.WaterResistent:
 					_waterResistent = true;
 					break;
+
+				case PowerupTypes.Shot:
+				case PowerupTypes.SmartShot:
+					_shot = typeof(PlayerShotSimple);
+					break;
+
+				case PowerupTypes.BouncyShot:
+					_shot = typeof(PlayerShotBouncy);
+					break;
 			}
 
 			_switched = false;
 			Switch("powerup", null);
+		}
+
+		/// <summary>
+		/// With a shot powerup the fire button throws a shot from the muzzle in the direction the player faces.
+		/// </summary>
+		private void UpdateShooting()
+		{
+			if (_shot == null || !Input.GetClicked("fire") || !Interaction.HasAbility(BaseAbilities))
+				return;
+
+			IPlayerShot shot = _shot == typeof(PlayerShotBouncy) ? (IPlayerShot)World.FromPool<PlayerShotBouncy>() : World.FromPool<PlayerShotSimple>();
+			if (shot == null)
+				return;
+
+			float direction = Flipping == SpriteFlipping.Horizontally ? -1.0f : 1.0f;
+			Vector2 muzzle = new Vector2(MuzzleOffset.X * direction, MuzzleOffset.Y);
+			shot.Fire(Position + muzzle, new Vector2(ShotForce.X * direction, ShotForce.Y));
 		}
 
 		#endregion
