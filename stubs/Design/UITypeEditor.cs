@@ -1,21 +1,6 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
-
+// Stand-in for System.Drawing.Design.UITypeEditor (WinForms designer, not available here): named only as the base of
+// the editor classes in [Editor] attributes, so it has no members.
 namespace System.Drawing.Design {
-public partial class UITypeEditor {
-}
+/// <summary>Base of property-grid value editors.</summary>
+public partial class UITypeEditor { }
 }

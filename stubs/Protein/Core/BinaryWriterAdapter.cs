@@ -1,30 +1,50 @@
-// SKELETON (generated): replace with the real stand-in
+// Stand-in for the Protein engine's BinaryWriterAdapter: writes the savegame's named, versioned blocks.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
-using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
 
 namespace Protein {
+/// <summary>
+/// Writes values and named, versioned blocks. A block is its name (string), its version (int32) and the byte length
+/// of its body (int32), then the body; blocks nest. The stream must be seekable (the length is written at EndBlock).
+/// </summary>
 public partial class BinaryWriterAdapter : IDisposable {
-	public BinaryWriterAdapter(BinaryWriter w) { }
-	public Stream Stream { get; set; }
-	public void BeginBlock(string name, int version) { throw new NotImplementedException(); }
-	public void EndBlock() { throw new NotImplementedException(); }
-	public void Write(int v) { throw new NotImplementedException(); }
-	public void Write(float v) { throw new NotImplementedException(); }
-	public void Write(bool v) { throw new NotImplementedException(); }
-	public void Write(HashString v) { throw new NotImplementedException(); }
-	public void Dispose() { throw new NotImplementedException(); }
+	readonly BinaryWriter _writer;
+	readonly Stack<long> _blocks = new Stack<long>();
+
+	public BinaryWriterAdapter(BinaryWriter w) { _writer = w; }
+
+	/// <summary>The underlying stream, for data written straight to it inside a block.</summary>
+	public Stream Stream {
+		get {
+			_writer.Flush();
+			return _writer.BaseStream;
+		}
+	}
+
+	public void BeginBlock(string name, int version) {
+		_writer.Write(name);
+		_writer.Write(version);
+		_writer.Write(0);
+		_writer.Flush();
+		_blocks.Push(_writer.BaseStream.Position);
+	}
+
+	public void EndBlock() {
+		_writer.Flush();
+		Stream s = _writer.BaseStream;
+		long start = _blocks.Pop(), end = s.Position;
+		s.Position = start - 4;
+		_writer.Write(checked((int)(end - start)));
+		_writer.Flush();
+		s.Position = end;
+	}
+
+	public void Write(int v) => _writer.Write(v);
+	public void Write(float v) => _writer.Write(v);
+	public void Write(bool v) => _writer.Write(v);
+	public void Write(HashString v) => _writer.Write((string)v);
+
+	public void Dispose() => _writer.Dispose();
 }
 }

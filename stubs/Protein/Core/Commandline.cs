@@ -1,27 +1,42 @@
-// SKELETON (generated): replace with the real stand-in
+// Stand-in for the Protein engine's Commandline: the program's "-Name value" flags.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
+using System.Collections.Concurrent;
+using System.Globalization;
 
 namespace Protein {
+/// <summary>
+/// Command-line flags written "-Name value" (a flag with no value is "true"). Names are case-insensitive;
+/// the leading '-' is optional when asking.
+/// </summary>
 public static partial class Commandline {
-	public static void Parse(string[] args) { throw new NotImplementedException(); }
-	public static bool GetBool(string name, bool def) { throw new NotImplementedException(); }
-	public static int GetInt(string name, int def) { throw new NotImplementedException(); }
-	public static string GetString(string name, string def) { throw new NotImplementedException(); }
-	public static bool Exists(string name) { throw new NotImplementedException(); }
-	public static void SetParam(string name, bool value) { throw new NotImplementedException(); }
+	static readonly ConcurrentDictionary<string, string> _params = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+	static string Key(string name) => name.TrimStart('-', '/');
+	static bool IsFlag(string arg) => arg.Length > 1 && (arg[0] == '-' || arg[0] == '/') && char.IsLetter(arg[1]);
+
+	public static void Parse(string[] args) {
+		for (int i = 0; i < args.Length; i++) {
+			if (!IsFlag(args[i])) continue;
+			bool hasValue = i + 1 < args.Length && !IsFlag(args[i + 1]);
+			_params[Key(args[i])] = hasValue ? args[++i] : "true";
+		}
+	}
+
+	public static bool Exists(string name) => _params.ContainsKey(Key(name));
+
+	public static string GetString(string name, string def) => _params.TryGetValue(Key(name), out var v) ? v : def;
+
+	public static int GetInt(string name, int def) =>
+		int.TryParse(GetString(name, null), NumberStyles.Integer, CultureInfo.InvariantCulture, out int v) ? v : def;
+
+	public static bool GetBool(string name, bool def) {
+		switch (GetString(name, null)?.Trim().ToLowerInvariant()) {
+			case "true": case "1": case "yes": case "on": return true;
+			case "false": case "0": case "no": case "off": return false;
+			default: return def;
+		}
+	}
+
+	public static void SetParam(string name, bool value) => _params[Key(name)] = value ? "true" : "false";
 }
 }

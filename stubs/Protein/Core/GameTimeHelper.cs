@@ -1,25 +1,34 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
+// Stand-in for the Protein engine's GameTimeHelper: the game's time display ("m:ss.hh").
 using System.Text;
-using System.Threading;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
 
 namespace Protein {
+/// <summary>Formats play times given in milliseconds.</summary>
 public static partial class GameTimeHelper {
-	public static GameTime Zero { get; set; }
-	public static int MillisecondDecimals { get; set; }
-	public static string ToPrettyString(int ms) { throw new NotImplementedException(); }
-	public static void ToString(StringBuilder sb, float ms) { throw new NotImplementedException(); }
+	/// <summary>A game time of zero (a fresh instance on each call).</summary>
+	public static GameTime Zero => new GameTime();
+
+	/// <summary>Decimals of the seconds shown (hundredths); GameStatistic floors times to the same precision.</summary>
+	public static int MillisecondDecimals => 2;
+
+	public static string ToPrettyString(int ms) {
+		var sb = new StringBuilder(12);
+		ToString(sb, ms);
+		return sb.ToString();
+	}
+
+	/// <summary>Appends "m:ss.hh" for <paramref name="ms"/> milliseconds (negative counts as zero).</summary>
+	public static void ToString(StringBuilder sb, float ms) {
+		int t = ms > 0 ? (int)ms : 0;
+		int seconds = t / 1000 % 60;
+		sb.Append(t / 60000).Append(':');
+		if (seconds < 10) sb.Append('0');
+		sb.Append(seconds);
+		int fraction = t % 1000;
+		if (MillisecondDecimals > 0) {
+			sb.Append('.');
+			for (int div = 100, n = 0; n < MillisecondDecimals; n++, div /= 10) sb.Append((char)('0' + fraction / div % 10));
+		}
+	}
 }
 }

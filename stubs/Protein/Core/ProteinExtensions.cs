@@ -1,35 +1,39 @@
-// SKELETON (generated): replace with the real stand-in
+// Stand-in for the Protein engine's extension methods on XNA and .NET types (class name of the stand-in's own).
+// It lives in Microsoft.Xna.Framework because files that import only that namespace call ElapsedGameSeconds and IsZero.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
 using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
 
 namespace Microsoft.Xna.Framework {
+/// <summary>Engine extension methods.</summary>
 public static partial class ProteinExtensions {
-	public static float ElapsedGameSeconds(this GameTime t) { throw new NotImplementedException(); }
-	public static float ElapsedGameMilliseconds(this GameTime t) { throw new NotImplementedException(); }
-	public static string ToPrettyString(this int ms) { throw new NotImplementedException(); }
-	public static bool IsZero(this float f) { throw new NotImplementedException(); }
-	public static int Sign(this float f) { throw new NotImplementedException(); }
-	public static float Round(this float f, int digits) { throw new NotImplementedException(); }
-	public static Vector4 Round(this Vector4 v, int digits) { throw new NotImplementedException(); }
-	public static Color ToColor(this Vector4 v) { throw new NotImplementedException(); }
-	public static Vector2 RotateZ(this Vector2 v, float radians) { throw new NotImplementedException(); }
-	public static int Truncate(this float f) { throw new NotImplementedException(); }
-	public static void Split(this float f, out int index, out float local) { throw new NotImplementedException(); }
-	public static float Dot(this Vector2 a, Vector2 b) { throw new NotImplementedException(); }
-	public static Vector3 ToVector3(this Vector4 v) { throw new NotImplementedException(); }
-	public static void SetProcessorAffinity(this Thread t, params int[] cores) { throw new NotImplementedException(); }
+	public static float ElapsedGameSeconds(this GameTime t) => (float)t.ElapsedGameTime.TotalSeconds;
+	public static float ElapsedGameMilliseconds(this GameTime t) => (float)t.ElapsedGameTime.TotalMilliseconds;
+	public static string ToPrettyString(this int ms) => GameTimeHelper.ToPrettyString(ms);
+	public static bool IsZero(this float f) => Math.Abs(f) < 1e-6f;
+	public static int Sign(this float f) => Math.Sign(f);
+	public static float Round(this float f, int digits) => MathF.Round(f, digits);
+	public static Vector4 Round(this Vector4 v, int digits) => new Vector4(v.X.Round(digits), v.Y.Round(digits), v.Z.Round(digits), v.W.Round(digits));
+	public static Color ToColor(this Vector4 v) => new Color(v);
+	public static Vector3 ToVector3(this Vector4 v) => new Vector3(v.X, v.Y, v.Z);
+	public static int Truncate(this float f) => (int)f;
+	public static float Dot(this Vector2 a, Vector2 b) => Vector2.Dot(a, b);
+
+	public static Vector2 RotateZ(this Vector2 v, float radians) {
+		float c = MathF.Cos(radians), s = MathF.Sin(radians);
+		return new Vector2(v.X * c - v.Y * s, v.X * s + v.Y * c);
+	}
+
+	/// <summary>Splits <paramref name="f"/> into its whole part and the fraction in [0, 1).</summary>
+	public static void Split(this float f, out int index, out float local) {
+		index = (int)MathF.Floor(f);
+		local = f - index;
+	}
+
+	/// <summary>
+	/// The Xbox 360 put threads on hardware threads; a PC has no such call and leaves placement to the OS,
+	/// so this shim does nothing.
+	/// </summary>
+	public static void SetProcessorAffinity(this Thread t, params int[] cores) { }
 }
 }

@@ -1,26 +1,32 @@
-// SKELETON (generated): replace with the real stand-in
+// Stand-in for the Protein engine's Ringbuffer<T>.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
 
 namespace Protein {
+/// <summary>Keeps the last <c>capacity</c> items added; index 0 is the newest, Count - 1 the oldest.</summary>
 public partial class Ringbuffer<T> {
-	public Ringbuffer(int capacity) { }
-	public int Count { get; set; }
-	public T this[int i] { get { throw new NotImplementedException(); } set { } }
-	public void Add(T item) { throw new NotImplementedException(); }
-	public void Clear() { throw new NotImplementedException(); }
+	readonly T[] _items;
+	int _head;
+
+	public Ringbuffer(int capacity) { _items = new T[capacity]; }
+
+	public int Count { get; private set; }
+
+	public T this[int i] {
+		get {
+			if ((uint)i >= (uint)Count) throw new ArgumentOutOfRangeException(nameof(i));
+			return _items[(_head - 1 - i + _items.Length) % _items.Length];
+		}
+	}
+
+	public void Add(T item) {
+		_items[_head] = item;
+		_head = (_head + 1) % _items.Length;
+		if (Count < _items.Length) Count++;
+	}
+
+	public void Clear() {
+		Array.Clear(_items);
+		_head = Count = 0;
+	}
 }
 }

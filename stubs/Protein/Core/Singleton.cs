@@ -1,22 +1,19 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
-
+// Stand-in for the Protein engine's Singleton<T>: one lazily created, process-wide instance per type.
 namespace Protein {
+/// <summary>Base of the engine's and the game's singletons, reached as <c>X.Instance</c> or <c>Singleton&lt;X&gt;.Instance</c>.</summary>
 public partial class Singleton<T> where T : class, new() {
-	public static T Instance { get; set; }
+	static volatile T _instance;
+	static readonly object _lock = new object();
+
+	public static T Instance {
+		get {
+			if (_instance == null) {
+				lock (_lock) {
+					if (_instance == null) _instance = new T();
+				}
+			}
+			return _instance;
+		}
+	}
 }
 }

@@ -1,22 +1,14 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
+// Stand-in for the Protein engine's Vector2Extensions.
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
 
 namespace Protein {
+/// <summary>Vector helpers.</summary>
 public static partial class Vector2Extensions {
-	public static Vector2 Normal(Vector2 a, Vector2 b) { throw new NotImplementedException(); }
+	/// <summary>Unit normal of the segment a-b, on its left in screen space: (0,-1) (up) for a segment going right.</summary>
+	public static Vector2 Normal(Vector2 a, Vector2 b) {
+		Vector2 d = b - a;
+		Vector2 n = new Vector2(d.Y, -d.X);
+		return n == Vector2.Zero ? n : Vector2.Normalize(n);
+	}
 }
 }

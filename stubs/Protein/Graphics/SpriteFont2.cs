@@ -17,6 +17,7 @@ using System.Drawing.Design;
 
 namespace Protein.Graphics {
 public partial class SpriteFont2 {
+	public SpriteFont2(GraphicsDevice device, byte[] ttfData) { }
 	public void DrawString(ref Context c) { throw new NotImplementedException(); }
 }
 public partial class SpriteFont2 {
