@@ -11,7 +11,7 @@ public static partial class ProteinExtensions {
 	public static float ElapsedGameMilliseconds(this GameTime t) => (float)t.ElapsedGameTime.TotalMilliseconds;
 	public static string ToPrettyString(this int ms) => GameTimeHelper.ToPrettyString(ms);
 	public static bool IsZero(this float f) => Math.Abs(f) < 1e-6f;
-	public static int Sign(this float f) => Math.Sign(f);
+	public static int Sign(this float f) => f > 0 ? 1 : f < 0 ? -1 : 0;
 	public static float Round(this float f, int digits) => MathF.Round(f, digits);
 	public static Vector4 Round(this Vector4 v, int digits) => new Vector4(v.X.Round(digits), v.Y.Round(digits), v.Z.Round(digits), v.W.Round(digits));
 	public static Color ToColor(this Vector4 v) => new Color(v);
