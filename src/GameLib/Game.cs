@@ -157,6 +157,7 @@ namespace Game {
 			Components.Add(Mouse.Instance);
 			Components.Add(MusicPlayer.Instance);
 			Components.Add(DebugWatch.Instance);
+			CreateDiagnostics();
 			Components.Add(new ProfilerComponent(this));
 			Components.Add(new SavegameIconComponent(this));
 

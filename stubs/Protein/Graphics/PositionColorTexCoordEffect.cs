@@ -1,22 +1,10 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
-
+// Stand-in for the Protein engine's PositionColorTexCoordEffect helper: technique numbers of Painter.PositionColorTexCoordShader.
 namespace Protein.Graphics {
-public static partial class PositionColorTexCoordEffect {
-	public static int EncodeTechnique(bool b) { throw new NotImplementedException(); }
-}
+	/// <summary>Techniques of the position/colour/texture-coordinate shader.</summary>
+	public static class PositionColorTexCoordEffect {
+		/// <summary>1 = textured, 0 = colour only.</summary>
+		public static int EncodeTechnique(bool textured) {
+			return textured ? 1 : 0;
+		}
+	}
 }
