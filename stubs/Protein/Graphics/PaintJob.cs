@@ -33,7 +33,7 @@ namespace Protein.Graphics {
 		internal void DrawFrame(SpriteBatch batch, Vector2 position, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects) {
 			if (Texture != null) {
 				batch.Draw(Texture, position, TexFrame, Color, rotation, origin, scale, effects, 0);
-			} else {
+			} else if (TexFrame.Width > 0 && TexFrame.Height > 0) {
 				Vector2 size = new Vector2(TexFrame.Width, TexFrame.Height);
 				batch.Draw(Painter.Pixel, position, null, Color, rotation, origin / size, scale * size, effects, 0);
 			}

@@ -33,7 +33,7 @@ namespace Protein.Graphics {
 
 		/// <summary>Queues the context's text (Text, or else StringBuilder) into the context's pass.</summary>
 		public void DrawString(ref Context c) {
-			string text = c.Text ?? c.StringBuilder?.ToString();
+			string text = (c.Text ?? c.StringBuilder?.ToString())?.Replace("\r", "");
 			if (string.IsNullOrEmpty(text)) return;
 			List<Vector2> positions = new List<Vector2>();
 			List<string> lines = Layout(c, text, positions, out Vector2 scale);
