@@ -86,6 +86,24 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void AnimationsThatEndCompleteAndLoopsDoNot() {
+			// objects wait for Animator.Completed after Stop (Powerup), Reverse (Checkpoint), Rewind (SplitPlant), None (FallingDeath)
+			var animation = new SpriteAnimation();
+			for (int i = 0; i < 3; i++) animation.Frames.Add(new SpriteFrame { TexFrame = new Rectangle(i * 10, 0, 10, 10), Duration = 100 });
+			var tick = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(100));
+			foreach (SpriteAnimationLoop loop in Enum.GetValues<SpriteAnimationLoop>()) {
+				var animator = new SpriteAnimatationController();
+				animator.Play(animation, loop);
+				int ticks = 0;
+				for (; ticks < 10 && !animator.Completed; ticks++) animator.Update(tick);
+				bool loops = loop == SpriteAnimationLoop.Repeat || loop == SpriteAnimationLoop.Circular || loop == SpriteAnimationLoop.Endless;
+				Assert.True(loops != animator.Completed, loop.ToString());
+				int last = loop == SpriteAnimationLoop.Idle ? 0 : loop == SpriteAnimationLoop.Rewind ? 5 : 3;
+				if (!loops) Assert.Equal(last, ticks);
+			}
+		}
+
+		[Fact]
 		public void SwitchWithTransitionFadesOutRunsTheChangeAndEndsInTheTarget() {
 			var states = new GameStateHandler();
 			int loaderUpdates = 0, changes = 0;
