@@ -1,21 +1,8 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
-
+// Stands in for the Protein engine's VertexGameObject: a kind of game object the game names only to keep it out of
+// checkpoints (World.IgnoreSerializeObjects); it adds nothing to GameObject.
 namespace Protein {
-public partial class VertexGameObject : GameObject {
+
+/// <summary>A game object built from vertices; no level of the game uses one.</summary>
+public class VertexGameObject : GameObject {
 }
 }
