@@ -27,6 +27,8 @@ public class GameWorld : IDisposable {
 		Map = new WorldMap();
 		Camera = new Camera();
 		BlendValues = new BlendValueManager();
+		Sounds = new SoundManager();
+		Particles = new ParticleManager();
 		CheckpointedHandler = new CheckpointedHandler(this);
 		CollisionHandler = new CollisionHandler(Map.Collision);
 		InteractionHandler = new InteractionHandler(Map.Interaction);
@@ -96,7 +98,7 @@ public class GameWorld : IDisposable {
 	public event EventHandler Initialized;
 
 	/// <summary>Particles alive.</summary>
-	public int ActiveParticlesCount { get { return 0; } } // PENDING graphics: Particles.ActiveCount
+	public int ActiveParticlesCount { get { return Particles == null ? 0 : Particles.ActiveCount; } }
 
 	internal ContentManager Content { get; private set; }
 
@@ -123,8 +125,6 @@ public class GameWorld : IDisposable {
 	public void Initialize(Microsoft.Xna.Framework.Game game, IGameContentManager content) {
 		Game = game;
 		Content = content as ContentManager;
-		Sounds = new SoundManager();
-		Particles = new ParticleManager();
 		Vibrations = new VibrationPlayer();
 
 		var items = Objects.FindAll(o => !IsPooled(o));
@@ -186,6 +186,8 @@ public class GameWorld : IDisposable {
 			}
 		}
 		Map.Statistic.ActiveTotal = active;
+		Particles.Update(gameTime);
+		if (Sounds.Listener != null) Sounds.Listener.Position = new Vector3(Camera.ViewRectangle.Center, 0);
 
 		BlendValues.Update(gameTime);
 		float zoom;
@@ -198,6 +200,7 @@ public class GameWorld : IDisposable {
 	public void Draw() {
 		foreach (var o in ObjectsInOrder)
 			if (o.Active && !o.Terminated && o.World == this && Map[o.LayerId].Enabled) o.Draw();
+		Particles.Draw();
 	}
 
 	/// <summary>Applies the world's ambient light and its blended light, fog and depth of field to the Painter.</summary>
