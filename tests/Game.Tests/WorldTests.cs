@@ -13,6 +13,9 @@ namespace Game.Tests {
 		readonly string _root = Directory.CreateTempSubdirectory("world").FullName;
 		readonly Microsoft.Xna.Framework.Game _game = new Microsoft.Xna.Framework.Game();
 
+		sealed class Walker : GameObject, IPlayableGameObject {
+		}
+
 		sealed class Statistics : IGameStatisticService {
 			public GameStatistic GameStatistic { get; set; }
 		}
@@ -127,6 +130,24 @@ namespace Game.Tests {
 			Assert.Equal(200, lift.Position.X, 2);
 			Assert.Equal(-100, lift.Position.Y, 2);
 			Assert.Equal(Vector2.Zero, lift.Movement);
+		}
+
+		[Fact]
+		public void TriggerZoneStartsAWaitingElevatorWhenThePlayerEntersIt() {
+			var walker = new Walker { Position = new Vector2(400, 0) };
+			var world = Load("""
+				<TriggerObject HitBox="-50 -50 100 100" EnterAction="DrawOn"><Targets><HashString>lift</HashString></Targets></TriggerObject>
+				<Elevator UID="lift" Position="0 -200" WaitForTrigger="true">
+				  <Trail><Trail><Keys><Vector2>0 -200</Vector2><Vector2>100 -200</Vector2></Keys></Trail></Trail>
+				</Elevator>
+				""", beforeInitialize: w => w.Add(walker));
+			var lift = (Elevator)world.FindByUID("lift");
+			Run(world, 10);
+			Assert.Equal(new Vector2(0, -200), lift.Position);
+
+			walker.Position = Vector2.Zero;
+			Run(world, 10);
+			Assert.True(lift.Position.X > 0);
 		}
 
 		[Fact]
