@@ -1,5 +1,5 @@
 // Stands in for the Protein engine's PointLightGameObject: a light that powers on and off; drawn as an additive square
-// of its colour (there is no lighting in the stand-in).
+// of its colour, a quarter strong (there is no lighting in the stand-in).
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 
@@ -62,7 +62,7 @@ public class PointLightGameObject : GameObject {
 		base.Draw();
 		PaintPass pass = World.Map[LayerId].Pass;
 		if (_intensity > 0)
-			Painter.DrawRectangle(PaintJobTransformMode.World, Area, Depth, new Color(Color * _intensity), PaintBlendMode.Additive, pass);
+			Painter.DrawRectangle(PaintJobTransformMode.World, Area, Depth, new Color(Color * (_intensity * 0.25f)), PaintBlendMode.Additive, pass);
 		if (Debug)
 			Painter.DrawRectangleOutline(PaintJobTransformMode.World, Area, Depth, DefaultBoundsOutlineColor, pass);
 	}
