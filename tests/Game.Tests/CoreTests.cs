@@ -23,17 +23,18 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void LevelObjectsAreBuiltByTheProjectsReaders() {
+		public void WorldObjectsAreBuiltByTheProjectsReaders() {
 			string level = GameContentManager.CombineLevelPath("test");
 			var content = Content(level, """
-				<List>
+				<GameWorld Name="loc_test"><Objects>
 				  <Elevator UID="lift" Position="10 20" WaitForPlayer="true">
 				    <Trail><Trail Duration="2"><Keys><Vector2>0 0</Vector2><Vector2>0 -100</Vector2></Keys></Trail></Trail>
 				  </Elevator>
 				  <GenericObject UID="wall" Collidable="false" SupportWallslide="true"/>
-				</List>
+				</Objects></GameWorld>
 				""");
-			var objects = content.Load<List<GameObject>>(level);
+			var world = content.Load<GameWorld>(level);
+			var objects = world.Objects;
 
 			var elevator = Assert.IsType<Elevator>(objects[0]);
 			Assert.Equal("lift", (string)elevator.UID);
@@ -45,14 +46,14 @@ namespace Game.Tests {
 			Assert.False(wall.Collidable);
 			Assert.True(wall.SupportWallslide);
 			Assert.Equal(CollisionEdge.AllSides, wall.CollisionEdges);
-			Assert.Same(objects, content.Load<List<GameObject>>(level));
+			Assert.Same(world, content.Load<GameWorld>(level));
 		}
 
 		[Fact]
 		public void MemberNoReaderReadsIsAContentError() {
 			string level = GameContentManager.CombineLevelPath("bad");
-			var content = Content(level, "<List><Elevator UID=\"lift\" Speed=\"3\"/></List>");
-			var e = Assert.Throws<ContentLoadException>(() => content.Load<List<GameObject>>(level));
+			var content = Content(level, "<GameWorld><Objects><Elevator UID=\"lift\" Speed=\"3\"/></Objects></GameWorld>");
+			var e = Assert.Throws<ContentLoadException>(() => content.Load<GameWorld>(level));
 			Assert.Contains("'Speed' that ElevatorReader reads", e.Message);
 		}
 
