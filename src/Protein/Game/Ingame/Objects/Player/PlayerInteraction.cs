@@ -101,6 +101,7 @@ namespace Game
 			HandleDeath();
 			HandleTransport();
 			HandleContacts();
+			HandleActionButton();
 
 			for (int i = 0; i < InteractionResult.Count; ++i)
 			{
@@ -390,6 +391,22 @@ namespace Game
 					context.ActionButtonPressed = action;
 					contact.Execute(Interaction, context);
 				}
+			}
+		}
+
+		/// <summary>
+		/// The action button triggers the touched objects that react to it (an enemy dies of it).
+		/// </summary>
+		private void HandleActionButton()
+		{
+			if (!Input.GetClicked("action"))
+				return;
+
+			for (int i = 0; i < InteractionResult.Count; ++i)
+			{
+				var target = InteractionResult[i].Owner as ITriggerableObject;
+				if (target != null && (target.SupportedTriggerActions & TriggerAction.ActionButtonA) != 0)
+					target.OnTrigger(this, new TriggerEventArgs(TriggerAction.ActionButtonA));
 			}
 		}
 
