@@ -173,6 +173,36 @@ namespace Game.Tests
 			Directory.Delete(_root, true);
 		}
 
+		[Fact]
+		public void LandsOnAMovingElevatorAndRidesAlong()
+		{
+			Elevator lift = null;
+			float offset = 0;
+			Player player = Play("""
+				<Checkpoint UID="sky" FrameName="item" Position="600 -300"/>
+				<Elevator UID="lift" FrameName="lift" TrailMode="Once">
+				  <Trail><Trail Duration="2000"><Keys><Vector2>560 -100</Vector2><Vector2>760 -100</Vector2></Keys></Trail></Trail>
+				</Elevator>
+				""", (frame, p, w) =>
+			{
+				lift = (Elevator)w.FindByUID("lift");
+				if (frame == 1)
+				{
+					w.CheckpointedHandler.Clear((Checkpoint)w.FindByUID("sky"));
+					w.CheckpointedHandler.Restore(w);
+				}
+				if (frame == 40)
+					offset = p.Position.X - lift.Position.X;
+				return frame < 100;
+			});
+
+			// fell from x 600, stands on the top and moved along with the elevator
+			Assert.True(player.HasElevator);
+			Assert.Equal(-100, player.Position.Y, 3);
+			Assert.True(player.Position.X > 700);
+			Assert.Equal(offset, player.Position.X - lift.Position.X, 3);
+		}
+
 		/// <summary>
 		/// A floor from x 0 to 1000 at y 0 with a wall from x 900, the player (32 x 64, feet at its position) standing at
 		/// x 100 on the level start, and the given objects. Each frame updates the world and asks the callback to go on.
@@ -185,6 +215,7 @@ namespace Game.Tests
 				    <SpriteAnimation Name="floor"><Frames><SpriteFrame TexFrame="0 0 1000 40"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="wall"><Frames><SpriteFrame TexFrame="0 0 40 200"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="player"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64"/></Frames></SpriteAnimation>
+				    <SpriteAnimation Name="lift"><Frames><SpriteFrame TexFrame="0 0 96 16"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="item"><Frames><SpriteFrame TexFrame="0 0 32 32" Pivot="16 32"/></Frames></SpriteAnimation>
 				  </Animations></SpriteSheet></SpriteSheet>
 				  <Objects>

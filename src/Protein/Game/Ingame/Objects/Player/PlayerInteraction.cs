@@ -312,11 +312,10 @@ namespace Game
 					if (elevator == null || other.GetProperty(TransportAbility) == null)
 						continue;
 
+					// the feet reached the top in this frame's movement (a rider may be off by the elevator's move)
 					float top = other.Bounds.Top;
-					bool standing = other == _transport
-						? Math.Abs(bounds.Bottom - top) <= 8.0f + Math.Abs(elevator.Movement.Y)
-						: bounds.Bottom >= top - 1.0f && bounds.Bottom - Math.Max(Movement.Y, 0.0f) <= top + 1.0f;
-					if (standing)
+					float tolerance = other == _transport ? 8.0f + Math.Abs(elevator.Movement.Y) : 1.0f;
+					if (bounds.Bottom >= top - tolerance && bounds.Bottom - Math.Max(Movement.Y, 0.0f) <= top + tolerance)
 						transport = other;
 				}
 			}
