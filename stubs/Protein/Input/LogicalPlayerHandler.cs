@@ -1,26 +1,17 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
+// Stands in for the Protein engine's LogicalPlayerHandler: which pad (PlayerIndex) the logical player uses.
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
 
 namespace Protein {
-public partial class LogicalPlayerHandler : Singleton<LogicalPlayerHandler> {
-	public PlayerIndex this[LogicalPlayerIndex i] { get { throw new NotImplementedException(); } set { } }
-	public bool HasActivePlayer { get; set; }
-	public bool IsActivePlayerSignedIn { get; set; }
-	public void Reset() { throw new NotImplementedException(); }
-	public void SetActivePlayer(PlayerIndex p) { throw new NotImplementedException(); }
+/// <summary>Maps the logical player to the pad that pressed start on the title screen.</summary>
+public class LogicalPlayerHandler : Singleton<LogicalPlayerHandler> {
+	PlayerIndex? _active;
+
+	/// <summary>The pad of the logical player; pad one until a player was chosen.</summary>
+	public PlayerIndex this[LogicalPlayerIndex i] { get { return _active ?? PlayerIndex.One; } }
+	public bool HasActivePlayer { get { return _active.HasValue; } }
+	/// <summary>Whether a profile is signed in on the active player's pad.</summary>
+	public bool IsActivePlayerSignedIn { get { return _active.HasValue && GuideProxy.Instance.IsSignedIn(_active.Value); } }
+	public void Reset() { _active = null; }
+	public void SetActivePlayer(PlayerIndex p) { _active = p; }
 }
 }

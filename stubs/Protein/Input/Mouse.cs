@@ -1,22 +1,10 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
+// Stands in for the Protein engine's Mouse component. The game reads no mouse state (its menus are driven by the pad),
+// so the component only takes its place among the game's components.
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
 
 namespace Protein {
-public partial class Mouse : Singleton<Mouse>, IGameComponent {
-	public void Initialize() { throw new NotImplementedException(); }
+/// <summary>The engine's mouse component; nothing of the game reads it.</summary>
+public class Mouse : Singleton<Mouse>, IGameComponent {
+	public void Initialize() { }
 }
 }

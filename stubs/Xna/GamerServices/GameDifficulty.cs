@@ -1,21 +1,7 @@
-// SKELETON (generated): replace with the real stand-in
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
-using Protein;
-using Protein.Graphics;
-using System.Drawing.Design;
-
+// Stands in for the difficulty type the game names as Microsoft.Xna.Framework.GamerServices.GameDifficulty (XNA 4.0 had
+// none): a profile's preferred difficulty, ordered from easy to hard.
 namespace Microsoft.Xna.Framework.GamerServices {
+/// <summary>Game difficulty, ordered Easy &lt; Normal &lt; Hard.</summary>
 public enum GameDifficulty {
 	Easy,
 	Normal,
