@@ -19,13 +19,8 @@ public class KeyBoard : Singleton<KeyBoard>, IGameComponent, IUpdateable {
 	// Keys held while the Guide had the keyboard (typing, closing it with Enter) count only once released.
 	readonly HashSet<Keys> _suppressed = new HashSet<Keys>();
 
-	/// <summary>Attaches the virtual pad (once; SDL keeps it for the process).</summary>
-	public void Initialize() {
-		if (_pad == IntPtr.Zero) _pad = VirtualGamePad.Attach();
-	}
-
-	/// <summary>Whether the virtual pad could be attached.</summary>
-	public bool HasPad { get { return _pad != IntPtr.Zero; } }
+	/// <summary>Attaches the virtual pad for the game being initialized.</summary>
+	public void Initialize() { _pad = VirtualGamePad.Attach(); }
 
 	public void Update(GameTime gameTime) {
 		if (_pad == IntPtr.Zero) return;

@@ -28,15 +28,23 @@ internal static class VirtualGamePad {
 	[DllImport(Lib)] static extern void SDL_JoystickGetGUIDString(JoystickGuid guid, byte[] text, int size);
 	[DllImport(Lib)] static extern int SDL_GameControllerAddMapping(string mapping);
 	[DllImport(Lib)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
+	[DllImport(Lib)] static extern int SDL_JoystickGetDeviceInstanceID(int deviceIndex);
+	[DllImport(Lib)] static extern int SDL_NumJoysticks();
 	[DllImport(Lib)] static extern int SDL_SetHint(string name, string value);
 	[DllImport(Lib)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
 	[DllImport(Lib)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
 	[DllImport(Lib)] static extern void SDL_JoystickUpdate();
 
+	static IntPtr _pad;
+	static int _instance = -1;
+
 	/// <summary>Attaches the pad and maps it as a game controller; SDL then announces it and MonoGame opens it.
-	/// Returns the joystick to feed, or IntPtr.Zero when SDL has no virtual joysticks.</summary>
+	/// Returns the joystick to feed, or IntPtr.Zero when SDL has no virtual joysticks. The pad lives as long as SDL's
+	/// joystick system (a disposed Game quits SDL), so a pad still attached is reused.</summary>
 	public static IntPtr Attach() {
 		try {
+			for (int i = SDL_NumJoysticks() - 1; i >= 0 && _pad != IntPtr.Zero; i--)
+				if (SDL_JoystickGetDeviceInstanceID(i) == _instance) return _pad;
 			// The keyboard drives the pad, so its state must count even while SDL sees no focused window.
 			SDL_SetHint("SDL_JOYSTICK_ALLOW_BACKGROUND_EVENTS", "1");
 			var desc = new Desc {
@@ -52,7 +60,8 @@ internal static class VirtualGamePad {
 			SDL_GameControllerAddMapping(Encoding.ASCII.GetString(guid, 0, Array.IndexOf(guid, (byte)0)) + ",Keyboard Pad," +
 				"a:b0,b:b1,x:b2,y:b3,back:b4,guide:b5,start:b6,leftstick:b7,rightstick:b8,leftshoulder:b9,rightshoulder:b10," +
 				"dpup:b11,dpdown:b12,dpleft:b13,dpright:b14,leftx:a0,lefty:a1,rightx:a2,righty:a3,lefttrigger:a4,righttrigger:a5,");
-			return SDL_JoystickOpen(index);
+			_instance = SDL_JoystickGetDeviceInstanceID(index);
+			return _pad = SDL_JoystickOpen(index);
 		} catch (DllNotFoundException) {
 			return IntPtr.Zero;
 		} catch (EntryPointNotFoundException) {
