@@ -1,8 +1,9 @@
-// Stands in for the Protein engine's rumble: vibration definitions are objects of the vibration world (Content/Levels/
-// vibration), looked up by UID through IVibrationDataService; each world's VibrationPlayer (GameWorld.Vibrations) plays
-// them, and VibrationManager sums what plays in a frame and applies it, scaled by the settings' intensity, to the pad.
+// Stands in for the Protein engine's rumble: vibration definitions are objects of the vibration world, looked up by UID
+// through IVibrationDataService; each world's VibrationPlayer (GameWorld.Vibrations) plays them for their duration, and
+// VibrationManager sums what runs in a frame and applies it, scaled by the settings' intensity, to the pad.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
@@ -30,9 +31,9 @@ public class VibrationDataService : IVibrationDataService {
 	public Vibration Find(HashString name) { return _world.FindByUID(name) as Vibration; }
 }
 
-/// <summary>A world's playing vibrations (GameWorld.Vibrations); the world updates it every frame.</summary>
+/// <summary>A world's playing vibrations (GameWorld.Vibrations); the VibrationManager collects them every frame.</summary>
 public class VibrationPlayer {
-	sealed class Playing { public Vibration Vibration; public float Elapsed; }
+	sealed class Playing { public Vibration Vibration; public long Start; }
 
 	readonly List<Playing> _playing = new List<Playing>();
 	readonly IServiceProvider _services;
@@ -40,44 +41,48 @@ public class VibrationPlayer {
 	/// <param name="services">Where the IVibrationDataService is found (the game's services).</param>
 	public VibrationPlayer(IServiceProvider services) { _services = services; }
 
-	public int ActiveCount { get { return _playing.Count; } }
+	/// <summary>The vibrations still running.</summary>
+	public int ActiveCount { get { Prune(); return _playing.Count; } }
 
 	/// <summary>Starts the vibration of that name, if there is one.</summary>
 	public void Play(HashString name) {
 		var data = _services != null ? _services.GetService(typeof(IVibrationDataService)) as IVibrationDataService : null;
 		Vibration v = data != null && !HashString.IsNullOrEmpty(name) ? data.Find(name) : null;
-		if (v != null) _playing.Add(new Playing { Vibration = v });
+		if (v == null) return;
+		_playing.Add(new Playing { Vibration = v, Start = Stopwatch.GetTimestamp() });
+		VibrationManager.Instance.Register(this);
 	}
 
 	/// <summary>Stops every vibration.</summary>
 	public void Reset() { _playing.Clear(); }
 
-	/// <summary>Advances the vibrations, drops ended ones and hands the rest to the VibrationManager for this frame.</summary>
-	public void Update(GameTime gameTime) {
-		float ms = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-		for (int i = _playing.Count - 1; i >= 0; i--) {
-			Playing p = _playing[i];
-			if (p.Elapsed >= p.Vibration.Duration) { _playing.RemoveAt(i); continue; }
-			p.Elapsed += ms;
-			VibrationManager.Instance.Add(p.Vibration.LeftMotor, p.Vibration.RightMotor);
-		}
+	void Prune() { _playing.RemoveAll(p => Stopwatch.GetElapsedTime(p.Start).TotalMilliseconds >= p.Vibration.Duration); }
+
+	/// <summary>Adds the running vibrations' motors; false when none runs any more.</summary>
+	internal bool Collect(ref float left, ref float right) {
+		Prune();
+		foreach (Playing p in _playing) { left += p.Vibration.LeftMotor; right += p.Vibration.RightMotor; }
+		return _playing.Count > 0;
 	}
 }
 
-/// <summary>Collects a frame's vibrations (Reset at the start of the frame, Apply at its end) and drives the pad.</summary>
+/// <summary>Drives the pad's motors: every frame (Reset at its start, Apply at its end) it sums what the worlds'
+/// vibration players run and sends it, scaled by Intensity, to the logical player's pad.</summary>
 public class VibrationManager : Singleton<VibrationManager> {
+	readonly List<VibrationPlayer> _players = new List<VibrationPlayer>();
 	float _left, _right, _appliedLeft = -1f, _appliedRight = -1f;
 
 	/// <summary>The settings' rumble strength, 0..1.</summary>
 	public float Intensity { get; set; } = 1f;
 
+	internal void Register(VibrationPlayer player) { if (!_players.Contains(player)) _players.Add(player); }
+
+	/// <summary>Starts the frame's sum.</summary>
 	public void Reset() { _left = _right = 0f; }
 
-	/// <summary>Adds motor strengths for this frame.</summary>
-	public void Add(float left, float right) { _left += left; _right += right; }
-
-	/// <summary>Sends this frame's motor strengths, scaled by Intensity, to the logical player's pad when they changed.</summary>
+	/// <summary>Sends the frame's motor strengths to the pad when they changed.</summary>
 	public void Apply() {
+		_players.RemoveAll(p => !p.Collect(ref _left, ref _right));
 		float left = MathHelper.Clamp(_left * Intensity, 0f, 1f), right = MathHelper.Clamp(_right * Intensity, 0f, 1f);
 		if (left == _appliedLeft && right == _appliedRight) return;
 		_appliedLeft = left; _appliedRight = right;
