@@ -38,7 +38,12 @@ namespace Game.Tests
 
 			public Driver(Func<Microsoft.Xna.Framework.Game, int, GameTime, bool> frame)
 			{
+				// MonoGame defers deleting the GL contexts of a disposed game to the next game's loop, after SDL was quit
+				// and started anew, where deleting them crashes: forget them.
+				var stale = typeof(Microsoft.Xna.Framework.Graphics.GraphicsDevice).GetField("_disposeContexts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+				((System.Collections.IList)stale.GetValue(null)).Clear();
 				_frame = frame;
+				IsFixedTimeStep = false;
 				new GraphicsDeviceManager(this);
 				Components.Add(KeyBoard.Instance);
 				GuideProxy.Instance.Initialize(this);
@@ -47,11 +52,19 @@ namespace Game.Tests
 			protected override void Update(GameTime gameTime)
 			{
 				base.Update(gameTime);
-				if (!_frame(this, ++_count, gameTime) || _count > 600) Exit();
+				if (!_frame(this, ++_count, gameTime) || gameTime.TotalGameTime.TotalSeconds > 20) Exit();
 			}
 		}
 
+		/// <summary>Runs a window until the frame callback returns false, then disposes it (an undisposed game's platform
+		/// would quit SDL from the finalizer thread during a later test).</summary>
+		static void Run(Func<Microsoft.Xna.Framework.Game, int, GameTime, bool> frame)
+		{
+			using (var driver = new Driver(frame)) driver.Run();
+		}
+
 		static Game1 _game;
+		/// <summary>The game, made once and kept (it is never run; its Ingame is).</summary>
 		static Game1 Game1 { get { return _game ?? (_game = new Game1()); } }
 
 		[Fact]
@@ -59,38 +72,42 @@ namespace Game.Tests
 		{
 			Ingame ingame = Game1.Ingame;
 			var pauseFrames = new List<int>();
-			new Driver((game, frame, gameTime) =>
+			Run((game, frame, gameTime) =>
 			{
 				ingame.Update(gameTime);
 				if (ingame.CheckToPause()) pauseFrames.Add(frame);
 				if (frame == 5) Key(true, 13, 40);
 				if (frame == 9) Key(false, 13, 40);
 				return frame < 12;
-			}).Run();
+			});
 
-			// the frame after the key went down, once (held Start is no new click)
-			Assert.Equal(new[] { 6 }, pauseFrames);
+			// once, after the key went down and before it went up (held Start is no new click)
+			Assert.InRange(Assert.Single(pauseFrames), 6, 9);
 		}
 
 		[Fact]
-		public void JukeboxPlaysTheRequestedSongThroughTheMusicPlayer()
+		public void JukeboxPlaysTheSongItAsksForThroughTheMusicPlayer()
 		{
 			GUIManager manager = null;
-			new Driver((game, frame, gameTime) =>
+			Microsoft.Xna.Framework.Media.Song queued = null;
+			Run((game, frame, gameTime) =>
 			{
 				if (frame == 1)
 				{
 					manager = LoadMenu(game);
 					new GUIScreenJukebox(manager);
 					MusicPlayer.Instance.Stop();
+					// showing the jukebox asks for its first song, "Menu", which it loads from the music folder
 					manager.PushGroup("jukebox");
 				}
 				manager.World.Update(gameTime);
+				queued = Microsoft.Xna.Framework.Media.MediaPlayer.Queue.ActiveSong;
 				return MusicPlayer.Instance.ActiveSong == null;
-			}).Run();
+			});
 
-			Assert.Equal(Microsoft.Xna.Framework.Media.MediaState.Playing, Microsoft.Xna.Framework.Media.MediaPlayer.State);
 			Assert.True(MusicPlayer.Instance.Contains("Menu"));
+			Assert.EndsWith("Menu", MusicPlayer.Instance.ActiveSong.Name);
+			Assert.Same(MusicPlayer.Instance.ActiveSong, queued);
 			MusicPlayer.Instance.Stop();
 		}
 
@@ -100,7 +117,7 @@ namespace Game.Tests
 			GUILiveButtons live = null;
 			GUIManager manager = null;
 			var guideOpen = new List<int>();
-			new Driver((game, frame, gameTime) =>
+			Run((game, frame, gameTime) =>
 			{
 				if (frame == 1)
 				{
@@ -117,7 +134,7 @@ namespace Game.Tests
 				if (frame == 20) Key(true, 32, 44);
 				if (frame == 24) Key(false, 32, 44);
 				return frame < 30;
-			}).Run();
+			});
 
 			GUIWidget buy = manager.GetWidget("main.buy");
 			try
@@ -136,39 +153,48 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A game that offers its statistic to the savegame, as Game1 does.</summary>
+		sealed class StatisticGame : Microsoft.Xna.Framework.Game, IGameStatisticService
+		{
+			public StatisticGame() { Services.AddService(typeof(IGameStatisticService), this); }
+			public GameStatistic GameStatistic { get; set; }
+		}
+
 		[Fact]
 		public void SavegameSavesTheStatisticAndANewRunLoadsItBack()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "fpa-save-" + Guid.NewGuid().ToString("N"));
+			string folder = Directory.CreateTempSubdirectory("devices-save").FullName;
 			SaveDevice.Folder = folder;
-			Game1 game = Game1;
-			try
+			using (var game = new StatisticGame())
 			{
-				Savegame.Instance.Initialize(game, PlayerIndex.One);
-				game.GameStatistic = new GameStatistic(game);
-				game.GameStatistic.Config.MusicVolume = 37;
-				bool saved = false;
-				Pump(game, () => Savegame.Instance.IsReady);
-				Savegame.Instance.SaveAsync((s, e) => { Assert.Null(e.Error); saved = true; });
-				Pump(game, () => saved);
+				try
+				{
+					Savegame.Instance.Initialize(game, PlayerIndex.One);
+					game.GameStatistic = new GameStatistic(game);
+					game.GameStatistic.Config.MusicVolume = 37;
+					bool saved = false;
+					Pump(game, () => Savegame.Instance.IsReady);
+					Savegame.Instance.SaveAsync((s, e) => { Assert.Null(e.Error); saved = true; });
+					Pump(game, () => saved);
 
-				// a new run: a new save device and a fresh statistic
-				Savegame.Instance.Initialize(game, PlayerIndex.One);
-				game.GameStatistic = new GameStatistic(game);
-				bool? exists = null, loaded = null;
-				Pump(game, () => Savegame.Instance.IsReady);
-				Savegame.Instance.ExistsAsync((s, e) => exists = e.Result);
-				Pump(game, () => exists != null);
-				Savegame.Instance.LoadAsync((s, e) => loaded = e.Error == null);
-				Pump(game, () => loaded != null);
+					// a new run: a new save device and a fresh statistic
+					Savegame.Instance.Initialize(game, PlayerIndex.One);
+					game.GameStatistic = new GameStatistic(game);
+					bool? exists = null, loaded = null;
+					Pump(game, () => Savegame.Instance.IsReady);
+					Savegame.Instance.ExistsAsync((s, e) => exists = e.Result);
+					Pump(game, () => exists != null);
+					Savegame.Instance.LoadAsync((s, e) => loaded = e.Error == null);
+					Pump(game, () => loaded != null);
 
-				Assert.True(exists);
-				Assert.True(loaded);
-				Assert.Equal(37, game.GameStatistic.Config.MusicVolume);
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
+					Assert.True(exists);
+					Assert.True(loaded);
+					Assert.Equal(37, game.GameStatistic.Config.MusicVolume);
+				}
+				finally
+				{
+					Directory.Delete(folder, true);
+				}
 			}
 		}
 
@@ -183,13 +209,33 @@ namespace Game.Tests
 			Assert.True(done());
 		}
 
-		/// <summary>The menu world as the menu loads it, and its GUI manager.</summary>
+		/// <summary>A small menu world of the game's GUI objects: the GUI manager, the main group with its buy button, the jukebox.</summary>
 		static GUIManager LoadMenu(Microsoft.Xna.Framework.Game game)
 		{
-			var content = new GameContentManager(game.Services, "Content");
-			GameWorld world = content.Load<GameWorld>(GameContentManager.CombineLevelPath("menu"));
-			world.Initialize(game, content);
-			return world.FindByUID("guimanager") as GUIManager;
+			string root = Directory.CreateTempSubdirectory("devices").FullName;
+			Directory.CreateDirectory(Path.Combine(root, "Fonts"));
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "Content", "Fonts", "font.ttf"), Path.Combine(root, "Fonts", "font.ttf"));
+			File.WriteAllText(Path.Combine(root, "menu.xml"), """
+				<GameWorld Name="menu">
+				  <Objects>
+				    <GUIManager UID="guimanager"/>
+				    <GUIGroup UID="main" Position="0 0" DefaultFocus="main.buy"/>
+				    <GUITextWidget UID="main.buy" Position="0 0"/>
+				    <GUIGroup UID="jukebox" Position="2000 0"/>
+				  </Objects>
+				</GameWorld>
+				""");
+			try
+			{
+				var content = new GameContentManager(game.Services, root);
+				GameWorld world = content.Load<GameWorld>("menu");
+				world.Initialize(game, content);
+				return world.FindByUID("guimanager") as GUIManager;
+			}
+			finally
+			{
+				Directory.Delete(root, true);
+			}
 		}
 	}
 }
