@@ -38,8 +38,8 @@ public class VibrationPlayer {
 	readonly List<Playing> _playing = new List<Playing>();
 	readonly IServiceProvider _services;
 
-	/// <param name="services">Where the IVibrationDataService is found (the game's services); without them nothing plays.</param>
-	public VibrationPlayer(IServiceProvider services = null) { _services = services; }
+	/// <param name="services">Where the IVibrationDataService is found (the game's services).</param>
+	public VibrationPlayer(IServiceProvider services) { _services = services; }
 
 	/// <summary>The vibrations still running.</summary>
 	public int ActiveCount { get { Prune(); return _playing.Count; } }

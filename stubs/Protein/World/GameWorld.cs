@@ -125,7 +125,7 @@ public class GameWorld : IDisposable {
 	public void Initialize(Microsoft.Xna.Framework.Game game, IGameContentManager content) {
 		Game = game;
 		Content = content as ContentManager;
-		Vibrations = new VibrationPlayer();
+		Vibrations = new VibrationPlayer(game.Services);
 
 		var items = Objects.FindAll(o => !IsPooled(o));
 		foreach (var optimizer in Optimizers) optimizer.Optimize(this, items);
