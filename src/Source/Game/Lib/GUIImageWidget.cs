@@ -117,7 +117,7 @@ namespace Game
         [ContentSerializer(Optional = true)]
         public float AngleMilliseconds { get; set; }
 
-        Protein.Graphics.Sprite _sprite;
+        Protein.Graphics.Sprite _sprite = new Protein.Graphics.Sprite();
         Protein.HashString _frameName;
         Protein.HashString _composedFrameName;
         Protein.Graphics.SpriteAnimationLoop _loopType;
