@@ -37,89 +37,6 @@ public partial class OnlineDataSyncManager {
 }
 }
 namespace Game {
-public partial class BouncingObject : DrawableGameObject {
-	public float Bounciness { get; set; }
-	public CollisionQueryResult<CollisionObject> CollisionResult { get; set; }
-	public void ApplyForce(Vector2 f) { throw new NotImplementedException(); }
-}
-public partial class ElevatorBase : DrawableGameObject {
-	public InteractionObject Interaction { get; set; }
-	public Vector2 Movement { get; set; }
-	public bool Locked { get; set; }
-	public virtual TriggerAction SupportedTriggerActions { get; set; }
-	public virtual bool OnTrigger(GameObject sender, TriggerEventArgs args) { throw new NotImplementedException(); }
-	protected virtual Vector2 DispatchTransportInteraction(InteractionObject sender, TransportInteractionProperty.Context context) { throw new NotImplementedException(); }
-}
-public partial class GameWorldInfo {
-	public static void AddInfo(GameWorldInfo i) { throw new NotImplementedException(); }
-	public static GameWorldInfo GetInfo(int levelNr) { throw new NotImplementedException(); }
-	public static int GetInfoCount() { throw new NotImplementedException(); }
-	public HashString UID { get; set; }
-	public HashString Name { get; set; }
-	public HashString Screenshot { get; set; }
-	public int LevelNr { get; set; }
-	public int RareCollectableCount { get; set; }
-	public bool RecordGhost { get; set; }
-	public int TimeBronze { get; set; }
-	public int TimeSilver { get; set; }
-	public int TimeGold { get; set; }
-	public int TimePlatin { get; set; }
-	public bool TimeBronzeJustComplete { get; set; }
-	public bool TimeSilverJustComplete { get; set; }
-	public bool TimeGoldJustComplete { get; set; }
-	public bool TimePlatinJustComplete { get; set; }
-	public Vector4 GetTimeColor(int time, GameDifficulty d) { throw new NotImplementedException(); }
-}
-public partial class GameWorldInfoCollection {
-	public int Count { get; set; }
-	public GameWorldInfo this[int i] { get { throw new NotImplementedException(); } }
-	public GameWorldInfo this[HashString uid] { get { throw new NotImplementedException(); } }
-}
-public partial class GhostRecorder {
-	public PlayerGhostTape Tape { get; set; }
-	public void Stop() { throw new NotImplementedException(); }
-}
-public partial class GUIFocusGraph {
-	public HashString Up { get; set; }
-	public HashString Down { get; set; }
-	public HashString Left { get; set; }
-	public HashString Right { get; set; }
-	public HashString TargetGroup { get; set; }
-	public bool HasLink { get; set; }
-	public void Clear() { throw new NotImplementedException(); }
-}
-public partial class GUIStyleData {
-	public static GUIStyleData Empty { get; set; }
-	public HashString UID { get; set; }
-	public Vector4 Color { get; set; }
-	public Vector2 Position { get; set; }
-	public Vector2 Scale { get; set; }
-	public float Duration { get; set; }
-	public HashString Sound { get; set; }
-	public static GUIStyleData Lerp(GUIStyleData a, GUIStyleData b, float t, float visibility, float stateTime) { throw new NotImplementedException(); }
-}
-public partial struct GUIWidgetClickEventArgs {
-	public HashString TargetGroup { get; set; }
-}
-public interface IGameDifficultyService {
-	GameDifficulty GameDifficulty { get; }
-	bool IsInsideGameDifficulty(GameDifficulty min, GameDifficulty max);
-}
-public interface IGameWorldInfoService {
-	GameWorldInfoCollection GameWorldInfoCollection { get; }
-}
-public interface IGhostService {
-	GhostRecorder GhostRecorder { get; }
-}
-public interface IIngameStateService {
-	bool IsPaused { get; }
-	void RestartLevel(GameDifficulty d);
-	void Switch(HashString name, object data, GameStateChangeDelegate change, IGameStateTransition enter, IGameStateTransition leave);
-}
-public partial class InvisibleDeathReplacer : IGameWorldOptimizer {
-}
-public partial class InvisibleWaterReplacer : IGameWorldOptimizer {
-}
 public partial class Player : DrawableGameObject, IPlayableGameObject {
 	public Vector2 Acceleration { get; set; }
 	public bool AnimationCompleted { get; set; }
@@ -200,15 +117,6 @@ public static class PlayerAbility {
 	public const ulong Walljump = 0;
 	public const ulong Wallslide = 0;
 }
-public partial class PlayerGhostTape {
-	public const int DefaultCapacity = 0;
-	public PlayerGhostTape(int capacity) { }
-	public bool IsFull { get; set; }
-	public bool IsEmpty { get; set; }
-	public void CopyTo(PlayerGhostTape t) { throw new NotImplementedException(); }
-	public void Load(BinaryReaderAdapter r) { throw new NotImplementedException(); }
-	public void Save(BinaryWriterAdapter w) { throw new NotImplementedException(); }
-}
 public partial class PlayerInteractionResult {
 }
 public partial class PlayerStateJump {
@@ -225,9 +133,6 @@ public partial class PlayerStateJump {
 		public void GrindBalancing(Vector2 moveWith) { throw new NotImplementedException(); }
 		public void JumpFromTransporterBalancing(Vector2 movement, GameTime gt) { throw new NotImplementedException(); }
 	}
-}
-public partial class WorkingCopyInfo {
-	public int Revision { get; set; }
 }
 public enum CollisionDetectionClass { Shotable }
 public partial class PlayerInteractionResult {

@@ -12,7 +12,7 @@ using Protein.ComponentModel;
 namespace Game
 {
     [CreatorBrowsable]
-    public class GameObjectGroup : InvisibleGameObject, IGameObjectGroup
+    public partial class GameObjectGroup : InvisibleGameObject, IGameObjectGroup
     {
         public GameObjectGroup()
         {

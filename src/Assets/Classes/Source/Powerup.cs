@@ -15,7 +15,7 @@ using Protein.Graphics;
 namespace Game
 {
   [CreatorBrowsable]
-  public class Powerup : DrawableGameObject, IInteractableObject, TrailWanderer, ITriggerableObject
+  public partial class Powerup : DrawableGameObject, IInteractableObject, TrailWanderer, ITriggerableObject
   {
     [ContentSerializerIgnore]
     [Browsable(false)]

@@ -7,7 +7,7 @@ using Protein.ComponentModel;
 namespace Game
 {
     [CreatorBrowsable]
-    public class InvisibleMusic : InvisibleGameObject, IInteractableObject
+    public partial class InvisibleMusic : InvisibleGameObject, IInteractableObject
     {
         private string _musicName;
 

@@ -11,5 +11,8 @@ namespace Game
         DisableEnemies,
         WaterResistent,
         ExtraLive,
+        Speed,
+        Jump,
+        Dash,
     }
 }

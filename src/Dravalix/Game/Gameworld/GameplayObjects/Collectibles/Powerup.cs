@@ -8,44 +8,11 @@ using Microsoft.Xna.Framework.Content;
 namespace Game
 {
     /// <summary>
-    /// The Powerup Enum, defining every current available powerup mode
-    /// </summary>
-    public enum PowerupTypes
-    {
-        None,
-        Speed,
-        Jump,
-        Dash,
-    }
-    /// <summary>
     /// The Powerup widget, must be subclass of DrawableGameObject
     /// </summary>
     [GameObject("Powerup")]
-    public class Powerup : DrawableGameObject, IPaintPassableGameObject
+    public partial class Powerup : DrawableGameObject, IPaintPassableGameObject
     {
-        /// <summary>
-        /// The UID of the frame when the item get's activated
-        /// </summary>
-        [ReaderIgnore]
-        public HashString ActivatedFrameName = new HashString("glow");
-
-        /// <summary>
-        /// The UID of the frame when the item get's collected
-        /// </summary>
-        [ReaderIgnore]
-        public HashString CollectedFrameName = new HashString("base");
-
-        /// <summary>
-        /// The PowerenType of the current item
-        /// </summary>
-        public PowerupTypes PowerupType = PowerupTypes.None;
-
-        /// <summary>
-        /// The Trail which can get bound on the current item
-        /// </summary>
-        [ReaderIgnore]
-        public Trail Trail;
-
         /// <summary>
         /// The time when the item got collected
         /// </summary>

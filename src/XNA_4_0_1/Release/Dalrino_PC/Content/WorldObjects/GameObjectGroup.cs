@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Content;
 
 namespace Game
 {
-	public class GameObjectGroup : InvisibleGameObject
+	public partial class GameObjectGroup : InvisibleGameObject
 	{
 	}
 

@@ -6,17 +6,8 @@ using Microsoft.Xna.Framework.Content;
 namespace Game
 {
     [GameObject("GrindTrail")]
-    public class GrindTrailObject : GameObject
+    public partial class GrindTrailObject : GameObject
     {
-        public PhysicTrail Trail;
-        public HashString FrameName = HashString.Empty;
-        public Vector4 Tint = Vector4.One;
-        public bool SupportLeave = false;
-        public PaintBlendMode Blending = PaintBlendMode.Blend;
-        public PaintDepthStencilMode DepthStencilMode = PaintDepthStencilMode.ZReadOnly;
-        public PaintSamplerStateMode SamplerMode = PaintSamplerStateMode.AnisotropicClamp;
-        public bool TintLayer = false;
-
         protected override bool ValidateTrail(Trail trail)
         {
             return trail is PhysicTrail;

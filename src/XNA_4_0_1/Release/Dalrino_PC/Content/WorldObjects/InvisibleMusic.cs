@@ -6,13 +6,8 @@ using Color=Microsoft.Xna.Framework.Color;
 namespace Game
 {
 	[GameObject("InvisibleMusic")]
-	public class InvisibleMusic : InvisibleGameObject
+	public partial class InvisibleMusic : InvisibleGameObject
 	{
-		public string MusicName = "";
-		public bool Loop = true;
-        public float MinVolume = 0.0f;
-        public float MaxVolume = 1.0f;
-
 	}
 
     public class InvisibleMusicReader : ContentTypeReader<InvisibleMusic>

@@ -12,7 +12,7 @@ namespace Game
     /// Implements a grindable trail.
     /// </summary>
     [CreatorBrowsable]
-    public class GrindTrailObject : GameObject, IInteractableObject, TrailWanderer, ITriggerableObject
+    public partial class GrindTrailObject : GameObject, IInteractableObject, TrailWanderer, ITriggerableObject
     {
         // Major sub systems
         GrindInteractionProperty _interactionProperty;
