@@ -3,39 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Protein;
 
-namespace DalriNo {
-public partial struct Gamertag {
-	public Gamertag(string s) : this() { }
-	public bool Valid { get; set; }
-	public bool Equals(ref Gamertag o) { throw new NotImplementedException(); }
-	public int CompareTo(ref Gamertag o) { throw new NotImplementedException(); }
-	public void Read(BinaryReader r) { throw new NotImplementedException(); }
-	public void Write(BinaryWriter w) { throw new NotImplementedException(); }
-}
-public partial class OnlineDataSyncManager : IGameComponent {
-	public OnlineDataSyncManager(int x, Microsoft.Xna.Framework.Game g) { }
-	public void Initialize() { throw new NotImplementedException(); }
-	public State MyState { get; set; }
-	public bool Enabled { get; set; }
-	public bool isStopping() { throw new NotImplementedException(); }
-	public void start(object gamer, TopScoreListContainer c) { throw new NotImplementedException(); }
-	public void stop(object o, bool b) { throw new NotImplementedException(); }
-}
-public partial class TopScoreListContainer {
-	public TopScoreListContainer(int a, int b) { }
-	public TopScoreListContainer(Stream s) { }
-	public void save(Stream s) { throw new NotImplementedException(); }
-	public int GetList(int levelNr, object player, bool b, TopScoreFilter f, object list) { throw new NotImplementedException(); }
-	public void UpdateStatistic(int levelNr, object entry) { throw new NotImplementedException(); }
-	public void addEntry(int levelNr, object entry, OnlineDataSyncManager m) { throw new NotImplementedException(); }
-}
-public partial class OnlineDataSyncManager {
-	public enum State { SEND, RECEIVE }
-}
-}
 namespace Game {
 public partial class Player : DrawableGameObject, IPlayableGameObject {
 	public Vector2 Acceleration { get; set; }
