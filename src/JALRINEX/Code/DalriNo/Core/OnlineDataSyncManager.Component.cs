@@ -134,6 +134,14 @@ namespace DalriNo
                 }
 
                 _session.Update();
+                if (_session.SessionState == NetworkSessionState.Ended)
+                {
+                    // the host left: find or open another session
+                    Disconnect();
+                    _timer = TimeSpan.Zero;
+                    return;
+                }
+
                 Receive();
 
                 switch (MyState)
