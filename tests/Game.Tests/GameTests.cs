@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using DalriNo;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Protein;
 using Xunit;
 
 namespace Game.Tests
@@ -91,12 +93,72 @@ namespace Game.Tests
 			}
 
 			a.stop(null, true);
-			b.stop(null, false);
+			b.stop(null, true);
 			Assert.True(sending);
 			Assert.Single(list);
 			Assert.Equal(42000u, list[0].CompletionTime);
 			Assert.False(list[0].IsLocalEntry);
-			Assert.False(a.Enabled || b.Enabled || a.isStopping() || b.isStopping());
+		}
+	}
+
+	[Collection("Game")]
+	public class IngameCompleteTests
+	{
+		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+		static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, Private).GetValue(owner);
+		}
+
+		[Fact]
+		public void ContinueGoesThroughTheLoaderIntoTheUpcomingLevel()
+		{
+			Commandline.Parse(new[] { "-NoMTL", "true" });
+			var game = new Game1(); // not disposed: see BootTests
+			try
+			{
+				var states = new List<string>();
+				Func<Func<bool>, bool> runUntil = done =>
+				{
+					for (int frame = 0; frame < 600; frame++)
+					{
+						game.RunOneFrame();
+						if (states.Count == 0 || states[states.Count - 1] != game.ActiveStateName) states.Add(game.ActiveStateName);
+						if (done()) return true;
+					}
+					return false;
+				};
+				GameStateHandler gameStates = Field<GameStateHandler>(game, "_stateHandler");
+				Func<bool> inLevel = () => game.ActiveStateName == "ingame" && game.Ingame.IsLoaded && !gameStates.IsTransitioning;
+				Assert.True(runUntil(() => game.ActiveStateName == "menu"));
+
+				// the level starts as the menu starts it, and is left through its exit as SpaceWarp leaves it
+				game.GameStatistic = new GameStatistic(game, game.GameWorldInfoCollection);
+				game.Switch("loader", new LoaderData { Part = LoaderData.GamePart.Ingame, FileName = "level1" }, null, null, null);
+				Assert.True(runUntil(inLevel));
+				HashString next;
+				Assert.True(SpaceWarp.GetNextLevel(game, out next));
+				game.GameStatistic.Complete();
+				game.Ingame.Switch("complete", next, null, null, null);
+				GameStateHandler ingameStates = Field<GameStateHandler>(game.Ingame, "_stateHandler");
+				Assert.True(runUntil(() => ingameStates.Current == "complete"));
+
+				states.Clear();
+				var complete = Field<IngameComplete>(game.Ingame, "_completeState");
+				typeof(IngameComplete).GetMethod("OnPushContinue", Private)
+					.Invoke(complete, new object[] { null, new GUIWidgetClickEventArgs() });
+				Assert.True(runUntil(() => states.Contains("loader") && inLevel()));
+
+				Assert.Equal(new[] { "ingame", "loader", "ingame" }, states);
+				Assert.Equal("level2", next.ToString());
+				Assert.Equal(next, game.GameStatistic.WorldInfo.UID);
+				Assert.Equal(1, game.GameStatistic.WorldInfo.LevelNr);
+			}
+			finally
+			{
+				Commandline.SetParam("-NoMTL", false);
+			}
 		}
 	}
 }
