@@ -102,6 +102,51 @@ namespace Game.Tests
 	}
 
 	[Collection("Game")]
+	public class InvisibleReplacerTests
+	{
+		[Fact]
+		public void InvisibleDeathAndWaterBecomeBareInteractionsThatKillAndLetSwim()
+		{
+			string root = Directory.CreateTempSubdirectory("replacers").FullName;
+			var game = new Microsoft.Xna.Framework.Game();
+			try
+			{
+				File.WriteAllText(Path.Combine(root, "w.xml"), "<GameWorld><Objects>" +
+					"<InvisibleDeath UID=\"spikes\" Position=\"100 0\" HitBox=\"0 0 50 10\" KillPlayer=\"true\" KillEnemy=\"false\"/>" +
+					"<InvisibleWater UID=\"pool\" Position=\"300 0\" HitBox=\"0 0 100 100\"/></Objects></GameWorld>");
+				var content = new GameContentManager(game.Services, root);
+				var world = content.Load<GameWorld>("w");
+				world.Optimizers.Add(new InvisibleDeathReplacer());
+				world.Optimizers.Add(new InvisibleWaterReplacer());
+				world.Initialize(game, content);
+
+				var result = new CollisionQueryResult<InteractionObject>();
+				var toucher = new InteractionObject(new GameObject(), world.Map.Interaction) { Bounds = new RectangleF(120, 0, 4, 4) };
+				toucher.ActivateAbility(InteractionAbility.Death | InteractionAbility.Water);
+				world.InteractionHandler.Intersect(toucher, result);
+				var death = DeathInteractionProperty.Context.Empty;
+				Assert.True(DeathInteractionProperty.CheckDeath(toucher, result, ref death));
+				Assert.True(death.KillPlayer);
+				Assert.False(death.KillEnemy);
+
+				toucher.Bounds = new RectangleF(350, 50, 4, 4);
+				result.Clear();
+				world.InteractionHandler.Intersect(toucher, result);
+				Assert.False(DeathInteractionProperty.CheckDeath(toucher, result, ref death));
+				Assert.Equal(1, result.Count);
+				Assert.NotNull(result[0].GetProperty(InteractionAbility.Water));
+				Assert.Equal("pool", result[0].Owner.UID.ToString());
+				Assert.Null(world.FindByUID("pool"));
+			}
+			finally
+			{
+				game.Dispose();
+				Directory.Delete(root, true);
+			}
+		}
+	}
+
+	[Collection("Game")]
 	public class IngameCompleteTests
 	{
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
