@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using DalriNo;
 using Microsoft.Xna.Framework;
@@ -137,6 +138,59 @@ namespace Game.Tests
 				Assert.NotNull(result[0].GetProperty(InteractionAbility.Water));
 				Assert.Equal("pool", result[0].Owner.UID.ToString());
 				Assert.Null(world.FindByUID("pool"));
+			}
+			finally
+			{
+				game.Dispose();
+				Directory.Delete(root, true);
+			}
+		}
+	}
+
+	[Collection("Game")]
+	public class BouncingTests
+	{
+		[Fact]
+		public void BonusBrickPopsACollectableThatRisesFallsBouncesAndSettlesOnTheBrick()
+		{
+			string root = Directory.CreateTempSubdirectory("bouncing").FullName;
+			var game = new Microsoft.Xna.Framework.Game();
+			try
+			{
+				File.WriteAllText(Path.Combine(root, "w.xml"), """
+					<GameWorld><SpriteSheet><SpriteSheet><Animations>
+					  <SpriteAnimation Name="brick"><Frames><SpriteFrame TexFrame="0 0 32 32"/></Frames></SpriteAnimation>
+					  <SpriteAnimation Name="coin"><Frames><SpriteFrame TexFrame="0 0 16 16"/></Frames></SpriteAnimation>
+					</Animations></SpriteSheet></SpriteSheet><Objects>
+					  <BrickBonus UID="brick" Position="100 -200" FrameName="brick" BonusFrameName="coin" BonusCount="1"/>
+					</Objects></GameWorld>
+					""");
+				var content = new GameContentManager(game.Services, root);
+				var world = content.Load<GameWorld>("w");
+				world.Initialize(game, content);
+				var frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(20));
+				world.Update(frame);
+
+				var brick = (BrickBonus)world.FindByUID("brick");
+				var collect = (CollectInteractionProperty)brick.Interaction.GetProperty(2ul);
+				var context = new CollectInteractionProperty.Context { PartnerMovement = new Vector2(0, -1) };
+				collect.Execute(new InteractionObject(new GameObject(), world.Map.Interaction), ref context);
+				BouncingCollectable coin = world.Objects.OfType<BouncingCollectable>().Single(c => !c.Terminated);
+
+				float top = coin.Position.Y;
+				var heights = new List<float>();
+				for (int i = 0; i < 200; i++)
+				{
+					world.Update(frame);
+					top = Math.Min(top, coin.Position.Y);
+					heights.Add(coin.Position.Y);
+				}
+
+				// out of the brick (top at -200), back onto it, up again a little, then resting on it
+				Assert.True(top < -250);
+				Assert.True(heights.FindIndex(y => y > -220) < heights.FindLastIndex(y => y < -230));
+				Assert.Equal(-216, coin.Position.Y, 1);
+				Assert.Equal(100, coin.Position.X, 1);
 			}
 			finally
 			{
