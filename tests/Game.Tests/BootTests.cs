@@ -1,4 +1,5 @@
-using System.Reflection;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Protein;
 using Xunit;
 
@@ -9,40 +10,30 @@ namespace Game.Tests
 	public class BootTests
 	{
 		[Fact]
-		public void BootGoesThroughTheLoaderToTheTitleScreen()
+		public async Task BootGoesThroughTheLoaderToTheTitleScreen()
 		{
-			Commandline.Parse(new[] { "-NoMTL", "true" });
-			// Frames are run one by one (RunOneFrame) rather than by Run(): MonoGame's Run loop deletes the GL contexts that
-			// games disposed earlier in this process queued, after their SDL session ended, which crashes the process.
-			// For the same reason this game is not disposed.
-			var game = new Game1();
-			try
+			await TestGame.Enter();
+			Game1 game = TestGame.Game;
+			// the switch Game1.Initialize makes with no level on the command line, made again whatever ran before
+			game.Switch("loader", new LoaderData { Part = LoaderData.GamePart.Boot, FileName = "menu" }, null, null, null);
+			var states = new List<string>();
+			GUIGroup title = null;
+			TestGame.Run(() =>
 			{
-				var states = new System.Collections.Generic.List<string>();
-				GUIGroup title = null;
-				for (int frame = 0; frame < 600 && title == null; frame++)
-				{
-					game.RunOneFrame();
-					string state = game.ActiveStateName;
-					if (states.Count == 0 || states[states.Count - 1] != state) states.Add(state);
-					var manager = game.Menu.IsLoaded
-						? (GUIManager)typeof(Menu).GetField("_manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Menu)
-						: null;
-					if (manager?.ActiveGroup != null && manager.ActiveGroup.UID == "title" && manager.ActiveGroup.Visibility >= 1)
-						title = manager.ActiveGroup;
-				}
+				string state = game.ActiveStateName;
+				if (states.Count == 0 || states[states.Count - 1] != state) states.Add(state);
+				var manager = game.Menu.IsLoaded ? TestGame.Field<GUIManager>(game.Menu, "_manager") : null;
+				if (manager?.ActiveGroup != null && manager.ActiveGroup.UID == "title" && manager.ActiveGroup.Visibility >= 1)
+					title = manager.ActiveGroup;
+				return title != null;
+			});
 
-				Assert.Equal(new[] { "loader", "menu" }, states);
-				Assert.NotNull(title);
-				var start = (GUITextWidget)title.Manager.GetWidget("title.start");
-				Assert.Same(title, start.Group);
-				Assert.True(start.Active);
-				Assert.Equal("Press Enter or Space (Start / A)", LOC.Instance[start.Text]);
-			}
-			finally
-			{
-				Commandline.SetParam("-NoMTL", false);
-			}
+			Assert.Equal(new[] { "loader", "menu" }, states);
+			Assert.NotNull(title);
+			var start = (GUITextWidget)title.Manager.GetWidget("title.start");
+			Assert.Same(title, start.Group);
+			Assert.True(start.Active);
+			Assert.Equal("Press Enter or Space (Start / A)", LOC.Instance[start.Text]);
 		}
 	}
 }

@@ -1,7 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Protein;
@@ -10,22 +10,12 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>Content pipeline, texts and savegame blocks, through the game's own readers and statistic code.</summary>
 	[Collection("Game")]
-	public class CoreTests : IDisposable {
-		readonly string _root = Directory.CreateTempSubdirectory("core").FullName;
-
-		public void Dispose() => Directory.Delete(_root, true);
-
-		GameContentManager Content(string asset, string xml) {
-			string path = Path.Combine(_root, asset + ".xml");
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllText(path, xml);
-			return new GameContentManager(new GameServiceContainer(), _root);
-		}
-
+	public class CoreTests {
 		[Fact]
-		public void WorldObjectsAreBuiltByTheProjectsReaders() {
+		public async Task WorldObjectsAreBuiltByTheProjectsReaders() {
+			await TestGame.Enter();
 			string level = GameContentManager.CombineLevelPath("test");
-			var content = Content(level, """
+			var content = TestGame.Content(level, """
 				<GameWorld Name="loc_test"><Objects>
 				  <Elevator UID="lift" Position="10 20" WaitForPlayer="true">
 				    <Trail><Trail Duration="2"><Keys><Vector2>0 0</Vector2><Vector2>0 -100</Vector2></Keys></Trail></Trail>
@@ -50,16 +40,18 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void MemberNoReaderReadsIsAContentError() {
+		public async Task MemberNoReaderReadsIsAContentError() {
+			await TestGame.Enter();
 			string level = GameContentManager.CombineLevelPath("bad");
-			var content = Content(level, "<GameWorld><Objects><Elevator UID=\"lift\" Speed=\"3\"/></Objects></GameWorld>");
+			var content = TestGame.Content(level, "<GameWorld><Objects><Elevator UID=\"lift\" Speed=\"3\"/></Objects></GameWorld>");
 			var e = Assert.Throws<ContentLoadException>(() => content.Load<GameWorld>(level));
 			Assert.Contains("'Speed' that ElevatorReader reads", e.Message);
 		}
 
 		[Fact]
-		public void LocResolvesTextsOfTheTextAsset() {
-			var content = Content(GameContentManager.CombineTextPath("text"), """
+		public async Task LocResolvesTextsOfTheTextAsset() {
+			await TestGame.Enter();
+			var content = TestGame.Content(GameContentManager.CombineTextPath("text"), """
 				<List>
 				  <Entry Id="loc_test_ok" EN="OK" DE="Gut"/>
 				  <Entry Id="loc_test_back" EN="Back"/>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using DalriNo;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -67,8 +68,9 @@ namespace Game.Tests
 		}
 	}
 
+	/// <summary>The game's own objects, sync and level flow, on the one test game.</summary>
 	[Collection("Game")]
-	public class OnlineSyncTests
+	public class GameTests
 	{
 		[Fact]
 		public void TwoManagersBringAnEntryFromOneContainerToTheOther()
@@ -100,164 +102,105 @@ namespace Game.Tests
 			Assert.Equal(42000u, list[0].CompletionTime);
 			Assert.False(list[0].IsLocalEntry);
 		}
-	}
 
-	[Collection("Game")]
-	public class InvisibleReplacerTests
-	{
 		[Fact]
-		public void InvisibleDeathAndWaterBecomeBareInteractionsThatKillAndLetSwim()
+		public async Task InvisibleDeathAndWaterBecomeBareInteractionsThatKillAndLetSwim()
 		{
-			string root = Directory.CreateTempSubdirectory("replacers").FullName;
-			var game = new Microsoft.Xna.Framework.Game();
-			try
+			await TestGame.Enter();
+			var world = TestGame.World("<GameWorld><Objects>" +
+				"<InvisibleDeath UID=\"spikes\" Position=\"100 0\" HitBox=\"0 0 50 10\" KillPlayer=\"true\" KillEnemy=\"false\"/>" +
+				"<InvisibleWater UID=\"pool\" Position=\"300 0\" HitBox=\"0 0 100 100\"/></Objects></GameWorld>", w =>
 			{
-				File.WriteAllText(Path.Combine(root, "w.xml"), "<GameWorld><Objects>" +
-					"<InvisibleDeath UID=\"spikes\" Position=\"100 0\" HitBox=\"0 0 50 10\" KillPlayer=\"true\" KillEnemy=\"false\"/>" +
-					"<InvisibleWater UID=\"pool\" Position=\"300 0\" HitBox=\"0 0 100 100\"/></Objects></GameWorld>");
-				var content = new GameContentManager(game.Services, root);
-				var world = content.Load<GameWorld>("w");
-				world.Optimizers.Add(new InvisibleDeathReplacer());
-				world.Optimizers.Add(new InvisibleWaterReplacer());
-				world.Initialize(game, content);
+				w.Optimizers.Add(new InvisibleDeathReplacer());
+				w.Optimizers.Add(new InvisibleWaterReplacer());
+			});
 
-				var result = new CollisionQueryResult<InteractionObject>();
-				var toucher = new InteractionObject(new GameObject(), world.Map.Interaction) { Bounds = new RectangleF(120, 0, 4, 4) };
-				toucher.ActivateAbility(InteractionAbility.Death | InteractionAbility.Water);
-				world.InteractionHandler.Intersect(toucher, result);
-				var death = DeathInteractionProperty.Context.Empty;
-				Assert.True(DeathInteractionProperty.CheckDeath(toucher, result, ref death));
-				Assert.True(death.KillPlayer);
-				Assert.False(death.KillEnemy);
+			ulong abilities = InteractionAbility.Death | InteractionAbility.Water;
+			var result = TestGame.Touch(world, abilities, new RectangleF(120, 0, 4, 4), out InteractionObject toucher);
+			var death = DeathInteractionProperty.Context.Empty;
+			Assert.True(DeathInteractionProperty.CheckDeath(toucher, result, ref death));
+			Assert.True(death.KillPlayer);
+			Assert.False(death.KillEnemy);
 
-				toucher.Bounds = new RectangleF(350, 50, 4, 4);
-				result.Clear();
-				world.InteractionHandler.Intersect(toucher, result);
-				Assert.False(DeathInteractionProperty.CheckDeath(toucher, result, ref death));
-				Assert.Equal(1, result.Count);
-				Assert.NotNull(result[0].GetProperty(InteractionAbility.Water));
-				Assert.Equal("pool", result[0].Owner.UID.ToString());
-				Assert.Null(world.FindByUID("pool"));
-			}
-			finally
-			{
-				game.Dispose();
-				Directory.Delete(root, true);
-			}
-		}
-	}
-
-	[Collection("Game")]
-	public class BouncingTests
-	{
-		[Fact]
-		public void BonusBrickPopsACollectableThatRisesFallsBouncesAndSettlesOnTheBrick()
-		{
-			string root = Directory.CreateTempSubdirectory("bouncing").FullName;
-			var game = new Microsoft.Xna.Framework.Game();
-			try
-			{
-				File.WriteAllText(Path.Combine(root, "w.xml"), """
-					<GameWorld><SpriteSheet><SpriteSheet><Animations>
-					  <SpriteAnimation Name="brick"><Frames><SpriteFrame TexFrame="0 0 32 32"/></Frames></SpriteAnimation>
-					  <SpriteAnimation Name="coin"><Frames><SpriteFrame TexFrame="0 0 16 16"/></Frames></SpriteAnimation>
-					</Animations></SpriteSheet></SpriteSheet><Objects>
-					  <BrickBonus UID="brick" Position="100 -200" FrameName="brick" BonusFrameName="coin" BonusCount="1"/>
-					</Objects></GameWorld>
-					""");
-				var content = new GameContentManager(game.Services, root);
-				var world = content.Load<GameWorld>("w");
-				world.Initialize(game, content);
-				var frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(20));
-				world.Update(frame);
-
-				var brick = (BrickBonus)world.FindByUID("brick");
-				var collect = (CollectInteractionProperty)brick.Interaction.GetProperty(2ul);
-				var context = new CollectInteractionProperty.Context { PartnerMovement = new Vector2(0, -1) };
-				collect.Execute(new InteractionObject(new GameObject(), world.Map.Interaction), ref context);
-				BouncingCollectable coin = world.Objects.OfType<BouncingCollectable>().Single(c => !c.Terminated);
-
-				float top = coin.Position.Y;
-				var heights = new List<float>();
-				for (int i = 0; i < 200; i++)
-				{
-					world.Update(frame);
-					top = Math.Min(top, coin.Position.Y);
-					heights.Add(coin.Position.Y);
-				}
-
-				// out of the brick (top at -200), back onto it, up again a little, then resting on it
-				Assert.True(top < -250);
-				Assert.True(heights.FindIndex(y => y > -220) < heights.FindLastIndex(y => y < -230));
-				Assert.Equal(-216, coin.Position.Y, 1);
-				Assert.Equal(100, coin.Position.X, 1);
-			}
-			finally
-			{
-				game.Dispose();
-				Directory.Delete(root, true);
-			}
-		}
-	}
-
-	[Collection("Game")]
-	public class IngameCompleteTests
-	{
-		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-		static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, Private).GetValue(owner);
+			result = TestGame.Touch(world, abilities, new RectangleF(350, 50, 4, 4), out toucher);
+			Assert.False(DeathInteractionProperty.CheckDeath(toucher, result, ref death));
+			Assert.Equal(1, result.Count);
+			Assert.NotNull(result[0].GetProperty(InteractionAbility.Water));
+			Assert.Equal("pool", result[0].Owner.UID.ToString());
+			Assert.Null(world.FindByUID("pool"));
 		}
 
 		[Fact]
-		public void ContinueGoesThroughTheLoaderIntoTheUpcomingLevel()
+		public async Task BonusBrickPopsACollectableThatRisesFallsBouncesAndSettlesOnTheBrick()
 		{
-			Commandline.Parse(new[] { "-NoMTL", "true" });
-			var game = new Game1(); // not disposed: see BootTests
-			try
+			await TestGame.Enter();
+			var world = TestGame.World("""
+				<GameWorld><SpriteSheet><SpriteSheet><Animations>
+				  <SpriteAnimation Name="brick"><Frames><SpriteFrame TexFrame="0 0 32 32"/></Frames></SpriteAnimation>
+				  <SpriteAnimation Name="coin"><Frames><SpriteFrame TexFrame="0 0 16 16"/></Frames></SpriteAnimation>
+				</Animations></SpriteSheet></SpriteSheet><Objects>
+				  <BrickBonus UID="brick" Position="100 -200" FrameName="brick" BonusFrameName="coin" BonusCount="1"/>
+				</Objects></GameWorld>
+				""");
+			world.Update(TestGame.Step);
+
+			var brick = (BrickBonus)world.FindByUID("brick");
+			var collect = (CollectInteractionProperty)brick.Interaction.GetProperty(2ul);
+			var context = new CollectInteractionProperty.Context { PartnerMovement = new Vector2(0, -1) };
+			collect.Execute(new InteractionObject(new GameObject(), world.Map.Interaction), ref context);
+			BouncingCollectable coin = world.Objects.OfType<BouncingCollectable>().Single(c => !c.Terminated);
+
+			float top = coin.Position.Y;
+			var heights = new List<float>();
+			for (int i = 0; i < 200; i++)
 			{
-				var states = new List<string>();
-				Func<Func<bool>, bool> runUntil = done =>
-				{
-					for (int frame = 0; frame < 600; frame++)
-					{
-						game.RunOneFrame();
-						if (states.Count == 0 || states[states.Count - 1] != game.ActiveStateName) states.Add(game.ActiveStateName);
-						if (done()) return true;
-					}
-					return false;
-				};
-				GameStateHandler gameStates = Field<GameStateHandler>(game, "_stateHandler");
-				Func<bool> inLevel = () => game.ActiveStateName == "ingame" && game.Ingame.IsLoaded && !gameStates.IsTransitioning;
-				Assert.True(runUntil(() => game.ActiveStateName == "menu"));
-
-				// the level starts as the menu starts it, and is left through its exit as SpaceWarp leaves it
-				game.GameStatistic = new GameStatistic(game, game.GameWorldInfoCollection);
-				game.Switch("loader", new LoaderData { Part = LoaderData.GamePart.Ingame, FileName = "level1" }, null, null, null);
-				Assert.True(runUntil(inLevel));
-				HashString next;
-				Assert.True(SpaceWarp.GetNextLevel(game, out next));
-				game.GameStatistic.Complete();
-				game.Ingame.Switch("complete", next, null, null, null);
-				GameStateHandler ingameStates = Field<GameStateHandler>(game.Ingame, "_stateHandler");
-				Assert.True(runUntil(() => ingameStates.Current == "complete"));
-
-				states.Clear();
-				var complete = Field<IngameComplete>(game.Ingame, "_completeState");
-				typeof(IngameComplete).GetMethod("OnPushContinue", Private)
-					.Invoke(complete, new object[] { null, new GUIWidgetClickEventArgs() });
-				Assert.True(runUntil(() => states.Contains("loader") && inLevel()));
-
-				Assert.Equal(new[] { "ingame", "loader", "ingame" }, states);
-				Assert.Equal("level2", next.ToString());
-				Assert.Equal(next, game.GameStatistic.WorldInfo.UID);
-				Assert.Equal(1, game.GameStatistic.WorldInfo.LevelNr);
+				world.Update(TestGame.Step);
+				top = Math.Min(top, coin.Position.Y);
+				heights.Add(coin.Position.Y);
 			}
-			finally
+
+			// out of the brick (top at -200), back onto it, up again a little, then resting on it
+			Assert.True(top < -250);
+			Assert.True(heights.FindIndex(y => y > -220) < heights.FindLastIndex(y => y < -230));
+			Assert.Equal(-216, coin.Position.Y, 1);
+			Assert.Equal(100, coin.Position.X, 1);
+		}
+
+		[Fact]
+		public async Task ContinueGoesThroughTheLoaderIntoTheUpcomingLevel()
+		{
+			await TestGame.Enter();
+			Game1 game = TestGame.Game;
+			var states = new List<string>();
+			Func<Func<bool>, bool> runUntil = done => TestGame.Run(() =>
 			{
-				Commandline.SetParam("-NoMTL", false);
-			}
+				if (states.Count == 0 || states[states.Count - 1] != game.ActiveStateName) states.Add(game.ActiveStateName);
+				return done();
+			});
+			var gameStates = TestGame.Field<GameStateHandler>(game, "_stateHandler");
+			Func<bool> inLevel = () => game.ActiveStateName == "ingame" && game.Ingame.IsLoaded && !gameStates.IsTransitioning;
+
+			// the level starts as the menu starts it, and is left through its exit as SpaceWarp leaves it
+			game.GameStatistic = new GameStatistic(game, game.GameWorldInfoCollection);
+			game.Switch("loader", new LoaderData { Part = LoaderData.GamePart.Ingame, FileName = "level1" }, null, null, null);
+			Assert.True(runUntil(inLevel));
+			HashString next;
+			Assert.True(SpaceWarp.GetNextLevel(game, out next));
+			game.GameStatistic.Complete();
+			game.Ingame.Switch("complete", next, null, null, null);
+			var ingameStates = TestGame.Field<GameStateHandler>(game.Ingame, "_stateHandler");
+			Assert.True(runUntil(() => ingameStates.Current == "complete"));
+
+			states.Clear();
+			var complete = TestGame.Field<IngameComplete>(game.Ingame, "_completeState");
+			typeof(IngameComplete).GetMethod("OnPushContinue", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(complete, new object[] { null, new GUIWidgetClickEventArgs() });
+			Assert.True(runUntil(() => states.Contains("loader") && inLevel()));
+
+			Assert.Equal(new[] { "ingame", "loader", "ingame" }, states);
+			Assert.Equal("level2", next.ToString());
+			Assert.Equal(next, game.GameStatistic.WorldInfo.UID);
+			Assert.Equal(1, game.GameStatistic.WorldInfo.LevelNr);
 		}
 	}
 }

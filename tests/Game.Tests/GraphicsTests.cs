@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Protein;
@@ -9,24 +10,10 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>Drawing and game states: the Painter's passes, text layout, and state switches with fades.</summary>
 	[Collection("Game")]
-	public sealed class GraphicsTests : IDisposable {
-		// the size of a MonoGame window as created (under Xvfb it is not resized before a Run)
-		const int W = 800, H = 480;
-		readonly Microsoft.Xna.Framework.Game _game = new Microsoft.Xna.Framework.Game();
-		readonly GraphicsDevice _device;
-
-		public GraphicsTests() {
-			var manager = new GraphicsDeviceManager(_game) { PreferredBackBufferWidth = W, PreferredBackBufferHeight = H };
-			((IGraphicsDeviceManager)manager).CreateDevice();
-			_device = _game.GraphicsDevice;
-			Painter.ScreenWidth = W;
-			Painter.ScreenHeight = H;
-			Painter.Initialize(_device, _game.Content);
-		}
-
-		public void Dispose() {
-			_game.Dispose();
-		}
+	public sealed class GraphicsTests {
+		// the game's screen, as Game1 sets it up from the Painter's size
+		static int W => Painter.ScreenWidth;
+		static int H => Painter.ScreenHeight;
 
 		/// <summary>Draws one frame and returns the back buffer.</summary>
 		Color[] Frame(Action draw) {
@@ -34,14 +21,15 @@ namespace Game.Tests {
 			draw();
 			Painter.End(new GameTime());
 			var pixels = new Color[W * H];
-			_device.GetBackBufferData(pixels);
+			TestGame.Game.GraphicsDevice.GetBackBufferData(pixels);
 			return pixels;
 		}
 
 		static Color At(Color[] pixels, int x, int y) => pixels[y * W + x];
 
 		[Fact]
-		public void PassesDrawInOrderEachThroughItsViewMatrix() {
+		public async Task PassesDrawInOrderEachThroughItsViewMatrix() {
+			await TestGame.Enter();
 			Color[] pixels = Frame(() => {
 				// queued first but in a later pass: drawn over the earlier pass
 				Painter.DrawRectangle(PaintJobTransformMode.World, new RectangleF(0, 0, 100, 100), 0, Color.Red, PaintBlendMode.Alpha, PaintPass.WorldInFrontFrame);
@@ -58,8 +46,9 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void TextStaysInItsRectangleAlignedAndSqueezed() {
-			var font = new SpriteFont2(_device, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Content", "Fonts", "font.ttf")));
+		public async Task TextStaysInItsRectangleAlignedAndSqueezed() {
+			await TestGame.Enter();
+			var font = new SpriteFont2(TestGame.Game.GraphicsDevice, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Content", "Fonts", "font.ttf")));
 			var target = new Rectangle(300, 200, 240, 60);
 			// as the HUD and the award notification ask: one line squeezed into a small box, aligned right and bottom
 			Color[] pixels = Frame(() => {
@@ -104,7 +93,9 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void SwitchWithTransitionFadesOutRunsTheChangeAndEndsInTheTarget() {
+		public async Task SwitchWithTransitionFadesOutRunsTheChangeAndEndsInTheTarget() {
+			await TestGame.Enter();
+			GraphicsDevice device = TestGame.Game.GraphicsDevice;
 			var states = new GameStateHandler();
 			int loaderUpdates = 0, changes = 0;
 			object activated = null;
@@ -124,7 +115,7 @@ namespace Game.Tests {
 			for (int frame = 0; states.IsTransitioning || frame == 0; frame++) {
 				// Loader.Update asks for the switch every frame until it happens
 				if ((string)states.Current == "loader") {
-					states.Switch("menu", menuData, data => changes++, GameStateTransitionPreset.CreateSlowFadeIn(_device), GameStateTransitionPreset.CreateSlowFadeOut(_device));
+					states.Switch("menu", menuData, data => changes++, GameStateTransitionPreset.CreateSlowFadeIn(device), GameStateTransitionPreset.CreateSlowFadeOut(device));
 				}
 				states.Update(step);
 				if (frame == (int)(GameStateTransitionPreset.SlowSeconds * 30)) mid = At(Frame(states.Draw), 400, 240);

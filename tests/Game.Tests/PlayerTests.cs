@@ -1,8 +1,8 @@
 using System;
-using System.IO;
-using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Protein;
 using Xunit;
 
@@ -10,25 +10,8 @@ namespace Game.Tests
 {
 	/// <summary>The player in a small world of ground and walls, driven by keys through the keyboard's virtual pad.</summary>
 	[Collection("Game")]
-	public sealed class PlayerTests : IDisposable
+	public sealed class PlayerTests
 	{
-		const int Right = 0x4000004F, RightScan = 79, Left = 0x40000050, LeftScan = 80, Space = 32, SpaceScan = 44;
-		static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(20));
-		readonly string _root = Directory.CreateTempSubdirectory("player").FullName;
-
-		[DllImport("libSDL2-2.0.so.0")] static extern int SDL_PushEvent(byte[] sdlEvent);
-
-		/// <summary>A key event as the keyboard sends it to SDL.</summary>
-		static void Key(bool down, int keycode, int scancode)
-		{
-			var e = new byte[56];
-			BitConverter.GetBytes(down ? 0x300u : 0x301u).CopyTo(e, 0);
-			e[12] = (byte)(down ? 1 : 0);
-			BitConverter.GetBytes(scancode).CopyTo(e, 16);
-			BitConverter.GetBytes(keycode).CopyTo(e, 20);
-			SDL_PushEvent(e);
-		}
-
 		/// <summary>Runs Ingame's switch at once, without its fades.</summary>
 		sealed class IngameState : IIngameStateService
 		{
@@ -40,50 +23,22 @@ namespace Game.Tests
 			}
 		}
 
-		sealed class Statistics : IGameStatisticService
-		{
-			public GameStatistic GameStatistic { get; set; }
-		}
-
-		/// <summary>
-		/// The window that pumps SDL's events: each Run() handles the waiting events and runs one frame of the components
-		/// (the KeyBoard feeds the virtual pad), then stops. One per process, never disposed: a disposed game quits SDL,
-		/// and a GL context made after that crashes in Mesa's GLX.
-		/// </summary>
-		sealed class Pump : Microsoft.Xna.Framework.Game
-		{
-			public static readonly Pump Instance = new Pump();
-
-			Pump()
-			{
-				new GraphicsDeviceManager(this);
-				IsFixedTimeStep = false;
-				Components.Add(KeyBoard.Instance);
-			}
-
-			protected override void Update(GameTime gameTime)
-			{
-				base.Update(gameTime);
-				Exit();
-			}
-		}
-
 		[Fact]
-		public void StandsIdleThenWalksRightOnTheRightKeyAndStopsAtTheWall()
+		public async Task StandsIdleThenWalksRightOnTheRightKeyAndStopsAtTheWall()
 		{
+			await TestGame.Enter();
 			string before = null, after = null;
 			Player player = Play("", (frame, p, w) =>
 			{
 				if (frame == 5)
 				{
 					before = p.StateHandler.Current;
-					Key(true, Right, RightScan);
+					TestGame.Key(Keys.Right, true);
 				}
 				if (frame == 10)
 					after = p.StateHandler.Current;
 				return frame < 200;
 			});
-			Key(false, Right, RightScan);
 
 			Assert.Equal("idle", before);
 			Assert.Equal("walk", after);
@@ -91,14 +46,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void JumpsOnAAndLandsOnTheFloorAgain()
+		public async Task JumpsOnAAndLandsOnTheFloorAgain()
 		{
+			await TestGame.Enter();
 			float top = 0;
 			bool jumped = false;
 			Player player = Play("", (frame, p, w) =>
 			{
-				if (frame == 5) Key(true, Space, SpaceScan);
-				if (frame == 15) Key(false, Space, SpaceScan);
+				if (frame == 5) TestGame.Key(Keys.Space, true);
+				if (frame == 15) TestGame.Key(Keys.Space, false);
 				top = Math.Min(top, p.Position.Y);
 				jumped |= p.StateHandler.Current == "jump";
 				return frame < 120;
@@ -111,16 +67,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WalksOffTheFloorsEdgeAndFalls()
+		public async Task WalksOffTheFloorsEdgeAndFalls()
 		{
+			await TestGame.Enter();
 			bool fell = false;
 			Player player = Play("", (frame, p, w) =>
 			{
-				if (frame == 5) Key(true, Left, LeftScan);
+				if (frame == 5) TestGame.Key(Keys.Left, true);
 				fell |= p.StateHandler.Current == "fall";
 				return frame < 100;
 			});
-			Key(false, Left, LeftScan);
 
 			Assert.True(fell);
 			Assert.True(player.Position.X < -16);
@@ -128,16 +84,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CollectsARareDiamondOnTouch()
+		public async Task CollectsARareDiamondOnTouch()
 		{
+			await TestGame.Enter();
 			GameObject gem = null;
 			Player player = Play("""<Diamond UID="gem" FrameName="item" Position="250 0" Category="Rare"/>""", (frame, p, w) =>
 			{
 				gem = w.FindByUID("gem");
-				if (frame == 5) Key(true, Right, RightScan);
+				if (frame == 5) TestGame.Key(Keys.Right, true);
 				return frame < 100 && !gem.Terminated;
 			});
-			Key(false, Right, RightScan);
 
 			Assert.True(gem.Terminated);
 			Assert.True(player.Position.X < 250);
@@ -145,19 +101,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DiesOnADeathObjectAndRespawnsAtTheLastCheckpoint()
+		public async Task DiesOnADeathObjectAndRespawnsAtTheLastCheckpoint()
 		{
+			await TestGame.Enter();
 			int died = 0;
 			Player player = Play("""
 				<Checkpoint UID="cp" FrameName="item" Position="300 0"/>
 				<GenericDeath FrameName="item" Position="450 0" KillPlayer="true"/>
 				""", (frame, p, w) =>
 			{
-				if (frame == 5) Key(true, Right, RightScan);
+				if (frame == 5) TestGame.Key(Keys.Right, true);
 				if (died == 0 && p.StateHandler.Current == "die")
 				{
 					died = frame;
-					Key(false, Right, RightScan);
+					TestGame.Key(Keys.Right, false);
 				}
 				return died == 0 || p.StateHandler.Current != "idle";
 			});
@@ -168,14 +125,10 @@ namespace Game.Tests
 			Assert.Equal("cp", (string)((Checkpoint)player.World.CheckpointedHandler.LastCheckpoint).UID);
 		}
 
-		public void Dispose()
-		{
-			Directory.Delete(_root, true);
-		}
-
 		[Fact]
-		public void LandsOnAMovingElevatorAndRidesAlong()
+		public async Task LandsOnAMovingElevatorAndRidesAlong()
 		{
+			await TestGame.Enter();
 			Elevator lift = null;
 			float offset = 0;
 			Player player = Play("""
@@ -205,11 +158,15 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A floor from x 0 to 1000 at y 0 with a wall from x 900, the player (32 x 64, feet at its position) standing at
-		/// x 100 on the level start, and the given objects. Each frame updates the world and asks the callback to go on.
+		/// x 100 on the level start, and the given objects, with a fresh statistic begun on it and Ingame's switches run at
+		/// once. Each frame updates the world and asks the callback to go on.
 		/// </summary>
 		Player Play(string objects, Func<int, Player, GameWorld, bool> frame)
 		{
-			File.WriteAllText(Path.Combine(_root, "w.xml"), $"""
+			Game1 game = TestGame.Game;
+			game.GameStatistic = new GameStatistic(game);
+			game.GameStatistic.Begin(new GameWorldInfo { UID = "w" });
+			GameWorld world = TestGame.World($"""
 				<GameWorld Name="loc_test">
 				  <SpriteSheet><SpriteSheet><Animations>
 				    <SpriteAnimation Name="floor"><Frames><SpriteFrame TexFrame="0 0 1000 40"/></Frames></SpriteAnimation>
@@ -227,23 +184,22 @@ namespace Game.Tests
 				  </Objects>
 				</GameWorld>
 				""");
-			Microsoft.Xna.Framework.Game game = Pump.Instance;
-			var statistic = new GameStatistic(game);
-			statistic.Begin(new GameWorldInfo { UID = "w" });
-			game.Services.RemoveService(typeof(IGameStatisticService));
-			game.Services.AddService(typeof(IGameStatisticService), new Statistics { GameStatistic = statistic });
+			var player = (Player)world.FindByUID("player");
+			var ingame = (IIngameStateService)game.Services.GetService(typeof(IIngameStateService));
 			game.Services.RemoveService(typeof(IIngameStateService));
 			game.Services.AddService(typeof(IIngameStateService), new IngameState());
-			var content = new GameContentManager(game.Services, _root);
-			GameWorld world = content.Load<GameWorld>("w");
-			world.Initialize(game, content);
-			var player = (Player)world.FindByUID("player");
-			for (int count = 1; count <= 600; count++)
+			try
 			{
-				Pump.Instance.Run();
-				world.Update(Frame);
-				if (!frame(count, player, world))
-					break;
+				TestGame.Frames(n =>
+				{
+					world.Update(TestGame.Step);
+					return frame(n, player, world);
+				});
+			}
+			finally
+			{
+				game.Services.RemoveService(typeof(IIngameStateService));
+				game.Services.AddService(typeof(IIngameStateService), ingame);
 			}
 			return player;
 		}

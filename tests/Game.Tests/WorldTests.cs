@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Protein;
 using Xunit;
@@ -8,51 +8,29 @@ namespace Game.Tests {
 	/// <summary>Worlds loaded from XML run the game's own level objects: activation, interactions, collision, trails,
 	/// checkpoints and pools.</summary>
 	[Collection("Game")]
-	public sealed class WorldTests : IDisposable {
-		static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(20));
-		readonly string _root = Directory.CreateTempSubdirectory("world").FullName;
-		readonly Microsoft.Xna.Framework.Game _game = new Microsoft.Xna.Framework.Game();
-
+	public sealed class WorldTests {
 		sealed class Walker : GameObject, IPlayableGameObject {
 		}
 
-		sealed class Statistics : IGameStatisticService {
-			public GameStatistic GameStatistic { get; set; }
-		}
-
-		public WorldTests() {
-			_game.Services.AddService(typeof(IGameStatisticService), new Statistics { GameStatistic = new GameStatistic(_game) });
-		}
-
-		public void Dispose() {
-			_game.Dispose();
-			Directory.Delete(_root, true);
-		}
-
-		GameWorld Load(string objects, string sheet = "", Action<GameWorld> beforeInitialize = null) {
-			File.WriteAllText(Path.Combine(_root, "w.xml"), $"<GameWorld Name=\"loc_test\">{sheet}<Objects>{objects}</Objects></GameWorld>");
-			var content = new GameContentManager(_game.Services, _root);
-			var world = content.Load<GameWorld>("w");
-			beforeInitialize?.Invoke(world);
-			world.Initialize(_game, content);
-			return world;
+		/// <summary>A world of these objects (and sprite sheet) with a fresh game statistic, as a level starts.</summary>
+		static GameWorld Load(string objects, string sheet = "", Action<GameWorld> beforeInitialize = null) {
+			TestGame.Game.GameStatistic = new GameStatistic(TestGame.Game);
+			return TestGame.World($"<GameWorld Name=\"loc_test\">{sheet}<Objects>{objects}</Objects></GameWorld>", beforeInitialize);
 		}
 
 		static void Run(GameWorld world, int frames) {
-			for (int i = 0; i < frames; i++) world.Update(Frame);
+			for (int i = 0; i < frames; i++) world.Update(TestGame.Step);
 		}
 
 		// Touches what lies at the bounds with one ability, as the player does, and returns the partner's property.
 		static T Touch<T>(GameWorld world, ulong ability, RectangleF bounds, out InteractionObject toucher) where T : InteractionProperty {
-			toucher = new InteractionObject(new GameObject(), world.Map.Interaction) { Bounds = bounds };
-			toucher.ActivateAbility(ability);
-			var result = new CollisionQueryResult<InteractionObject>();
-			world.InteractionHandler.Intersect(toucher, result);
+			var result = TestGame.Touch(world, ability, bounds, out toucher);
 			return result.Count == 0 ? null : (T)result[0].GetProperty(ability);
 		}
 
 		[Fact]
-		public void WorldInitializesUpdatesAndFindsObjectsByUidActivatingThoseTheCameraSees() {
+		public async Task WorldInitializesUpdatesAndFindsObjectsByUidActivatingThoseTheCameraSees() {
+			await TestGame.Enter();
 			int initialized = 0;
 			var world = Load("<Checkpoint UID=\"levelstart\" Position=\"0 0\"/><Trampoline UID=\"far\" Position=\"5000 0\"/>",
 				beforeInitialize: w => w.Initialized += (s, e) => initialized++);
@@ -73,7 +51,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void DiamondTouchedWithTheCollectAbilityIsCollectedAndStaysCollectedAtACheckpointRestore() {
+		public async Task DiamondTouchedWithTheCollectAbilityIsCollectedAndStaysCollectedAtACheckpointRestore() {
+			await TestGame.Enter();
 			var world = Load("<Checkpoint UID=\"levelstart\"/><Diamond UID=\"gem\" Position=\"100 0\" FrameName=\"gem\" Category=\"None\"/>");
 			var gem = (Diamond)world.FindByUID("gem");
 			Run(world, 1);
@@ -92,7 +71,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void TrampolineBouncesWithItsForceThenRecovers() {
+		public async Task TrampolineBouncesWithItsForceThenRecovers() {
+			await TestGame.Enter();
 			var world = Load("<Trampoline UID=\"t\" FrameName=\"trampoline\" Force=\"900\"/>");
 			var trampoline = (Trampoline)world.FindByUID("t");
 			Run(world, 1);
@@ -109,7 +89,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void ElevatorCarriesItsRiderAlongItsTrail() {
+		public async Task ElevatorCarriesItsRiderAlongItsTrail() {
+			await TestGame.Enter();
 			var world = Load("""
 				<Elevator UID="lift" FrameName="lift" TrailMode="Once">
 				  <Trail><Trail Duration="1000"><Keys><Vector2>0 0</Vector2><Vector2>200 -100</Vector2></Keys></Trail></Trail>
@@ -133,7 +114,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void TriggerZoneStartsAWaitingElevatorWhenThePlayerEntersIt() {
+		public async Task TriggerZoneStartsAWaitingElevatorWhenThePlayerEntersIt() {
+			await TestGame.Enter();
 			var walker = new Walker { Position = new Vector2(400, 0) };
 			var world = Load("""
 				<TriggerObject HitBox="-50 -50 100 100" EnterAction="DrawOn"><Targets><HashString>lift</HashString></Targets></TriggerObject>
@@ -151,7 +133,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void CheckpointRestoresAMovedObjectToItsSnapshot() {
+		public async Task CheckpointRestoresAMovedObjectToItsSnapshot() {
+			await TestGame.Enter();
 			var world = Load("<Checkpoint UID=\"cp\"/><GenericEnemy UID=\"foe\" Position=\"0 -100\" FrameName=\"foe\" MoveFrameName=\"foe\"/>");
 			var foe = (GenericEnemy)world.FindByUID("foe");
 			var handler = world.CheckpointedHandler;
@@ -170,7 +153,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void PooledFallingDeathIsReusedOnceItLeftTheView() {
+		public async Task PooledFallingDeathIsReusedOnceItLeftTheView() {
+			await TestGame.Enter();
 			var world = Load("", beforeInitialize: w => w.CreatePool(typeof(PoolableFallingDeath), 1));
 			var hazard = world.FromPool<PoolableFallingDeath>();
 			Assert.NotNull(hazard);
@@ -188,7 +172,8 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void EnemyStandsOnOptimizedGroundStopsAtAWallAndFallsOffTheEdge() {
+		public async Task EnemyStandsOnOptimizedGroundStopsAtAWallAndFallsOffTheEdge() {
+			await TestGame.Enter();
 			var world = Load("""
 				<GenericObject FrameName="floor"/>
 				<GenericObject Position="-40 -200" FrameName="wall"/>
