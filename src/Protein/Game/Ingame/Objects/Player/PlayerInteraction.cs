@@ -19,19 +19,9 @@ namespace Game
 		private static readonly Vector2 ShotForce = new Vector2(900.0f, -150.0f);
 		private const int ShotPoolSize = 8;
 
-		private const ulong TransportAbility = 1ul;
-		private const ulong CollectAbility = 2ul;
-		private const ulong SpaceWarpAbility = 64ul;
-		private const ulong TeleportAbility = 256ul;
-		private const ulong PowerupAbility = 512ul;
-		private const ulong PlayerContactAbility = 16384ul;
-		private const ulong BounceAbility = 32768ul;
-		private const ulong GrindAbility = 65536ul;
-		private const ulong SwingAbility = 131072ul;
-
 		/// <summary>What the player can always do with level objects.</summary>
-		private const ulong BaseAbilities = CollectAbility | SpaceWarpAbility | TeleportAbility | PowerupAbility |
-			PlayerContactAbility | BounceAbility | GrindAbility | SwingAbility | InteractionAbility.Death |
+		private const ulong BaseAbilities = Interactions.Collect | Interactions.SpaceWarp | Interactions.Teleport | Interactions.Powerup |
+			Interactions.PlayerContact | Interactions.Bounce | Interactions.Grind | Interactions.Swing | InteractionAbility.Death |
 			InteractionAbility.ExternalMovement;
 
 		private PlayerFightInteractionProperty _fightProperty;
@@ -81,16 +71,16 @@ namespace Game
 
 			// A player that is not rising looks for elevators to land on; a swimmer keeps its water.
 			bool landing = Acceleration.Y >= 0.0f && Interaction.HasAbility(BaseAbilities) &&
-				!Interaction.HasAbility(TransportAbility) && StateHandler.Current != "grind";
+				!Interaction.HasAbility(Interactions.Transport) && StateHandler.Current != "grind";
 			if (landing)
-				Interaction.ActivateAbility(TransportAbility);
+				Interaction.ActivateAbility(Interactions.Transport);
 			if (StateHandler.Current == "swim")
 				Interaction.ActivateAbility(PlayerAbility.Swimming);
 
 			World.InteractionHandler.Intersect(Interaction, InteractionResult);
 
 			if (landing)
-				Interaction.DeactivateAbility(TransportAbility);
+				Interaction.DeactivateAbility(Interactions.Transport);
 
 			_switched = false;
 			for (int i = 0; i < _states.Count && !_switched; ++i)
@@ -198,10 +188,10 @@ namespace Game
 
 		private void HandleCollect(InteractionObject other)
 		{
-			if (!CanUse(other, CollectAbility))
+			if (!CanUse(other, Interactions.Collect))
 				return;
 
-			var collect = (CollectInteractionProperty)other.GetProperty(CollectAbility);
+			var collect = (CollectInteractionProperty)other.GetProperty(Interactions.Collect);
 			CollectInteractionProperty.Context context = new CollectInteractionProperty.Context();
 			context.PartnerMovement = Movement;
 			collect.Execute(Interaction, ref context);
@@ -241,10 +231,10 @@ namespace Game
 
 		private void HandlePowerup(InteractionObject other)
 		{
-			if (!CanUse(other, PowerupAbility))
+			if (!CanUse(other, Interactions.Powerup))
 				return;
 
-			var powerup = (PowerupInteractionProperty)other.GetProperty(PowerupAbility);
+			var powerup = (PowerupInteractionProperty)other.GetProperty(Interactions.Powerup);
 			PowerupTypes type = powerup.Execute(Interaction);
 
 			switch (type)
@@ -303,13 +293,13 @@ namespace Game
 		{
 			InteractionObject transport = null;
 			RectangleF bounds = CollisionBounds;
-			if (Interaction.HasAbility(TransportAbility) || Acceleration.Y >= 0.0f)
+			if (Interaction.HasAbility(Interactions.Transport) || Acceleration.Y >= 0.0f)
 			{
 				for (int i = 0; i < InteractionResult.Count && transport == null; ++i)
 				{
 					InteractionObject other = InteractionResult[i];
 					ElevatorBase elevator = other.Owner as ElevatorBase;
-					if (elevator == null || other.GetProperty(TransportAbility) == null)
+					if (elevator == null || other.GetProperty(Interactions.Transport) == null)
 						continue;
 
 					// the feet reached the top in this frame's movement (a rider may be off by the elevator's move)
@@ -322,7 +312,7 @@ namespace Game
 
 			if (_transport != null && _transport != transport)
 			{
-				var leave = _transport.GetProperty(TransportAbility) as TransportInteractionProperty;
+				var leave = _transport.GetProperty(Interactions.Transport) as TransportInteractionProperty;
 				if (leave != null)
 				{
 					TransportInteractionProperty.Context context;
@@ -335,7 +325,7 @@ namespace Game
 			{
 				TransportInteractionProperty.Context context;
 				context.Action = transport == _transport ? TransportInteractionProperty.Action.Transport : TransportInteractionProperty.Action.Enter;
-				var property = (TransportInteractionProperty)transport.GetProperty(TransportAbility);
+				var property = (TransportInteractionProperty)transport.GetProperty(Interactions.Transport);
 				Vector2 carry = property.Execute(Interaction, context);
 
 				// carried sideways, standing on the top
@@ -358,12 +348,12 @@ namespace Game
 
 			bool action = Input.GetClicked("action");
 
-			if (Interaction.HasAbility(PlayerContactAbility))
+			if (Interaction.HasAbility(Interactions.PlayerContact))
 			{
 				for (int i = 0; i < InteractionResult.Count; ++i)
 				{
 					InteractionObject other = InteractionResult[i];
-					var contact = other.GetProperty(PlayerContactAbility) as PlayerContactInteractionProperty;
+					var contact = other.GetProperty(Interactions.PlayerContact) as PlayerContactInteractionProperty;
 					if (contact == null)
 						continue;
 
@@ -382,7 +372,7 @@ namespace Game
 				if (_contacts.Contains(other))
 					continue;
 
-				var contact = other.GetProperty(PlayerContactAbility) as PlayerContactInteractionProperty;
+				var contact = other.GetProperty(Interactions.PlayerContact) as PlayerContactInteractionProperty;
 				if (contact != null)
 				{
 					PlayerContactInteractionProperty.Context context;
@@ -411,10 +401,10 @@ namespace Game
 
 		private void HandleBounce(InteractionObject other)
 		{
-			if (!CanUse(other, BounceAbility) || Acceleration.Y < 0.0f)
+			if (!CanUse(other, Interactions.Bounce) || Acceleration.Y < 0.0f)
 				return;
 
-			var bounce = (BounceInteractionProperty)other.GetProperty(BounceAbility);
+			var bounce = (BounceInteractionProperty)other.GetProperty(Interactions.Bounce);
 			BounceInteractionProperty.Context context;
 			context.Force = Balancing.BounceForce;
 			bounce.Execute(Interaction, ref context);
@@ -424,10 +414,10 @@ namespace Game
 
 		private void HandleTeleport(InteractionObject other)
 		{
-			if (_teleporting || !CanUse(other, TeleportAbility))
+			if (_teleporting || !CanUse(other, Interactions.Teleport))
 				return;
 
-			var teleport = (TeleportInteractionProperty)other.GetProperty(TeleportAbility);
+			var teleport = (TeleportInteractionProperty)other.GetProperty(Interactions.Teleport);
 			TeleportInteractionProperty.Context context = TeleportInteractionProperty.Context.Empty;
 			if (!teleport.Execute(Interaction, ref context))
 				return;
@@ -457,10 +447,10 @@ namespace Game
 
 		private void HandleSpaceWarp(InteractionObject other)
 		{
-			if (!CanUse(other, SpaceWarpAbility))
+			if (!CanUse(other, Interactions.SpaceWarp))
 				return;
 
-			var warp = (SpaceWarpInteractionProperty)other.GetProperty(SpaceWarpAbility);
+			var warp = (SpaceWarpInteractionProperty)other.GetProperty(Interactions.SpaceWarp);
 			SpaceWarpInteractionProperty.Context context = new SpaceWarpInteractionProperty.Context();
 			context.IsWarpButtonPressed = Input.GetPressed("warp");
 			warp.Execute(Interaction, context);
@@ -471,10 +461,10 @@ namespace Game
 		/// </summary>
 		private void HandleSwing(InteractionObject other, GameTime gameTime)
 		{
-			if (!CanUse(other, SwingAbility))
+			if (!CanUse(other, Interactions.Swing))
 				return;
 
-			var swing = (SwingInteractionProperty)other.GetProperty(SwingAbility);
+			var swing = (SwingInteractionProperty)other.GetProperty(Interactions.Swing);
 			SwingInteractionProperty.Context context = new SwingInteractionProperty.Context();
 			context.Reset();
 			context.Position = Position;
