@@ -85,7 +85,7 @@ namespace Game
         }
         public override bool Input(Protein.InputScheme input)
         {
-            if (GetState() == WidgetState.Enabled)
+            if (GetState() == WidgetState.Focus)
             {
                 if (input.GetClicked("left") == true)
                 {
