@@ -452,7 +452,7 @@ namespace Game
 				}
 
 				// only respond with this kind of interaction, if it has got a valid interaction
-				InteractionProperty interactionProperty = interactionObject.GetProperty((UInt64)InteractionAbility.EnemyFight);
+				InteractionProperty interactionProperty = interactionObject.GetProperty((UInt64)InteractionAbility.AISuggestion);
 				if(interactionProperty == null) {
 					continue;
 				}
