@@ -107,7 +107,7 @@ namespace Game.Tests
 			int died = 0;
 			Player player = Play("""
 				<Checkpoint UID="cp" FrameName="item" Position="300 0"/>
-				<GenericDeath FrameName="item" Position="450 0" KillPlayer="true"/>
+				<GenericDeath FrameName="item" Position="450 0" KillPlayer="true" LayerId="Guts"/>
 				""", (frame, p, w) =>
 			{
 				if (frame == 5) TestGame.Key(Keys.Right, true);
@@ -157,11 +157,12 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A floor from x 0 to 1000 at y 0 with a wall from x 900, the player (32 x 64, feet at its position) standing at
-		/// x 100 on the level start, and the given objects, with a fresh statistic begun on it and Ingame's switches run at
-		/// once. Each frame updates the world and asks the callback to go on.
+		/// A level as Ingame.Load makes it (replacers, hazard pool, HUD): a floor from x 0 to 1000 at y 0 with a wall from x 900,
+		/// the player (32 x 64, feet at its position) standing at x 100 on the level start, and the given objects (and
+		/// animations), with a fresh statistic begun on it, Ingame's switches run at once and the player as Ingame's. Each
+		/// frame updates the world and asks the callback to go on.
 		/// </summary>
-		Player Play(string objects, Func<int, Player, GameWorld, bool> frame)
+		internal static Player Play(string objects, Func<int, Player, GameWorld, bool> frame, string animations = "")
 		{
 			Game1 game = TestGame.Game;
 			game.GameStatistic = new GameStatistic(game);
@@ -172,20 +173,36 @@ namespace Game.Tests
 				    <SpriteAnimation Name="floor"><Frames><SpriteFrame TexFrame="0 0 1000 40"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="wall"><Frames><SpriteFrame TexFrame="0 0 40 200"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="player"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64"/></Frames></SpriteAnimation>
+				    <SpriteAnimation Name="punk"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64"/></Frames></SpriteAnimation>
+				    <SpriteAnimation Name="powerup"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64" Duration="300"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="lift"><Frames><SpriteFrame TexFrame="0 0 96 16"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="item"><Frames><SpriteFrame TexFrame="0 0 32 32" Pivot="16 32"/></Frames></SpriteAnimation>
+				    {animations}
 				  </Animations></SpriteSheet></SpriteSheet>
 				  <Objects>
 				    <GenericObject FrameName="floor"/>
 				    <GenericObject FrameName="wall" Position="900 -200"/>
 				    <Checkpoint UID="levelstart" FrameName="item" Position="100 0"/>
-				    <Player UID="player" FrameName="player" Position="100 0"/>
+				    <Player UID="player" FrameName="player" Position="100 0">
+				      <StateDefIdle2><PlayerStateDef UpdateGraphic="punk"/></StateDefIdle2>
+				      <StateDefPowerup1><PlayerStateDef ActivateGraphic="powerup"/></StateDefPowerup1>
+				      <StateDefPowerup2><PlayerStateDef ActivateGraphic="powerup"/></StateDefPowerup2>
+				    </Player>
 				    {objects}
 				  </Objects>
 				</GameWorld>
-				""");
+				""", w =>
+			{
+				// what Ingame.Load gives a level: its object replacers, the hazard pool and the HUD
+				w.Optimizers.AddRange(new IGameWorldOptimizer[] { new GenericObjectReplacer(), new GenericDeathReplacer(),
+					new InvisibleBlockReplacer(), new InvisibleDeathReplacer(), new InvisibleWaterReplacer() });
+				w.CreatePool(typeof(PoolableFallingDeath), 20);
+				w.Add(new IngameHUD());
+			});
 			var player = (Player)world.FindByUID("player");
 			var ingame = (IIngameStateService)game.Services.GetService(typeof(IIngameStateService));
+			IPlayableGameObject playing = game.Ingame.Player;
+			game.Ingame.Player = player;
 			game.Services.RemoveService(typeof(IIngameStateService));
 			game.Services.AddService(typeof(IIngameStateService), new IngameState());
 			try
@@ -200,6 +217,7 @@ namespace Game.Tests
 			{
 				game.Services.RemoveService(typeof(IIngameStateService));
 				game.Services.AddService(typeof(IIngameStateService), ingame);
+				game.Ingame.Player = playing;
 			}
 			return player;
 		}

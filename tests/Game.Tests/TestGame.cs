@@ -148,6 +148,8 @@ namespace Game.Tests
 		{
 			(int code, int scan) = key switch {
 				Keys.Enter => (13, 40), Keys.Space => (32, 44), Keys.Right => (0x4000004F, 79), Keys.Left => (0x40000050, 80),
+				Keys.Down => (0x40000051, 81), Keys.Up => (0x40000052, 82), Keys.Back => (8, 42),
+				Keys.X => (120, 27),
 				_ => throw new ArgumentException("no SDL code for " + key)
 			};
 			var e = new byte[56];

@@ -119,10 +119,13 @@ public class CollisionHandler {
 		return o.Enabled && (o.Type == CollisionType.CameraRestriction) == (type == CollisionType.CameraRestriction);
 	}
 
-	/// <summary>The first enabled object of the kind that overlaps <paramref name="r"/>, or null.</summary>
+	/// <summary>The first enabled object of the kind that overlaps <paramref name="r"/> by more than a rounding error (an
+	/// object that landed on it or stopped at it is not inside it), or null.</summary>
 	public CollisionObject Intersect(RectangleF r, CollisionType t) {
+		const float e = 0.005f;
+		var inner = new RectangleF(r.X + e, r.Y + e, r.Width - 2 * e, r.Height - 2 * e);
 		foreach (var o in _map.Items)
-			if (Matches(o, t) && Overlap(r, o.Bounds)) return o;
+			if (Matches(o, t) && Overlap(inner, o.Bounds)) return o;
 		return null;
 	}
 

@@ -271,9 +271,10 @@ namespace Game
 			// The states see the movement the acceleration asks for; they may replace it (grind, powerup).
 			Vector2 maxMovement = Balancing.MaxMovement * dt;
 			Vector2 movement = Vector2.Clamp(Acceleration * dt, -maxMovement, maxMovement);
-			if (UseGravity)
+			if (UseGravity && Acceleration.Y >= 0.0f)
 			{
-				// one frame of falling from rest presses the player on the ground, or lets it notice the edge
+				// one frame of falling from rest presses the player on the ground, or lets it notice the edge (a rising
+				// player is not pulled: its state's gravity shapes the jump)
 				movement.Y += Balancing.FallGravity * dt * dt;
 			}
 			Movement = movement;

@@ -19,6 +19,9 @@ namespace Game
 		private static readonly Vector2 ShotForce = new Vector2(900.0f, -150.0f);
 		private const int ShotPoolSize = 8;
 
+		/// <summary>Frame of a simple shot; a bouncy shot names its own.</summary>
+		private static readonly HashString ShotFrameName = "shot";
+
 		/// <summary>What the player can always do with level objects.</summary>
 		private const ulong BaseAbilities = Interactions.Collect | Interactions.SpaceWarp | Interactions.Teleport | Interactions.Powerup |
 			Interactions.PlayerContact | Interactions.Bounce | Interactions.Grind | Interactions.Swing | InteractionAbility.Death |
@@ -275,6 +278,10 @@ namespace Game
 			IPlayerShot shot = _shot == typeof(PlayerShotBouncy) ? (IPlayerShot)World.FromPool<PlayerShotBouncy>() : World.FromPool<PlayerShotSimple>();
 			if (shot == null)
 				return;
+
+			PlayerShotSimple simple = shot as PlayerShotSimple;
+			if (simple != null)
+				simple.FrameName = ShotFrameName;
 
 			float direction = Flipping == SpriteFlipping.Horizontally ? -1.0f : 1.0f;
 			Vector2 muzzle = new Vector2(MuzzleOffset.X * direction, MuzzleOffset.Y);
