@@ -165,53 +165,54 @@ namespace Game.Tests
 		internal static Player Play(string objects, Func<int, Player, GameWorld, bool> frame, string animations = "")
 		{
 			Game1 game = TestGame.Game;
-			game.GameStatistic = new GameStatistic(game);
-			game.GameStatistic.Begin(new GameWorldInfo { UID = "w" });
-			GameWorld world = TestGame.World($"""
-				<GameWorld Name="loc_test">
-				  <SpriteSheet><SpriteSheet><Animations>
-				    <SpriteAnimation Name="floor"><Frames><SpriteFrame TexFrame="0 0 1000 40"/></Frames></SpriteAnimation>
-				    <SpriteAnimation Name="wall"><Frames><SpriteFrame TexFrame="0 0 40 200"/></Frames></SpriteAnimation>
-				    <SpriteAnimation Name="player"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64"/></Frames></SpriteAnimation>
-				    <SpriteAnimation Name="punk"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64"/></Frames></SpriteAnimation>
-				    <SpriteAnimation Name="powerup"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64" Duration="300"/></Frames></SpriteAnimation>
-				    <SpriteAnimation Name="lift"><Frames><SpriteFrame TexFrame="0 0 96 16"/></Frames></SpriteAnimation>
-				    <SpriteAnimation Name="item"><Frames><SpriteFrame TexFrame="0 0 32 32" Pivot="16 32"/></Frames></SpriteAnimation>
-				    {animations}
-				  </Animations></SpriteSheet></SpriteSheet>
-				  <Objects>
-				    <GenericObject FrameName="floor"/>
-				    <GenericObject FrameName="wall" Position="900 -200"/>
-				    <Checkpoint UID="levelstart" FrameName="item" Position="100 0"/>
-				    <Player UID="player" FrameName="player" Position="100 0">
-				      <StateDefIdle2><PlayerStateDef UpdateGraphic="punk"/></StateDefIdle2>
-				      <StateDefPowerup1><PlayerStateDef ActivateGraphic="powerup"/></StateDefPowerup1>
-				      <StateDefPowerup2><PlayerStateDef ActivateGraphic="powerup"/></StateDefPowerup2>
-				    </Player>
-				    {objects}
-				  </Objects>
-				</GameWorld>
-				""", w =>
-			{
-				// what Ingame.Load gives a level: its object replacers, the hazard pool and the HUD
-				w.Optimizers.AddRange(new IGameWorldOptimizer[] { new GenericObjectReplacer(), new GenericDeathReplacer(),
-					new InvisibleBlockReplacer(), new InvisibleDeathReplacer(), new InvisibleWaterReplacer() });
-				w.CreatePool(typeof(PoolableFallingDeath), 20);
-				w.Add(new IngameHUD());
-			});
-			var player = (Player)world.FindByUID("player");
 			var ingame = (IIngameStateService)game.Services.GetService(typeof(IIngameStateService));
 			IPlayableGameObject playing = game.Ingame.Player;
-			game.Ingame.Player = player;
 			game.Services.RemoveService(typeof(IIngameStateService));
 			game.Services.AddService(typeof(IIngameStateService), new IngameState());
 			try
 			{
+				game.GameStatistic = new GameStatistic(game);
+				game.GameStatistic.Begin(new GameWorldInfo { UID = "w" });
+				GameWorld world = TestGame.World($"""
+					<GameWorld Name="loc_test">
+					  <SpriteSheet><SpriteSheet><Animations>
+					    <SpriteAnimation Name="floor"><Frames><SpriteFrame TexFrame="0 0 1000 40"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="wall"><Frames><SpriteFrame TexFrame="0 0 40 200"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="player"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="punk"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="powerup"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64" Duration="300"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="lift"><Frames><SpriteFrame TexFrame="0 0 96 16"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="item"><Frames><SpriteFrame TexFrame="0 0 32 32" Pivot="16 32"/></Frames></SpriteAnimation>
+					    {animations}
+					  </Animations></SpriteSheet></SpriteSheet>
+					  <Objects>
+					    <GenericObject FrameName="floor"/>
+					    <GenericObject FrameName="wall" Position="900 -200"/>
+					    <Checkpoint UID="levelstart" FrameName="item" Position="100 0"/>
+					    <Player UID="player" FrameName="player" Position="100 0">
+					      <StateDefIdle2><PlayerStateDef UpdateGraphic="punk"/></StateDefIdle2>
+					      <StateDefPowerup1><PlayerStateDef ActivateGraphic="powerup"/></StateDefPowerup1>
+					      <StateDefPowerup2><PlayerStateDef ActivateGraphic="powerup"/></StateDefPowerup2>
+					    </Player>
+					    {objects}
+					  </Objects>
+					</GameWorld>
+					""", w =>
+				{
+					// what Ingame.Load gives a level: its object replacers, the hazard pool and the HUD
+					w.Optimizers.AddRange(new IGameWorldOptimizer[] { new GenericObjectReplacer(), new GenericDeathReplacer(),
+						new InvisibleBlockReplacer(), new InvisibleDeathReplacer(), new InvisibleWaterReplacer() });
+					w.CreatePool(typeof(PoolableFallingDeath), 20);
+					w.Add(new IngameHUD());
+				});
+				var player = (Player)world.FindByUID("player");
+				game.Ingame.Player = player;
 				TestGame.Frames(n =>
 				{
 					world.Update(TestGame.Step);
 					return frame(n, player, world);
 				});
+				return player;
 			}
 			finally
 			{
@@ -219,7 +220,6 @@ namespace Game.Tests
 				game.Services.AddService(typeof(IIngameStateService), ingame);
 				game.Ingame.Player = playing;
 			}
-			return player;
 		}
 	}
 }
