@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Protein;
 using Xunit;
@@ -34,6 +35,28 @@ namespace Game.Tests
 			Assert.Same(title, start.Group);
 			Assert.True(start.Active);
 			Assert.Equal("Press Enter or Space (Start / A)", LOC.Instance[start.Text]);
+		}
+
+		[Fact]
+		public async Task LoadingScreenShowsALoadingHintThenTheMenu()
+		{
+			await TestGame.Enter();
+			Game1 game = TestGame.Game;
+			game.Switch("loader", new LoaderData { Part = LoaderData.GamePart.Menu, FileName = "menu" }, null, null, null);
+			string hint = null;
+			TestGame.Run(() =>
+			{
+				if (game.ActiveStateName == "loader")
+				{
+					var manager = TestGame.Field<GUIManager>(TestGame.Field<Loader>(game, "_loader"), "_manager");
+					hint = hint ?? (manager.GetWidget("hint.text") as GUITextWidget)?.ComposedText;
+				}
+				return game.ActiveStateName == "menu";
+			});
+
+			var hints = Enumerable.Range(0, 100).Select(i => "loc_loading_hint" + i).Where(id => LOC.Instance.Exists(id));
+			Assert.Contains(hint, hints.Select(id => LOC.Instance[id]));
+			Assert.Equal("menu", (string)game.ActiveStateName);
 		}
 	}
 }
