@@ -148,6 +148,7 @@ namespace Game.Tests
 		{
 			(int code, int scan) = key switch {
 				Keys.Enter => (13, 40), Keys.Space => (32, 44), Keys.Right => (0x4000004F, 79), Keys.Left => (0x40000050, 80),
+				Keys.Down => (0x40000051, 81), Keys.Up => (0x40000052, 82), Keys.Back => (8, 42),
 				_ => throw new ArgumentException("no SDL code for " + key)
 			};
 			var e = new byte[56];
@@ -157,6 +158,15 @@ namespace Game.Tests
 			BitConverter.GetBytes(code).CopyTo(e, 20);
 			SDL_PushEvent(e);
 			if (down) Held.Add(key); else Held.Remove(key);
+		}
+
+		/// <summary>Types text into the game window as the keyboard does: an SDL text event, seen in the next frame.</summary>
+		public static void Type(string text)
+		{
+			var e = new byte[56];
+			BitConverter.GetBytes(0x303u).CopyTo(e, 0);
+			System.Text.Encoding.UTF8.GetBytes(text).CopyTo(e, 12);
+			SDL_PushEvent(e);
 		}
 
 		/// <summary>A new empty folder, deleted when the test run ends.</summary>
