@@ -161,6 +161,15 @@ namespace Game.Tests
 			if (down) Held.Add(key); else Held.Remove(key);
 		}
 
+		/// <summary>Types text into the game window as the keyboard does: an SDL text event, seen in the next frame.</summary>
+		public static void Type(string text)
+		{
+			var e = new byte[56];
+			BitConverter.GetBytes(0x303u).CopyTo(e, 0);
+			System.Text.Encoding.UTF8.GetBytes(text).CopyTo(e, 12);
+			SDL_PushEvent(e);
+		}
+
 		/// <summary>A new empty folder, deleted when the test run ends.</summary>
 		public static string Root()
 		{
