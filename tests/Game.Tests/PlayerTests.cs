@@ -161,7 +161,7 @@ namespace Game.Tests
 		/// x 100 on the level start, and the given objects, with a fresh statistic begun on it and Ingame's switches run at
 		/// once. Each frame updates the world and asks the callback to go on.
 		/// </summary>
-		Player Play(string objects, Func<int, Player, GameWorld, bool> frame)
+		internal static Player Play(string objects, Func<int, Player, GameWorld, bool> frame)
 		{
 			Game1 game = TestGame.Game;
 			game.GameStatistic = new GameStatistic(game);
@@ -174,6 +174,9 @@ namespace Game.Tests
 				    <SpriteAnimation Name="player"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="lift"><Frames><SpriteFrame TexFrame="0 0 96 16"/></Frames></SpriteAnimation>
 				    <SpriteAnimation Name="item"><Frames><SpriteFrame TexFrame="0 0 32 32" Pivot="16 32"/></Frames></SpriteAnimation>
+				    <SpriteAnimation Name="bridge"><Frames><SpriteFrame TexFrame="0 0 128 32"/></Frames></SpriteAnimation>
+				    <SpriteAnimation Name="crumble"><Frames><SpriteFrame TexFrame="0 0 128 32"/><SpriteFrame TexFrame="0 0 128 32"/></Frames></SpriteAnimation>
+				    <SpriteAnimation Name="grind_item"><Frames><SpriteFrame TexFrame="0 0 16 16" Pivot="8 8"/></Frames></SpriteAnimation>
 				  </Animations></SpriteSheet></SpriteSheet>
 				  <Objects>
 				    <GenericObject FrameName="floor"/>

@@ -148,6 +148,7 @@ namespace Game.Tests
 		{
 			(int code, int scan) = key switch {
 				Keys.Enter => (13, 40), Keys.Space => (32, 44), Keys.Right => (0x4000004F, 79), Keys.Left => (0x40000050, 80),
+				Keys.Down => (0x40000051, 81), Keys.Up => (0x40000052, 82), Keys.Back => (8, 42),
 				_ => throw new ArgumentException("no SDL code for " + key)
 			};
 			var e = new byte[56];
@@ -165,13 +166,14 @@ namespace Game.Tests
 			return Directory.CreateDirectory(Path.Combine(Temp, (++_roots).ToString())).FullName;
 		}
 
-		/// <summary>A content manager on the game over a new content root that holds the asset's XML and the game's fonts.</summary>
+		/// <summary>A content manager on the game over a new content root that holds the asset's XML and the game's fonts and songs.</summary>
 		public static GameContentManager Content(string asset, string xml)
 		{
 			string root = Root(), path = Path.Combine(root, asset + ".xml");
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path, xml);
-			Directory.CreateSymbolicLink(Path.Combine(root, "Fonts"), Path.Combine(AppContext.BaseDirectory, "Content", "Fonts"));
+			foreach (string folder in new[] { "Fonts", "Music" })
+				Directory.CreateSymbolicLink(Path.Combine(root, folder), Path.Combine(AppContext.BaseDirectory, "Content", folder));
 			return new GameContentManager(Game.Services, root);
 		}
 

@@ -152,6 +152,12 @@ public class DrawableGameObject : GameObject {
 		d.SamplerMode = SamplerMode;
 	}
 
+	// An object moved while inactive (reset to its start, a player respawned) is activated where it is now.
+	internal override RectangleF GetActivationRectangle() {
+		SyncSprite();
+		return base.GetActivationRectangle();
+	}
+
 	float Angle { get { return (int)Rotation * MathHelper.PiOver2; } }
 
 	SpriteEffects Effects {

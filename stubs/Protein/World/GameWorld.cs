@@ -194,6 +194,7 @@ public class GameWorld : IDisposable {
 		Vector2 offset;
 		if (BlendValues.TryGet("CameraZoom", out zoom)) Camera.Zoom = zoom;
 		if (BlendValues.TryGet("CameraOffset", out offset)) Camera.Offset = offset;
+		Camera.SetPosition(Camera.Position); // the view of the new zoom and offset, kept out of restrictions
 	}
 
 	/// <summary>Draws the active objects in priority order.</summary>

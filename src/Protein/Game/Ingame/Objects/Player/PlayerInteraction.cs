@@ -60,9 +60,14 @@ namespace Game
 			InteractionResult.Clear();
 		}
 
+		/// <summary>
+		/// The feet touch what the player stands on, and what it rides as far as that moved down in this frame.
+		/// </summary>
 		private void UpdateInteractionBounds()
 		{
-			Interaction.Bounds = Protein.Graphics.Sprite.GetBounds(Animator.Frame, Animator.InteractionRectangle, Position, Scale, Rotation, Flipping);
+			RectangleF bounds = Protein.Graphics.Sprite.GetBounds(Animator.Frame, Animator.InteractionRectangle, Position, Scale, Rotation, Flipping);
+			bounds.Height += 1.0f + (Elevator != null ? Math.Max(Elevator.Movement.Y, 0.0f) : 0.0f);
+			Interaction.Bounds = bounds;
 		}
 
 		private void UpdateInteraction(GameTime gameTime)
@@ -457,7 +462,7 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Passing through a rope swings it.
+		/// Passing through a rope swings it: the rope where it was hit takes on the player's speed.
 		/// </summary>
 		private void HandleSwing(InteractionObject other, GameTime gameTime)
 		{
@@ -470,8 +475,9 @@ namespace Game
 			context.Position = Position;
 			context.Movement = Movement;
 			context.Acceleration = Acceleration;
-			if (swing.Execute(Interaction, ref context) && context.Rope != null)
-				context.Rope.Impulse(context.RopePosition, Acceleration);
+			float dt = gameTime.ElapsedGameSeconds();
+			if (swing.Execute(Interaction, ref context) && context.Rope != null && dt > 0.0f)
+				context.Rope.Impulse(context.RopePosition, Acceleration / dt);
 		}
 
 		/// <summary>
