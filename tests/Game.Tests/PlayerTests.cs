@@ -183,6 +183,9 @@ namespace Game.Tests
 					    <SpriteAnimation Name="powerup"><Frames><SpriteFrame TexFrame="0 0 32 64" Pivot="16 64" Duration="300"/></Frames></SpriteAnimation>
 					    <SpriteAnimation Name="lift"><Frames><SpriteFrame TexFrame="0 0 96 16"/></Frames></SpriteAnimation>
 					    <SpriteAnimation Name="item"><Frames><SpriteFrame TexFrame="0 0 32 32" Pivot="16 32"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="bridge"><Frames><SpriteFrame TexFrame="0 0 128 32"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="crumble"><Frames><SpriteFrame TexFrame="0 0 128 32"/><SpriteFrame TexFrame="0 0 128 32"/></Frames></SpriteAnimation>
+					    <SpriteAnimation Name="grind_item"><Frames><SpriteFrame TexFrame="0 0 16 16" Pivot="8 8"/></Frames></SpriteAnimation>
 					    {animations}
 					  </Animations></SpriteSheet></SpriteSheet>
 					  <Objects>

@@ -176,13 +176,14 @@ namespace Game.Tests
 			return Directory.CreateDirectory(Path.Combine(Temp, (++_roots).ToString())).FullName;
 		}
 
-		/// <summary>A content manager on the game over a new content root that holds the asset's XML and the game's fonts.</summary>
+		/// <summary>A content manager on the game over a new content root that holds the asset's XML and the game's fonts and songs.</summary>
 		public static GameContentManager Content(string asset, string xml)
 		{
 			string root = Root(), path = Path.Combine(root, asset + ".xml");
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path, xml);
-			Directory.CreateSymbolicLink(Path.Combine(root, "Fonts"), Path.Combine(AppContext.BaseDirectory, "Content", "Fonts"));
+			foreach (string folder in new[] { "Fonts", "Music" })
+				Directory.CreateSymbolicLink(Path.Combine(root, folder), Path.Combine(AppContext.BaseDirectory, "Content", folder));
 			return new GameContentManager(Game.Services, root);
 		}
 
