@@ -521,6 +521,7 @@ namespace Game.Tests
 				}
 				return n < 90;
 			});
+			TestGame.Game.GameStatistic.GameDifficulty = GameDifficulty.Normal;
 			Assert.Equal(new[] { 1, 3, 2, 1, 0 }, lives);
 			Assert.False(boss.Interaction.HasAbility(InteractionAbility.Death));
 		}
