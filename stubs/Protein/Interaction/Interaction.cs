@@ -18,9 +18,9 @@ public static class InteractionAbility {
 	/// <summary>Reaches AI suggestions (AISuggestionInteractionProperty).</summary>
 	public const ulong AISuggestion = 262144ul;
 	/// <summary>Id of the water property; the player's swim ability.</summary>
-	public const ulong Water = 1048576ul;
+	public const ulong Water = 2097152ul;
 	/// <summary>Id of the external movement property.</summary>
-	public const ulong ExternalMovement = 16777216ul;
+	public const ulong ExternalMovement = 1048576ul;
 	/// <summary>Id of the player's ground pound property.</summary>
 	public const ulong PlayerGroundPound = 4194304ul;
 	/// <summary>Marks an enemy that projectiles may hit.</summary>
