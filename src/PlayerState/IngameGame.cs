@@ -22,11 +22,13 @@ namespace Game
         public void Draw()
         {
             _owner.World.Draw();
+            _owner.Ghost.Draw();
         }
 
         public void Update(Microsoft.Xna.Framework.GameTime gameTime)
         {
             _owner.World.Update(gameTime);
+            _owner.Ghost.Update();
             _owner.Game.GameStatistic.Update(gameTime);
 
             // Check to enter pause state

@@ -16,11 +16,6 @@ namespace Game.Tests
 	[Collection("Game")]
 	public class IngameFlowTests
 	{
-		sealed class Ghost : IGhostService
-		{
-			public GhostRecorder GhostRecorder { get; } = new GhostRecorder();
-		}
-
 		static Game1 Game { get { return TestGame.Game; } }
 		static GameStateHandler States { get { return TestGame.Field<GameStateHandler>(Game.Ingame, "_stateHandler"); } }
 		static Player Player { get { return (Player)Game.Ingame.Player; } }
@@ -170,20 +165,9 @@ namespace Game.Tests
 		public async Task LevelExitCompletesTheRunKeepsItsGhostAndShowsItsStatistics()
 		{
 			await TestGame.Enter();
-			var ghost = new Ghost();
-			Game.Services.AddService(typeof(IGhostService), ghost);
-			try
-			{
-				EnterLevel();
-				Game.GameStatistic.WorldInfo.RecordGhost = true;
-				ghost.GhostRecorder.Record(Player.Position);
-				WalkFrom(3000, () => States.Current == "complete" && !States.IsTransitioning);
-			}
-			finally
-			{
-				Game.Services.RemoveService(typeof(IGhostService));
-				Game.GameStatistic.WorldInfo.RecordGhost = false;
-			}
+			var ghost = (IGhostService)Game.Services.GetService(typeof(IGhostService));
+			EnterLevel();
+			WalkFrom(3000, () => States.Current == "complete" && !States.IsTransitioning);
 
 			// the run's time, medals, completion, unlock, story, awards and leaderboard entry
 			GameStatistic statistic = Game.GameStatistic;
@@ -201,13 +185,64 @@ namespace Game.Tests
 			statistic.Leaderboards.GetList(1, null, false, DalriNo.TopScoreFilter.None, entries);
 			Assert.Equal((uint)level.CompletionTime.Min, Assert.Single(entries).CompletionTime);
 			Assert.False(ghost.GhostRecorder.IsRecording);
-			Assert.False(level.GhostTape.IsEmpty);
+			Assert.Equal(ghost.GhostRecorder.Tape.Count, level.GhostTape.Count);
+			Assert.True(level.GhostTape[level.GhostTape.Count - 1].X > 3000);
 
 			// the complete screen shows them
 			GUIManager complete = Menu("_completeState");
 			Assert.Equal("main", complete.ActiveGroup.UID.ToString());
 			Assert.Equal(LOC.Instance["loc_level_medal_value_earned"], ((GUITextWidget)complete.GetWidget("main.medal.platin.value")).ComposedText);
 			Assert.True(complete.GetWidget("main.continue").Enabled);
+		}
+
+		[Fact]
+		public async Task TheBestRunsGhostFollowsItsTapeFromTheRunsStartAndIsOffWithTheSetting()
+		{
+			await TestGame.Enter();
+			EnterLevel();
+			var ghost = (IGhostService)Game.Services.GetService(typeof(IGhostService));
+			GameStatistic.Configuration config = Game.GameStatistic.Config;
+			int safeArea = Painter.SafeAreaValue;
+			Painter.SafeAreaValue = 100;
+			// the best run rose beside the level start, 4 pixels a frame
+			var best = new PlayerGhostTape(600);
+			for (int i = 0; i < 600; i++) best.Add(new Vector2(200, -100 - 4 * i));
+			best.CopyTo(Game.GameStatistic.World.GhostTape);
+			try
+			{
+				for (int check = 0; check < 2; check++)
+				{
+					TestGame.Run(() => false, 30);
+					config.ShowGhost = true;
+					Color[] on = DrawIngame();
+					config.ShowGhost = false;
+					Color[] off = DrawIngame();
+					Rectangle drawn = Rectangle.Empty;
+					for (int i = 0; i < on.Length; i++)
+					{
+						if (on[i] != off[i]) drawn = drawn.IsEmpty ? new Rectangle(i % 1280, i / 1280, 1, 1) : Rectangle.Union(drawn, new Rectangle(i % 1280, i / 1280, 1, 1));
+					}
+					// the frame of the run that the recorder is at
+					Point at = Vector2.Transform(best[ghost.GhostRecorder.Tape.Count - 1], World.Camera.ViewMatrix).ToPoint();
+					Assert.True(drawn.Contains(at) && drawn.Width < 100 && drawn.Height < 100, $"ghost {drawn}, run at {at}");
+				}
+			}
+			finally
+			{
+				config.ShowGhost = true;
+				Painter.SafeAreaValue = safeArea;
+				MusicPlayer.Instance.Stop();
+			}
+		}
+
+		static Color[] DrawIngame()
+		{
+			Painter.Begin();
+			Game.Ingame.Draw();
+			Painter.End(new GameTime());
+			var pixels = new Color[1280 * 720];
+			Game.GraphicsDevice.GetBackBufferData(pixels);
+			return pixels;
 		}
 
 		[Fact]

@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Records the player's run as a ghost. Nothing registers it yet; its readers skip the ghost without it.
+	/// Records the player's run as a ghost; <see cref="IngameGhost"/> is the game's, registered by <see cref="Ingame"/>.
 	/// </summary>
 	public interface IGhostService
 	{

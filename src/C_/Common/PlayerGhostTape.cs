@@ -32,6 +32,18 @@ namespace Game
 			get { return _positions.Count == 0; }
 		}
 
+		/// <summary>The number of frames on the tape.</summary>
+		public int Count
+		{
+			get { return _positions.Count; }
+		}
+
+		/// <summary>The player's position of a frame of the run.</summary>
+		public Vector2 this[int frame]
+		{
+			get { return _positions[frame]; }
+		}
+
 		/// <summary>
 		/// Appends a frame; ignored once the tape is full.
 		/// </summary>

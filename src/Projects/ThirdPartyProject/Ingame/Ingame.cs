@@ -29,6 +29,7 @@ namespace Game
         public GameContentManager Content;
         public SpriteFont2 Font { get; set; }
         public bool IsLoaded { get; set; }
+        public IngameGhost Ghost { get; private set; }
 
         public bool IsPaused { get { return _stateHandler.Current != "game"; } }
 
@@ -38,6 +39,8 @@ namespace Game
         {
             Game = game;
             Game.Services.AddService(typeof (IIngameStateService), this);
+            Ghost = new IngameGhost(this);
+            Game.Services.AddService(typeof (IGhostService), Ghost);
 
             _supportGetReady = !Commandline.GetBool("-NoGetReady", false);
 
@@ -81,6 +84,7 @@ namespace Game
             World.Optimizers.Add(new GameWorldDrawableObjectsOptimizer());
 
             Game.GameStatistic.Begin(Game.GameWorldInfoCollection[fileName]);
+            Ghost.Begin();
 
             _pauseState.Load(Content);
             _completeState.Load(Content);
@@ -220,6 +224,7 @@ namespace Game
                 delegate 
                 { 
                     SetPlayerAtLevelStart();  World.Reset(); 
+                    Ghost.Begin();
                     World.Update(GameTimeHelper.Zero); 
                 },
                 GameStateTransitionPreset.CreateFastFadeIn(Graphics), GameStateTransitionPreset.CreateFastFadeOut(Graphics));
