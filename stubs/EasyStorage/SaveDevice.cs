@@ -15,8 +15,8 @@ public abstract class SaveDevice : IGameComponent, IUpdateable {
 	int _pending;
 	bool _selected, _enabled = true;
 
-	/// <summary>The folder that holds the saves; by default the user's data folder.</summary>
-	public static string Folder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FacePlantAdventures");
+	/// <summary>The folder that holds the saves; by default the user's data folder (made when missing).</summary>
+	public static string Folder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "FacePlantAdventures");
 
 	/// <summary>The folder of this device's containers.</summary>
 	protected abstract string RootPath { get; }
