@@ -123,6 +123,7 @@ namespace Game
         public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
         {
             base.Update(gameTime);
+            UpdateText();
         }
         public override void Copy(Protein.GameObject dest)
         {
