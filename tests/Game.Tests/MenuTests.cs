@@ -282,7 +282,7 @@ namespace Game.Tests
 				Press(Keys.Down);
 				Press(Keys.Right);
 				Assert.Equal(LOC.LanguageId.DE, LOC.Instance.Language);
-				Assert.Equal("Language: Deutsch", Text("settings.language.value"));
+				Assert.Equal("Sprache: Deutsch", Text("settings.language.value"));
 
 				Press(Keys.Down);
 				Press(Keys.Left);
@@ -295,11 +295,38 @@ namespace Game.Tests
 				Press(Keys.Down);
 				Press(Keys.Left);
 				Assert.False(config.ShowGhost);
-				Assert.Equal("Ghost: off", Text("settings.ghost.value"));
+				Assert.Equal("Geist: aus", Text("settings.ghost.value"));
 				// the focus goes round to the first row
 				Press(Keys.Down);
 				Assert.Equal("settings.soundvolume", Focus);
 				Go(Keys.Back, "options");
+			}
+			finally
+			{
+				Defaults();
+			}
+		}
+
+		/// <summary>J21: Deutsch chosen in the settings shows the settings at once, and the main menu, in German.</summary>
+		[Fact]
+		public async Task DeutschChosenInTheSettingsShowsTheSettingsAndTheMainMenuInGerman()
+		{
+			await TestGame.Enter();
+			ToMain();
+			Options();
+			Press(Keys.Down);
+			Go(Keys.Space, "settings");
+			try
+			{
+				Press(Keys.Down, 3);
+				Press(Keys.Right);
+				Assert.Equal("Sprache: Deutsch", Text("settings.language.value"));
+				Assert.Equal("Einstellungen", Text("settings.title"));
+				Assert.StartsWith("Musiklautstärke: ", Text("settings.musicvolume.value"));
+				Go(Keys.Back, "options");
+				Go(Keys.Back, "main");
+				Assert.Equal("Geschichte", Text("main.story"));
+				Assert.Equal("Optionen", Text("main.options"));
 			}
 			finally
 			{
