@@ -194,7 +194,7 @@ namespace Game.Tests
 			Assert.True(level.BronzeMedal && level.SilverMedal && level.GoldMedal && level.PlatinMedal);
 			Assert.True(level.CompletedEasy && level.CompletedNormal && !level.CompletedHard);
 			Assert.False(level.Locked);
-			Assert.True(statistic.StoryProgress.Completed);
+			Assert.Equal(2, statistic.StoryProgress.LevelNr);
 			Assert.True(statistic.Awards.IsUnlocked("award_medal"));
 			Assert.True(statistic.Awards.IsUnlocked("award_bad_weeds_grow_tall"));
 			var entries = new List<DalriNo.TopScoreEntry>();
@@ -208,6 +208,41 @@ namespace Game.Tests
 			Assert.Equal("main", complete.ActiveGroup.UID.ToString());
 			Assert.Equal(LOC.Instance["loc_level_medal_value_earned"], ((GUITextWidget)complete.GetWidget("main.medal.platin.value")).ComposedText);
 			Assert.True(complete.GetWidget("main.continue").Enabled);
+		}
+
+		/// <summary>J35, J34, J56: in a trial the story goes on from level 2's complete screen into level 3, whose exit ends
+		/// the story with the trial group (buy, quit) over the complete screen.</summary>
+		[Fact]
+		public async Task InATrialTheStoryEndsAfterTheThirdLevelWithTheTrialGroupOverTheCompleteScreen()
+		{
+			await TestGame.Enter();
+			LogicalPlayerHandler.Instance.SetActivePlayer(PlayerIndex.One);
+			try
+			{
+				EnterLevel();
+				WalkFrom(3000, () => States.Current == "complete" && !States.IsTransitioning);
+				GUIManager complete = Menu("_completeState");
+				Assert.Equal("main", complete.ActiveGroup.UID.ToString());
+				Tap(Keys.Space);
+				var gameStates = TestGame.Field<GameStateHandler>(Game, "_stateHandler");
+				Assert.True(TestGame.Run(() => Game.ActiveStateName == "ingame" && Game.Ingame.IsLoaded && !gameStates.IsTransitioning && States.Current == "getready"));
+				Assert.Equal("level3", Game.GameStatistic.WorldInfo.UID.ToString());
+				Tap(Keys.Space);
+				WalkFrom(1900, () => States.Current == "complete" && !States.IsTransitioning);
+				TestGame.Run(() => false, 20);
+
+				Assert.True(Game.GameStatistic.StoryProgress.Completed);
+				complete = Menu("_completeState");
+				Assert.Equal("trial", complete.ActiveGroup.UID.ToString());
+				Assert.Equal("trial.buy", Focus(complete));
+				Assert.True(complete.GetWidget("trial.buy").Enabled);
+				Assert.True(complete.GetWidget("trial.quit").Enabled);
+			}
+			finally
+			{
+				LogicalPlayerHandler.Instance.Reset();
+				MusicPlayer.Instance.Stop();
+			}
 		}
 
 		[Fact]

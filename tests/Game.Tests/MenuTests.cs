@@ -351,7 +351,7 @@ namespace Game.Tests
 			Stats.Complete();
 			Go(Keys.Space, "story");
 			Assert.Equal("story.continue", Focus);
-			Assert.Equal("50 %", Text("story.progress.value"));
+			Assert.Equal("33 %", Text("story.progress.value"));
 			Assert.Equal("Up and Away", Text("story.levelname.value"));
 			Go(Keys.Space, "continuestory");
 			Press(Keys.Up);
@@ -407,7 +407,10 @@ namespace Game.Tests
 				Press(Keys.Right);
 				Go(Keys.Space, "level2");
 				Assert.Equal("Up and Away", Text("level2.name"));
-				Assert.False(Widget("level2.next").Enabled);
+				Press(Keys.Right);
+				Go(Keys.Space, "level1");
+				Assert.Equal("Last Leap", Text("level1.name"));
+				Assert.False(Widget("level1.next").Enabled);
 				Go(Keys.Back, "main");
 
 				// the cheat code, typed into the Guide's keyboard
