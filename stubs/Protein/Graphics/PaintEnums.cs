@@ -8,8 +8,8 @@ namespace Protein {
 		// menu world
 		BackgroundImage, Skypan, BackgroundObject, BackgroundDetail, InteractObject, InteractObjectDetail,
 		ForegroundObject, ForegroundObjectDetail, Vignette, GraphicalUserInterface,
-		// level world
-		Background, WorldBehindParallax, WorldBehindFrame, Playing, Normal, Base2, World, WorldInFrontFrame, WorldInFrontParallax,
+		// level world (Playing, a level object's default pass, is the level's main pass)
+		Background, WorldBehindParallax, WorldBehindFrame, Normal, Base2, World, Playing = World, WorldInFrontFrame, WorldInFrontParallax,
 		// screen space over the level: lens flares, HUD
 		Overlay, None, UI,
 		// pause, get ready and complete screens over the level
