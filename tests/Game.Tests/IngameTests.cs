@@ -277,6 +277,44 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public async Task GrindRailIsDrawnWhereTheLevelsCameraSeesIt()
+		{
+			await TestGame.Enter();
+			Game1 game = TestGame.Game;
+			GameWorld level = game.Ingame.World;
+			int safeArea = Painter.SafeAreaValue;
+			float brightness = Painter.Brightness;
+			Painter.SafeAreaValue = 100;
+			Painter.Brightness = 1;
+			try
+			{
+				// the camera looks at the rail; Ingame gives the level's passes its view
+				GameWorld world = TestGame.World($"""
+					<GameWorld Name="loc_test">
+					  <SpriteSheet><SpriteSheet><Animations>{Sheet}</Animations></SpriteSheet></SpriteSheet>
+					  <Objects><GrindTrailObject FrameName="rail"><Trail><PhysicTrail><Keys><Vector2>300 -100</Vector2><Vector2>700 -100</Vector2></Keys></PhysicTrail></Trail></GrindTrailObject></Objects>
+					</GameWorld>
+					""");
+				world.Camera.SetPosition(new Vector2(400, -100));
+				world.Update(TestGame.Step);
+				game.Ingame.World = world;
+				Painter.Begin();
+				game.Ingame.ApplyGamePassMatrices();
+				world.Draw();
+				Painter.End(new GameTime());
+				var pixels = new Color[1280 * 720];
+				game.GraphicsDevice.GetBackBufferData(pixels);
+				Assert.Equal(TexColor(world, "rail"), pixels[360 * 1280 + 640]);
+			}
+			finally
+			{
+				game.Ingame.World = level;
+				Painter.SafeAreaValue = safeArea;
+				Painter.Brightness = brightness;
+			}
+		}
+
+		[Fact]
 		public async Task TimeDiamondTakesASecondOffTheClockAndARareOneCollectedBeforeIsGone()
 		{
 			await TestGame.Enter();

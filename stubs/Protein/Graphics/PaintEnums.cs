@@ -8,14 +8,16 @@ namespace Protein {
 		// menu world
 		BackgroundImage, Skypan, BackgroundObject, BackgroundDetail, InteractObject, InteractObjectDetail,
 		ForegroundObject, ForegroundObjectDetail, Vignette, GraphicalUserInterface,
-		// level world (Playing, a level object's default pass, is the level's main pass)
-		Background, WorldBehindParallax, WorldBehindFrame, Normal, Base2, World, Playing = World, WorldInFrontFrame, WorldInFrontParallax,
+		// level world (Playing, a level object's default pass, is the level's main pass; ParallaxBackground, the grind
+		// rail's, is the level's parallax pass behind it)
+		Background, WorldBehindParallax, ParallaxBackground = WorldBehindParallax, WorldBehindFrame, Normal, Base2, World,
+		Playing = World, WorldInFrontFrame, WorldInFrontParallax,
 		// screen space over the level: lens flares, HUD
 		Overlay, None, UI,
 		// pause, get ready and complete screens over the level
 		BackgroundFar, BackgroundObjects, ForegroundFar, ForegroundObjects,
 		ScreenBackground, ScreenForeground,
-		ParallaxBackground, BackgroundParticles, Invisible, Boxes, BreakBoxes, BreakRidges, ForegroundDecosRidges,
+		BackgroundParticles, Invisible, Boxes, BreakBoxes, BreakRidges, ForegroundDecosRidges,
 		ForegroundParticles, Hud, HudParticles,
 		// loading screen
 		Background0, Background1, Background2, Decoration0, Decoration1, Decoration2, Foreground0, Foreground1,
