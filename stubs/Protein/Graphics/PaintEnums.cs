@@ -2,7 +2,7 @@
 // PaintSamplerStateMode, PaintJobTransformMode) and the named pass constants of Passes.
 namespace Protein {
 	/// <summary>Render passes. The Painter flushes them in this order, back to front: each game state's own passes
-	/// (menu, level, pause, get-ready, complete, loader), then the screen-space passes, then diagnostics.
+	/// (menu, level, pause, get-ready, complete, loader), then the screen-space passes, then debug; not the editor's.
 	/// PassCount is last (used as an array length).</summary>
 	public enum PaintPass {
 		// menu world
@@ -30,8 +30,8 @@ namespace Protein {
 
 	/// <summary>Named passes of the engine.</summary>
 	public static class Passes {
-		/// <summary>World-space diagnostics of level objects (drawn in front of the level).</summary>
-		public static PaintPass Diagnostics => PaintPass.WorldInFrontParallax;
+		/// <summary>World-space diagnostics of level objects: the editor's pass, as a trail's (not drawn in the game).</summary>
+		public static PaintPass Diagnostics => PaintPass.Editor;
 		/// <summary>The level's main pass.</summary>
 		public static PaintPass Standard => PaintPass.World;
 		/// <summary>The level's foreground pass.</summary>

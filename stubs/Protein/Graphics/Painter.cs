@@ -92,7 +92,7 @@ namespace Protein {
 			float s = MathHelper.Clamp(SafeAreaValue, 50, 100) / 100f;
 			Vector3 center = new Vector3(ScreenWidth * 0.5f, ScreenHeight * 0.5f, 0);
 			Matrix safeArea = Matrix.CreateTranslation(-center) * Matrix.CreateScale(s, s, 1) * Matrix.CreateTranslation(center);
-			for (int pass = 0; pass < Count; pass++) {
+			for (int pass = 0; pass < (int)PaintPass.Editor; pass++) {
 				List<PaintJob> jobs = _jobs[pass];
 				if (jobs.Count == 0) continue;
 				jobs.Sort(BackToFront);
