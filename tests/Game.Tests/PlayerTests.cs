@@ -156,6 +156,38 @@ namespace Game.Tests
 			Assert.Equal(offset, player.Position.X - lift.Position.X, 3);
 		}
 
+		[Fact]
+		public async Task SwimmerOnTheFloorOfTheWaterRisesOnA()
+		{
+			await TestGame.Enter();
+			int pressed = 0;
+			float top = 0;
+			Player player = Play("""
+				<Checkpoint UID="sky" FrameName="item" Position="300 -200"/>
+				<InvisibleWater Position="200 -100" HitBox="0 0 300 100"/>
+				""", (frame, p, w) =>
+			{
+				if (frame == 1)
+				{
+					w.CheckpointedHandler.Clear((Checkpoint)w.FindByUID("sky"));
+					w.CheckpointedHandler.Restore(w);
+				}
+				// fell into the water and sank to its floor: one stroke
+				if (pressed == 0 && p.StateHandler.Current == "swim" && p.CollisionResult.Bottom)
+				{
+					pressed = frame;
+					TestGame.Key(Keys.Space, true);
+				}
+				if (pressed > 0)
+					top = Math.Min(top, p.Position.Y);
+				return frame < 300 && (pressed == 0 || frame < pressed + 50);
+			});
+
+			Assert.True(pressed > 0);
+			Assert.True(top < -30);
+			Assert.Equal("swim", (string)player.StateHandler.Current);
+		}
+
 		/// <summary>
 		/// A level as Ingame.Load makes it (replacers, hazard pool, HUD): a floor from x 0 to 1000 at y 0 with a wall from x 900,
 		/// the player (32 x 64, feet at its position) standing at x 100 on the level start, and the given objects (and

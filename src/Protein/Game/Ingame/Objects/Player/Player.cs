@@ -279,6 +279,11 @@ namespace Game
 			}
 			Movement = movement;
 
+			// The contacts are those of the last frame's movement, worked out before its state changed the acceleration:
+			// a player that rises in this frame (a swim stroke begun on the floor) has left the floor that movement met.
+			if (movement.Y < 0.0f && CollisionResult.Bottom)
+				CollisionResult.Clear();
+
 			StateHandler.Update(gameTime);
 
 			if (Acceleration.X > float.Epsilon)
