@@ -2,20 +2,22 @@
 // PaintSamplerStateMode, PaintJobTransformMode) and the named pass constants of Passes.
 namespace Protein {
 	/// <summary>Render passes. The Painter flushes them in this order, back to front: each game state's own passes
-	/// (menu, level, pause, get-ready, complete, loader), then the screen-space passes, then diagnostics.
+	/// (menu, level, pause, get-ready, complete, loader), then the screen-space passes, then debug; not the editor's.
 	/// PassCount is last (used as an array length).</summary>
 	public enum PaintPass {
 		// menu world
 		BackgroundImage, Skypan, BackgroundObject, BackgroundDetail, InteractObject, InteractObjectDetail,
 		ForegroundObject, ForegroundObjectDetail, Vignette, GraphicalUserInterface,
-		// level world
-		Background, WorldBehindParallax, WorldBehindFrame, Playing, Normal, Base2, World, WorldInFrontFrame, WorldInFrontParallax,
+		// level world (Playing, a level object's default pass, is the level's main pass; ParallaxBackground, the grind
+		// rail's, is the level's parallax pass behind it)
+		Background, WorldBehindParallax, ParallaxBackground = WorldBehindParallax, WorldBehindFrame, Normal, Base2, World,
+		Playing = World, WorldInFrontFrame, WorldInFrontParallax,
 		// screen space over the level: lens flares, HUD
 		Overlay, None, UI,
 		// pause, get ready and complete screens over the level
 		BackgroundFar, BackgroundObjects, ForegroundFar, ForegroundObjects,
 		ScreenBackground, ScreenForeground,
-		ParallaxBackground, BackgroundParticles, Invisible, Boxes, BreakBoxes, BreakRidges, ForegroundDecosRidges,
+		BackgroundParticles, Invisible, Boxes, BreakBoxes, BreakRidges, ForegroundDecosRidges,
 		ForegroundParticles, Hud, HudParticles,
 		// loading screen
 		Background0, Background1, Background2, Decoration0, Decoration1, Decoration2, Foreground0, Foreground1,
@@ -28,8 +30,8 @@ namespace Protein {
 
 	/// <summary>Named passes of the engine.</summary>
 	public static class Passes {
-		/// <summary>World-space diagnostics of level objects (drawn in front of the level).</summary>
-		public static PaintPass Diagnostics => PaintPass.WorldInFrontParallax;
+		/// <summary>World-space diagnostics of level objects: the editor's pass, as a trail's (not drawn in the game).</summary>
+		public static PaintPass Diagnostics => PaintPass.Editor;
 		/// <summary>The level's main pass.</summary>
 		public static PaintPass Standard => PaintPass.World;
 		/// <summary>The level's foreground pass.</summary>
