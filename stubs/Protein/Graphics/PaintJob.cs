@@ -69,7 +69,8 @@ namespace Protein.Graphics {
 		}
 	}
 
-	/// <summary>A frame stretched along a polyline: one rotated copy per segment, its height the frame's.</summary>
+	/// <summary>A frame stretched along a polyline: one rotated copy per segment, its height the frame's, each starting at
+	/// its point (the pivot places the frame across the line only, not along the stretch).</summary>
 	public class PaintJobStrechSpriteList : PaintJob<PaintJobStrechSpriteList> {
 		public List<Vector2> Points { get; set; }
 
@@ -77,7 +78,7 @@ namespace Protein.Graphics {
 			if (Points == null || TexFrame.Width <= 0) return;
 			for (int i = 1; i < Points.Count; i++) {
 				Vector2 d = Points[i] - Points[i - 1];
-				DrawFrame(batch, Points[i - 1], (float)Math.Atan2(d.Y, d.X), Origin, new Vector2(d.Length() / TexFrame.Width, 1), SpriteEffects.None);
+				DrawFrame(batch, Points[i - 1], (float)Math.Atan2(d.Y, d.X), new Vector2(0, Origin.Y), new Vector2(d.Length() / TexFrame.Width, 1), SpriteEffects.None);
 			}
 		}
 
