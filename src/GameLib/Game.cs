@@ -366,7 +366,7 @@ namespace Game {
 			_updatesBetweenDraw++;
 
 			// collect update stats
-			_timeBetweenUpdate = (float)(gameTime.TotalGameTime.Milliseconds - _lastUpdate.Milliseconds);
+			_timeBetweenUpdate = (float)(gameTime.TotalGameTime - _lastUpdate).TotalMilliseconds;
 			_lastUpdate = gameTime.TotalGameTime;
 
 			if (gameTime.IsRunningSlowly) {
@@ -441,8 +441,8 @@ namespace Game {
 		protected override void Draw(GameTime gameTime) {
 			_framesCounter++;
 
-			_drawTime.Reset();
-			_painterDrawTime.Reset();
+			_drawTime.Restart();
+			_painterDrawTime.Restart();
 			Painter.Begin();
 
 			// By default, we do not transform the paint passes

@@ -82,6 +82,11 @@ namespace Game.Tests {
 				writer.BeginBlock("FromANewerVersion", 1);
 				writer.Write(42);
 				writer.EndBlock();
+				// a statistic of a newer version: a world, then data this version does not read
+				writer.BeginBlock("GameStatistic", 8);
+				new GameStatistic.WorldStatistic { UID = "level2" }.Save(writer);
+				writer.Write(7);
+				writer.EndBlock();
 				player.Save(writer);
 			}
 
@@ -90,11 +95,17 @@ namespace Game.Tests {
 			var skipped = new GameStatistic.RareCollectableCollection();
 			skipped.Add("stale");
 			var player2 = new GameStatistic.PlayerStatistic();
+			var world = new GameStatistic.WorldStatistic();
 			using (var reader = new BinaryReaderAdapter(new BinaryReader(stream))) {
 				rare2.Load(reader);
 				skipped.Load(reader);
+				int version = 0;
+				Assert.True(reader.BeginBlock("GameStatistic", ref version));
+				world.Load(reader);
+				reader.EndBlock();
 				player2.Load(reader);
 			}
+			Assert.Equal("level2", world.UID.ToString());
 			Assert.True(rare2.IsCollected("gem2"));
 			Assert.False(rare2.IsCollected("gem1"));
 			Assert.Equal(0, skipped.CollectedCount + skipped.Add("other"));

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using DalriNo;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Net;
 using Protein;
 using Xunit;
 
@@ -101,6 +102,37 @@ namespace Game.Tests
 			Assert.Single(list);
 			Assert.Equal(42000u, list[0].CompletionTime);
 			Assert.False(list[0].IsLocalEntry);
+		}
+
+		[Fact]
+		public void AStopThatWaitsForTheRoundEndsWhenABrokenPacketAbortsTheRound()
+		{
+			SignedInGamer gamer = Gamer.SignedInGamers[0];
+			var host = new OnlineDataSyncManager(1, null);
+			var peer = new OnlineDataSyncManager(1, null);
+			host.start(gamer, new TopScoreListContainer(1, 500));
+			peer.start(gamer, new TopScoreListContainer(1, 500));
+			var time = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+			host.Update(time);
+			peer.Update(time); // joins the host and starts a round
+			bool stopped = false;
+			peer.stop(() => stopped = true, false);
+			Assert.True(peer.isStopping());
+
+			NetworkSession other = NetworkSession.Join(NetworkSession.Find(NetworkSessionType.SystemLink, 1, null)[0]);
+			try
+			{
+				other.LocalGamers[0].SendData(new PacketWriter(), SendDataOptions.ReliableInOrder);
+				peer.Update(time);
+			}
+			finally
+			{
+				other.Dispose();
+				host.stop(null, true);
+				peer.stop(null, true);
+			}
+			Assert.True(stopped);
+			Assert.False(peer.Enabled);
 		}
 
 		[Fact]

@@ -208,6 +208,9 @@ namespace Game.Tests
 			Go(Keys.Space, "options");
 			Assert.True(Widget("keyhelp.back").Enabled);
 			Go(Keys.Back, "main");
+			Go(Keys.Space, "options");
+			Assert.True(Manager.PopGroup());
+			Assert.True(Wait("main"));
 			// the main menu has no way back
 			Press(Keys.Back);
 			TestGame.Run(() => false, 30);

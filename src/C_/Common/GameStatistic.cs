@@ -524,6 +524,8 @@ namespace Game
                     TotalPlayTimeNormal = reader.ReadSingle();
                     TotalPlayTimeHard = reader.ReadSingle();
                 }
+
+                reader.EndBlock();
             }
 
             public void Save(BinaryWriterAdapter writer)
@@ -1951,7 +1953,7 @@ namespace Game
         public void Save(string fileName)
         {
             BinaryWriterAdapter writer =
-                new BinaryWriterAdapter(new BinaryWriter(new FileStream(fileName, FileMode.OpenOrCreate)));
+                new BinaryWriterAdapter(new BinaryWriter(new FileStream(fileName, FileMode.Create)));
 
             try
             {

@@ -77,6 +77,9 @@ namespace Game
             ulong easysec = 0;
             ulong normalsec = 0;
             ulong hardsec = 0;
+            uint easytimes = 0;
+            uint normaltimes = 0;
+            uint hardtimes = 0;
             uint easyplayed = 0;
             uint normalplayed = 0;
             uint hardplayed = 0;
@@ -98,18 +101,21 @@ namespace Game
                 {
                     case GameDifficulty.Easy:
                         easysec += entry.CompletionTime / 1000;
+                        easytimes++;
                         minEasyCompletionTime = System.Math.Min(minEasyCompletionTime, entry.CompletionTime);
                         maxEasyCompletionTime = System.Math.Max(maxEasyCompletionTime, entry.CompletionTime);
                         break;
 
                     case GameDifficulty.Normal:
                         normalsec += entry.CompletionTime / 1000;
+                        normaltimes++;
                         minNormalCompletionTime = System.Math.Min(minNormalCompletionTime, entry.CompletionTime);
                         maxNormalCompletionTime = System.Math.Max(maxNormalCompletionTime, entry.CompletionTime);
                         break;
 
                     case GameDifficulty.Hard:
                         hardsec += entry.CompletionTime / 1000;
+                        hardtimes++;
                         minHardCompletionTime = System.Math.Min(minHardCompletionTime, entry.CompletionTime);
                         maxHardCompletionTime = System.Math.Max(maxHardCompletionTime, entry.CompletionTime);
                         break;
@@ -172,7 +178,7 @@ namespace Game
             textWidget = _manager.GetWidget<GUITextWidget>((HashString)(_groupName + ".easy.avgtime"));
             if (textWidget != null)
             {
-                textWidget.ComposedText = easy > 0 ? GameTimeHelper.ToPrettyString((int)(easysec / easy * 1000)) : "-";
+                textWidget.ComposedText = easy > 0 && easytimes > 0 ? GameTimeHelper.ToPrettyString((int)(easysec / easytimes * 1000)) : "-";
             }
 
             textWidget = _manager.GetWidget<GUITextWidget>((HashString)(_groupName + ".normal.completed"));
@@ -202,7 +208,7 @@ namespace Game
             textWidget = _manager.GetWidget<GUITextWidget>((HashString)(_groupName + ".normal.avgtime"));
             if (textWidget != null)
             {
-                textWidget.ComposedText = normal > 0 ? GameTimeHelper.ToPrettyString((int)(normalsec / normal * 1000)) : "-";
+                textWidget.ComposedText = normal > 0 && normaltimes > 0 ? GameTimeHelper.ToPrettyString((int)(normalsec / normaltimes * 1000)) : "-";
             }
 
             textWidget = _manager.GetWidget<GUITextWidget>((HashString)(_groupName + ".hard.completed"));
@@ -232,7 +238,7 @@ namespace Game
             textWidget = _manager.GetWidget<GUITextWidget>((HashString)(_groupName + ".hard.avgtime"));
             if (textWidget != null)
             {
-                textWidget.ComposedText = hard > 0 ? GameTimeHelper.ToPrettyString((int)(hardsec / hard * 1000)) : "-";
+                textWidget.ComposedText = hard > 0 && hardtimes > 0 ? GameTimeHelper.ToPrettyString((int)(hardsec / hardtimes * 1000)) : "-";
             }
 
             textWidget = _manager.GetWidget<GUITextWidget>((HashString)(_groupName + ".medal.platin"));

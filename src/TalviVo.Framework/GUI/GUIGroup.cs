@@ -103,7 +103,7 @@ namespace Game
         [ContentSerializerIgnore]
         public bool IsShowing
         {
-            get { return _targetVisibility >= Visibility; }
+            get { return _targetVisibility > 0 && _targetVisibility >= Visibility; }
         }
 
         /// <summary>

@@ -20,9 +20,6 @@ public partial class BinaryReaderAdapter : IDisposable {
 
 	/// <summary>Reads the next block header; <paramref name="version"/> gets its version. False when its name differs.</summary>
 	public bool BeginBlock(string name, ref int version) {
-		long position = Stream.Position;
-		// A block read to its end without EndBlock (the game's WorldStatistic.Load) is closed here.
-		while (_ends.Count > 0 && _ends.Peek() <= position) _ends.Pop();
 		string blockName = _reader.ReadString();
 		version = _reader.ReadInt32();
 		int length = _reader.ReadInt32();

@@ -219,7 +219,10 @@ namespace Game
 
         private void ThreadMethod()
         {
-            System.Threading.Thread.CurrentThread.SetProcessorAffinity(4);
+            if (MultiThreading)
+            {
+                System.Threading.Thread.CurrentThread.SetProcessorAffinity(4);
+            }
 
             if (_game.Menu.IsLoaded)
 	        {

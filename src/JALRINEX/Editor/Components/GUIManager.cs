@@ -343,6 +343,7 @@ namespace Game
                 {
                     g.Show(true, false, this.ShowPeriod);
                     this.ActiveGroup = g;
+                    return true;
                 }
             }
             return false;

@@ -131,6 +131,7 @@ namespace Game
             var destb = dest as GUIIntValueWidget;
             if (destb != null)
             {
+                destb.Text = Text;
                 destb.MinValue = MinValue;
                 destb.MaxValue = MaxValue;
                 destb.StepValue = StepValue;

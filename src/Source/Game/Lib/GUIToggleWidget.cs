@@ -46,7 +46,7 @@ namespace Game
 
         public override bool Input(Protein.InputScheme input)
         {
-            if (GetState() == WidgetState.Enabled)
+            if (GetState() == WidgetState.Focus)
             {
                 if (input.GetPressed("left"))
                 {

@@ -136,7 +136,13 @@ namespace DalriNo
                 _session.Update();
                 if (_session.SessionState == NetworkSessionState.Ended)
                 {
-                    // the host left: find or open another session
+                    // the host left: find or open another session, or end a stop that waited for the round
+                    if (_stopping)
+                    {
+                        Shutdown();
+                        return;
+                    }
+
                     Disconnect();
                     _timer = TimeSpan.Zero;
                     return;
@@ -171,7 +177,13 @@ namespace DalriNo
             }
             catch (Exception)
             {
-                // network gone or a broken packet: start over later
+                // network gone or a broken packet: start over later, or end a stop that waited for the round
+                if (_stopping)
+                {
+                    Shutdown();
+                    return;
+                }
+
                 Disconnect();
                 _timer = ConnectRetry;
             }
