@@ -212,7 +212,7 @@ namespace Game
       Painter.DrawLine(
         PaintJobTransformMode.Absolute,
         this.TransformedPosition,
-        this.Position + this.SpawnOffset,
+        this.TransformedPosition + this.SpawnOffset,
         this.Depth, Color.White, PaintPass.UI);
 
       Painter.DrawPoint(

@@ -394,11 +394,15 @@ namespace Game.Tests
 			await TestGame.Enter();
 			var arrivals = new List<Vector2>();
 			float last = 100;
+			bool back = false;
+			// an unlimited teleporter without a trail has no target
 			Player player = Play("""
+				<Teleporter FrameName="item" Position="200 0" Tickets="-1"/>
 				<Teleporter FrameName="item" Position="300 0"><Trail><Trail><Keys><Vector2>300 0</Vector2><Vector2>700 -150</Vector2></Keys></Trail></Trail></Teleporter>
 				""", (n, p, w) =>
 			{
 				if (p.Position.X - last > 100) arrivals.Add(p.Position);
+				back |= last - p.Position.X > 50;
 				if (n == 60) p.Position = new Vector2(100, 0);
 				last = p.Position.X;
 				return n < 120;
@@ -406,6 +410,7 @@ namespace Game.Tests
 
 			// walking through it again goes on: its one ticket is used
 			Assert.Equal(new Vector2(700, -150), Assert.Single(arrivals));
+			Assert.False(back);
 			Assert.True(player.Position.X > 400);
 		}
 

@@ -27,7 +27,7 @@ namespace Game
             if (layer.Enabled)
             {
                 // Get all objects from the layer in this group bounds.
-                layer.GetItems(dest, null, layer.GetTransformedBounds(World.Camera.ViewRectangle));
+                layer.GetItems(dest, null, layer.GetTransformedBounds(EditorBounds));
 
                 // Remove all objects that is not within bounds of this group.
                 for (int i = dest.Count - 1; i >= offset; i--)

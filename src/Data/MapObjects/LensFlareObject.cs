@@ -253,7 +253,7 @@ namespace Game
 				FlareDef f = _flares[a];
 				
 				if ( HashString.IsNullOrEmpty(f.FrameName) )
-					return;
+					continue;
 				
 				SpriteAnimation s = World.SpriteSheet[f.FrameName];
 				

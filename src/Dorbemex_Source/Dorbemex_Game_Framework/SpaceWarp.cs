@@ -133,6 +133,7 @@ namespace Game
 
 			if (tar != null)
 			{
+				tar.TargetMode = TargetMode;
 				tar.TargetName = TargetName;
 				tar.RequiresButtonPress = RequiresButtonPress;
 			}

@@ -158,6 +158,9 @@ namespace Game
 				tar.Tickets = Tickets;
 				tar.CameraOffset = CameraOffset;
 				tar.Trail.Clear();
+				Trail.Copy(tar.Trail);
+				tar.Transition = Transition;
+				tar.GameModeAvailability = GameModeAvailability;
 				tar._snapshotData.Tickets = Tickets;
 			}
 		}
@@ -191,7 +194,7 @@ namespace Game
 		{
 			bool neverEnding = (Tickets < 0);
 
-			if (Trail.Empty == false && Tickets > 0 || neverEnding)
+			if (Trail.Empty == false && (Tickets > 0 || neverEnding))
 			{
 				context.Target = Trail.Last;
 				context.CameraOffset = CameraOffset;

@@ -346,7 +346,7 @@ namespace Game
         {
             _playerContactProperty.Deactivate();
             
-            StateHandler.Switch("fall");
+            StateHandler.Switch(HashString.IsNullOrEmpty(ReleaseFrameName) ? "fall" : "release");
         }
 
         private void DispatchDeathInteraction(InteractionObject sender, ref DeathInteractionProperty.Context context)

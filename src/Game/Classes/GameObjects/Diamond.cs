@@ -171,6 +171,7 @@ namespace Game
             var diamond = dest as Diamond;
             if (diamond == null) return;
 
+            diamond.Tint = Tint;
             diamond.ActivatedSound = ActivatedSound;
             diamond.ActivatedParticle = ActivatedParticle;
             diamond.Category = Category;

@@ -126,6 +126,7 @@ namespace Game
       {
         d.Force = this.Force;
         d.BounceFrameName = this.BounceFrameName;
+        d.BounceLooptype = this.BounceLooptype;
       }
     }
 

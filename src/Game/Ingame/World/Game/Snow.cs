@@ -95,7 +95,7 @@ namespace Game
                 Particle p = _particles[i];
                 p.X += p.Velocity * (float)( elapsed * 0.5 * System.Math.Sin( p.Y * 0.01f ) * System.Math.Sin( p.Y * 0.015f ) );
                 p.X -= p.Velocity * elapsed * 0.3f;
-                p.Y += p.Velocity * elapsed * (float)( System.Math.Abs( System.Math.Sin( gameTime.ElapsedGameTime.TotalMilliseconds ) ) + 0.2 );
+                p.Y += p.Velocity * elapsed * (float)( System.Math.Abs( System.Math.Sin( gameTime.TotalGameTime.TotalMilliseconds ) ) + 0.2 );
 
                 _particles[i] = p;
             }

@@ -116,7 +116,7 @@ namespace Game
                 Nodes[i].Velocity = Vector2.Zero;
 
                 // Set the mass of the system
-                Nodes[i].Mass = 1.0f;
+                Nodes[i].Mass = Mass;
 
                 // Reset the force in the Forces list
                 Forces[i] = Vector2.Zero;
@@ -236,7 +236,7 @@ namespace Game
 
         public Vector2 FromLocal( float pos )
         {
-            pos *= Count;
+            pos *= Count - 1;
             int index;
             float local;
             pos.Split( out index, out local );

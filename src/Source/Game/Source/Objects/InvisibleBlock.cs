@@ -181,7 +181,7 @@ namespace Game
 
             RectangleF r = this.Collision.Bounds;
             Painter.DrawLine(PaintJobTransformMode.World, r.TopLeft, r.BottomRight, this.Depth, Color.Red, PaintPass.Editor);
-            Painter.DrawLine(PaintJobTransformMode.World, r.TopRight, r.BottomRight, this.Depth, Color.Red, PaintPass.Editor);
+            Painter.DrawLine(PaintJobTransformMode.World, r.TopRight, r.BottomLeft, this.Depth, Color.Red, PaintPass.Editor);
         }
 
 

@@ -66,6 +66,14 @@ namespace Game
                 return;
             }
 
+            // a cue made before (at a reset, or by an earlier trigger) is stopped and its emitter recycled
+            if (_audioEmitter != null)
+            {
+                _cue.Stop(AudioStopOptions.AsAuthored);
+                this.World.Sounds.RecycleEmitter(_audioEmitter);
+                _audioEmitter = null;
+            }
+
             _cue = this.World.Sounds.CreateInstance(this.Sound);
 
             if (_cue != null)

@@ -43,7 +43,7 @@ namespace Game
         }
 
         [Description("How long a full rotation lasts in milliseconds")]
-        [ContentSerializerIgnore]
+        [ContentSerializer(Optional = true)]
         public float DegreeMilliseconds { get; set; }
 
         public ElevatorMill()
@@ -152,6 +152,8 @@ namespace Game
             {
                 a.Degree = Degree;
                 a.DegreeMilliseconds = DegreeMilliseconds;
+                a.Radius = Radius;
+                a.ItemCount = ItemCount;
             }
         }
     }
