@@ -101,11 +101,15 @@ namespace Game.Tests
 		{
 			await TestGame.Enter();
 			int phase = 0, at = 0;
-			float x = 0;
+			float x = 0, y = 0;
+			var glide = new List<float>();
+			var steeredGlide = new List<float>();
 			List<string> states = Play("", (n, p, w) =>
 			{
 				string s = p.StateHandler.Current;
+				if (s == "glide") (n > at + 45 ? steeredGlide : glide).Add(p.Position.Y - y);
 				x = p.Position.X;
+				y = p.Position.Y;
 				Hold(n, Keys.Right, 1, -1);
 				if (phase == 0 && p.Position.X >= 884)
 				{
@@ -142,14 +146,34 @@ namespace Game.Tests
 					Hold(n, Keys.Space, at + 10, at + 13);
 					Hold(n, Keys.Down, at + 25, at + 27);
 				}
-				if (phase == 5) Hold(n, Keys.Space, at + 1, at + 45);
-				return phase < 5 || n < at + 45 || s != "idle";
+				if (phase == 5)
+				{
+					// steering the glide leaves its descent alone
+					Hold(n, Keys.Space, at + 1, at + 55);
+					Hold(n, Keys.Left, at + 45, at + 55);
+				}
+				return phase < 5 || n < at + 55 || s != "idle";
 			});
 
 			Assert.Equal(new[] { "walk", "brake", "idle", "jump", "wallslide", "walljump", "jumpfall" }, states.SkipWhile(s => s != "walk").Take(7));
 			foreach (string state in new[] { "doublejump", "groundpound", "glide" })
 				Assert.Contains(state, states);
 			Assert.True(x < 850);
+			Assert.Equal(glide.Last(), steeredGlide.Last(), 3);
+
+			// moving left fast, a wall on the left is found as far off as one on the right
+			phase = at = 0;
+			states = Play("<GenericObject FrameName=\"wall\" Position=\"300 -200\"/>", (n, p, w) =>
+			{
+				if (n == 1) p.Position = new Vector2(700, 0);
+				Hold(n, Keys.Left, 2, -1);
+				float gap = p.Position.X - 16 - 340;
+				if (phase < 2 && gap < (phase == 0 ? 110 : 20)) { phase++; at = n; }
+				if (phase > 0) Hold(n, Keys.Space, at, at + 3);
+				return n < at + 20 || phase < 2 && n < 200;
+			});
+			TestGame.Key(Keys.Left, false);
+			Assert.Contains("walljump", states);
 		}
 
 		[Fact]
@@ -570,19 +594,23 @@ namespace Game.Tests
 			await TestGame.Enter();
 			// a stone falling where the player stands stuns it; spikes made for hard do not exist on normal
 			bool crashed = false, spikes = true;
+			var stone = new List<string>();
 			List<string> states = Play("""
-				<FallingDeath UID="stone" FrameName="item" CrashFrameName="crumbs" StunPlayer="true" KillPlayer="false">
+				<FallingDeath UID="stone" FrameName="item" ReleaseFrameName="crumbs" CrashFrameName="crumbs" StunPlayer="true" KillPlayer="false">
 				  <Trail><Trail><Keys><Vector2>100 -300</Vector2><Vector2>140 0</Vector2></Keys></Trail></Trail>
 				</FallingDeath>
 				<GenericDeath UID="spikes" FrameName="item" Position="250 0" LayerId="Guts" MinimumDifficulty="Hard"/>
 				""", (n, p, w) =>
 			{
 				crashed = w.FindByUID("stone").Terminated;
+				string s = TestGame.Field<StateHandler>(w.FindByUID("stone"), "StateHandler").Current;
+				if (stone.Count == 0 || stone[stone.Count - 1] != s) stone.Add(s);
 				spikes &= !w.FindByUID("spikes").Terminated;
 				Hold(n, Keys.Right, 100, 150);
 				return n < 150;
 			});
 			Assert.Equal(new[] { "stun", "idle", "walk" }, states.SkipWhile(s => s != "stun").Take(3));
+			Assert.Equal(new[] { "idle", "release", "fall" }, stone.Take(3));
 			Assert.True(crashed);
 			Assert.False(spikes);
 			Assert.Equal(0, TestGame.Game.GameStatistic.Player.DeathCount);

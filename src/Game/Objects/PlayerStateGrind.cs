@@ -101,7 +101,7 @@ namespace Game
                     Vector2 newestMove = _movementHistory[0];
                     Vector2 secondMove = _movementHistory[1];
 
-                    if (newestMove.Dot(secondMove) < 0.5f)
+                    if (Vector2.Normalize(newestMove).Dot(Vector2.Normalize(secondMove)) < 0.5f)
                     {
                         // Take the older movement move as last one was likely vertical.
                         jumpMove = _movementHistory[0];

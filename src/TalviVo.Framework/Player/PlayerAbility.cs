@@ -16,7 +16,7 @@ namespace Game
         /// <summary>Same as <see cref="Swimming"/>.</summary>
         public const ulong Swim = Swimming;
         /// <summary>The batsuit may open (glide state).</summary>
-        public const ulong Gliding = 1ul << 46;
+        public const ulong Gliding = 1ul << 48;
         /// <summary>Sliding down a wall.</summary>
         public const ulong Wallslide = 1ul << 40;
         /// <summary>Jumping off a wall.</summary>

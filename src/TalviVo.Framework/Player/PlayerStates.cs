@@ -194,7 +194,7 @@ namespace Game
             // horizontal direction
 
             RectangleF intersectionRect = collisionBounds;
-            intersectionRect.Inflate(MathHelper.Clamp(speed.X * 4, 5, 30), 0);
+            intersectionRect.Inflate(MathHelper.Clamp(System.Math.Abs(speed.X) * 4, 5, 30), 0);
 
             var overlap = World.CollisionHandler.Intersect(
                 intersectionRect,

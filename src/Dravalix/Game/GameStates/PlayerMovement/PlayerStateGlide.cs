@@ -71,12 +71,12 @@ namespace Game
                 // right key pressed?
                 if (Input.GetPressed("right"))
                 {
-                    Acceleration += new Vector2(Balancing.GlideAcceleration * gameTime.ElapsedGameSeconds());
+                    Acceleration += new Vector2(Balancing.GlideAcceleration * gameTime.ElapsedGameSeconds(), 0.0f);
                 }
                 // left key pressed?
                 if (Input.GetPressed("left"))
                 {
-                    Acceleration -= new Vector2(Balancing.GlideAcceleration * gameTime.ElapsedGameSeconds());
+                    Acceleration -= new Vector2(Balancing.GlideAcceleration * gameTime.ElapsedGameSeconds(), 0.0f);
                 }
 
                 SimulateBrake(gameTime, false, Balancing.GlideDeceleration, Balancing.GlideMaxAcceleration);
