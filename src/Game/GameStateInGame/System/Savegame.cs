@@ -146,22 +146,22 @@ namespace Game
       _saveDevice.LoadAsync(ContainerName, FileName, stream =>
         {
           // create new adapter
-          using (var binaryWriter = new BinaryReaderAdapter(new BinaryReader(stream)))
+          using (var binaryReader = new BinaryReaderAdapter(new BinaryReader(stream)))
           {
             var gameStatisticService = (IGameStatisticService)_game.Services.GetService(typeof(IGameStatisticService));
             if (gameStatisticService != null)
             {
               try
               {
-                gameStatisticService.GameStatistic.Load(binaryWriter);
+                gameStatisticService.GameStatistic.Load(binaryReader);
               }
               catch
               {
                 // create a new one if failed. Could happen if the data slightly changed since last version.
-                var igwis = _game.Services.GetService(typeof(IGameWorldInfoService)) as IGameWorldInfoService;
-                if (igwis != null)
+                var gameWorldInfoService = _game.Services.GetService(typeof(IGameWorldInfoService)) as IGameWorldInfoService;
+                if (gameWorldInfoService != null)
                 {
-                  gameStatisticService.GameStatistic = new GameStatistic(_game, igwis.GameWorldInfoCollection);
+                  gameStatisticService.GameStatistic = new GameStatistic(_game, gameWorldInfoService.GameWorldInfoCollection);
                 }
                 else
                 {
