@@ -1252,9 +1252,7 @@ namespace Game
             {
                 float time = Math.Max(0, GamePlaytime - Bonustime);
 
-                float result = FromMilliseconds(time);
-
-                return result;
+                return FromMilliseconds(time);
             }
         }
 
@@ -1262,20 +1260,19 @@ namespace Game
         {
             get
             {
-                int result = Math.Max(0, Player.DeathCount - _playerBefore.DeathCount);
-                return result;
+                return Math.Max(0, Player.DeathCount - _playerBefore.DeathCount);
             }
         }
 
         private float FromMilliseconds(float milliseconds)
         {
-            int trunc = (int)(0 + milliseconds);
+            int trunc = (int)milliseconds;
 
             //floor time to our 10 or 100th ms format
             switch(GameTimeHelper.MillisecondDecimals)
             {
                 default:
-                    return trunc / 1;
+                    return trunc;
                 case 1:
                     return (trunc / 100) * 100;
                 case 2:

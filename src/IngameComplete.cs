@@ -104,7 +104,7 @@ namespace Game
             _world.Camera.SetPosition(Vector2.Zero);
 
             // Push the initial group
-            ((GameObject)_manager).Reset();
+            _manager.Reset();
 
             _manager.PushGroup(new HashString("main"));
             if (Protein.Singleton<Protein.GuideProxy>.Instance.IsTrialMode && Owner.Game.GameStatistic.WorldInfo.LevelNr >= 2) _manager.PushGroup(new HashString("trial"));

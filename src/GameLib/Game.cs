@@ -426,10 +426,10 @@ namespace Game {
 					Thread.Sleep(_slowdownMilliseconds / 2);
 					break;
 				case GameSlowdownSimulation.RandomUpdate:
-					Thread.Sleep((int)Math2.Random.Next(_slowdownMilliseconds));
+					Thread.Sleep(Math2.Random.Next(_slowdownMilliseconds));
 					break;
 				case GameSlowdownSimulation.RandomUpdateDraw:
-					Thread.Sleep((int)Math2.Random.Next(_slowdownMilliseconds / 2));
+					Thread.Sleep(Math2.Random.Next(_slowdownMilliseconds / 2));
 					break;
 			}
 		}
@@ -478,10 +478,10 @@ namespace Game {
 						Thread.Sleep(_slowdownMilliseconds / 2);
 						break;
 					case GameSlowdownSimulation.RandomDraw:
-						Thread.Sleep((int)Math2.Random.Next(_slowdownMilliseconds));
+						Thread.Sleep(Math2.Random.Next(_slowdownMilliseconds));
 						break;
 					case GameSlowdownSimulation.RandomUpdateDraw:
-						Thread.Sleep((int)Math2.Random.Next(_slowdownMilliseconds / 2));
+						Thread.Sleep(Math2.Random.Next(_slowdownMilliseconds / 2));
 						break;
 				}
 			}
@@ -573,8 +573,7 @@ namespace Game {
 				return false;
 			}
 
-			bool inside = new RectangleF(0, 0, Window.ClientBounds.Width, Window.ClientBounds.Height).ContainsPt(mouseCoord);
-			return inside;
+			return new RectangleF(0, 0, Window.ClientBounds.Width, Window.ClientBounds.Height).ContainsPt(mouseCoord);
 		}
 
 		public string Title {

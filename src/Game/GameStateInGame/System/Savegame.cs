@@ -88,8 +88,7 @@ namespace Game
     {
       get
       {
-        var result = Singleton<LOC>.Instance[(HashString)"loc_savegame_name"];
-        return result;
+        return Singleton<LOC>.Instance["loc_savegame_name"];
       }
     }
 

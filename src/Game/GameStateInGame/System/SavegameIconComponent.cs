@@ -60,12 +60,12 @@ namespace Game
         {
           case Savegame.SavegameState.Loading:
             _stringBuilder.Length = 0;
-            _stringBuilder.Append(Singleton<LOC>.Instance[(HashString)"loc_loading"]);
+            _stringBuilder.Append(Singleton<LOC>.Instance["loc_loading"]);
             break;
 
           case Savegame.SavegameState.Saving:
             _stringBuilder.Length = 0;
-            _stringBuilder.Append(Singleton<LOC>.Instance[(HashString)"loc_saving"]);
+            _stringBuilder.Append(Singleton<LOC>.Instance["loc_saving"]);
             break;
 
           default:
