@@ -923,14 +923,14 @@ namespace Game
                         return 100;
                     }
 
-                    float num = GameWorldInfo.GetInfoCount();
+                    float levelCount = GameWorldInfo.GetInfoCount();
 
                     if (LevelNr == 0)
                     {
                         return 0;
                     }
 
-                    return (int)(100f / num * LevelNr).Round(0);
+                    return (int)(100f / levelCount * LevelNr).Round(0);
                 }
             }
 

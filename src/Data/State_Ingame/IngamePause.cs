@@ -150,17 +150,17 @@ namespace Game
 		{
 			string timetext = String.Empty;
 
-			var s = Owner.Game.GameStatistic;
-			var l = s.World;
-			var info = s.WorldInfo;
+			var statistic = Owner.Game.GameStatistic;
+			var world = statistic.World;
+			var info = statistic.WorldInfo;
 			
-			if (l != null)
+			if (world != null)
 			{
-				var sci = new GUIHelperLevelStats(_manager,info,l);
+				var levelStats = new GUIHelperLevelStats(_manager,info,world);
 					
-				sci.UpdateDetails("main");
+				levelStats.UpdateDetails("main");
 					
-				timetext = ((int)s.GameCompletiontime).ToPrettyString();
+				timetext = ((int)statistic.GameCompletiontime).ToPrettyString();
 			}
 
 			var txt = _manager.GetWidget("main.time.value") as GUITextWidget;
