@@ -1226,7 +1226,7 @@ namespace Game
             private set;
         }
 
-        private HashString[] _lastPlayedWorlds = new HashString[2];
+        private HashString[] _lastPlayedWorlds = new HashString[(int)GameMode.Max];
 
         public float Bonustime
         {
