@@ -279,9 +279,9 @@ namespace Game
 
         public override void Editor_Update( GameTime gameTime )
         {
-            float ping_ = World.Edit ? World.Camera.Zoom : 1.0f / World.Camera.Zoom;
+            float zoomScale = World.Edit ? World.Camera.Zoom : 1.0f / World.Camera.Zoom;
             Vector2 old_scale = base.Scale;
-            base.Scale *= ping_;
+            base.Scale *= zoomScale;
 
             base.Editor_Update( gameTime );
 
@@ -300,10 +300,10 @@ namespace Game
 
             float alpha = World.Edit ? 2.0f : _alpha;
             base.Tint = new Vector4( _tint.X, _tint.Y, _tint.Z, ( _tint.W * MathHelper.Clamp( alpha * alpha, 0.0f, 1.0f ) ) );
-            float ping_ = World.Edit ? World.Camera.Zoom : 1.0f / World.Camera.Zoom;
+            float zoomScale = World.Edit ? World.Camera.Zoom : 1.0f / World.Camera.Zoom;
             Vector2 old_scale = base.Scale;
             // Apply the new scale
-            base.Scale = old_scale * MathHelper.Clamp( alpha, 0.0f, 1.0f ) * ping_;
+            base.Scale = old_scale * MathHelper.Clamp( alpha, 0.0f, 1.0f ) * zoomScale;
 
             // Draw the image
             base.Draw();
@@ -315,7 +315,7 @@ namespace Game
             {
                 var worldRectangle = Sprite.GetBounds( Animator.Frame, new RectangleF( 0f, 0f, Animator.Frame.TexFrame.Width, Animator.Frame.TexFrame.Height ), Sprite.Position, base.Scale, base.Rotation, base.Flipping );
                 worldRectangle.Inflate( -TextMargin );
-                worldRectangle.Scale( ping_ );
+                worldRectangle.Scale( zoomScale );
 
                 SpriteFont2.Context fcontext = new SpriteFont2.Context();
                 fcontext.Blending = PaintBlendMode.Additive;
@@ -325,7 +325,7 @@ namespace Game
                 fcontext.HAlign = TextHAlign;
                 fcontext.Pass = Passes.Foreground0;
                 fcontext.SamplerMode = PaintSamplerStateMode.LinearClamp;
-                fcontext.Scale = TextScale * ping_;
+                fcontext.Scale = TextScale * zoomScale;
                 fcontext.Squeezing = Squeezing.Down;
                 fcontext.TargetRectangle = worldRectangle;
                 fcontext.Text = Singleton<LOC>.Instance[TextId];
