@@ -251,7 +251,7 @@ namespace Game
                 private void OnFilter(GUIWidget sender, ref GUIWidgetClickEventArgs args)
                 {
                         _pageNr = 0;
-                        _filter = (TopScoreFilter)(((int)_filter + 1) % 4);
+                        _filter = (TopScoreFilter)(((int)_filter + 1) % (int)TopScoreFilter.Max);
                         FetchData();
                         UpdatePage();
                 }

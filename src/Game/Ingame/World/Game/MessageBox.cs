@@ -274,7 +274,7 @@ namespace Game
                 _alpha = ( HideImmediately == true ) ? 0.0f : _alpha -= delta_alpha;
             }
 
-            _alpha = MathHelper.Clamp( _alpha, 0.0f, 2.0f );
+            _alpha = MathHelper.Clamp( _alpha, 0.0f, MAX_ALPHA );
         }
 
         public override void Editor_Update( GameTime gameTime )
@@ -298,7 +298,7 @@ namespace Game
                 return;
             }
 
-            float alpha = World.Edit ? 2.0f : _alpha;
+            float alpha = World.Edit ? MAX_ALPHA : _alpha;
             base.Tint = new Vector4( _tint.X, _tint.Y, _tint.Z, ( _tint.W * MathHelper.Clamp( alpha * alpha, 0.0f, 1.0f ) ) );
             float zoomScale = World.Edit ? World.Camera.Zoom : 1.0f / World.Camera.Zoom;
             Vector2 old_scale = base.Scale;
