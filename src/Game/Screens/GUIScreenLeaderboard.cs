@@ -12,7 +12,7 @@ namespace Game
 {
         public class GUIScreenLeaderboard
         {
-                private const int PageCount = 10;
+                private const int PageSize = 10;
 
                 private GUIManager _manager;
                 private string _groupName;
@@ -34,7 +34,7 @@ namespace Game
                 private IGameStatisticService _statsService;
 
                 private List<Element> _elements = new List<Element>();
-                private TopScoreEntry[] _page = new TopScoreEntry[PageCount];
+                private TopScoreEntry[] _page = new TopScoreEntry[PageSize];
                 private Stopwatch _autosaveTimer = new Stopwatch();
                 private Stopwatch _autoReconnectTimer = new Stopwatch();
 
@@ -62,7 +62,7 @@ namespace Game
                         _statistic = new GUIScreenLeaderboardStatistic(manager, screenName + "stats");
 
 
-                        for (int index = 0; index < PageCount; index++)
+                        for (int index = 0; index < PageSize; index++)
                         {
                                 Element element = new Element();
                                 int rowIndex = 1 + index;
@@ -237,9 +237,9 @@ namespace Game
                         SignedInGamer gamer = Singleton<GuideProxy>.Instance.GetGamer(Singleton<LogicalPlayerHandler>.Instance[LogicalPlayerIndex.One]);
 
                         _entries.Clear();
-                        int myrank = _statsService.GameStatistic.Leaderboards.GetList(_leaderboardNr, gamer, _friendsOnly, this._filter, _entries);
+                        int myPage = _statsService.GameStatistic.Leaderboards.GetList(_leaderboardNr, gamer, _friendsOnly, this._filter, _entries);
 
-                        return myrank;
+                        return myPage;
                 }
 
                 private void OnStats(GUIWidget sender, ref GUIWidgetClickEventArgs args)
@@ -351,7 +351,7 @@ namespace Game
 
                         for ( int index = 0; index < _page.Length; index++)
                         {
-                                int lbpos = index + (_pageNr * PageCount);
+                                int lbpos = index + (_pageNr * PageSize);
 
                                 if (lbpos < 0 || lbpos >= _entries.Count)
                                 {
