@@ -12,18 +12,18 @@ namespace Game
         public void OnActivate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
         {
             PlayerIndex controller1 = LogicalPlayerHandler.Instance[LogicalPlayerIndex.One];
-            GuideProxy.Instance.BeginShowKeyboardInput(controller1, LOC.Instance[(HashString)"loc_enter_cheatcode"], LOC.Instance[(HashString)"loc_enter_cheatcode"], new System.AsyncCallback(OnEndKeyboardInput), (object)null);
+            GuideProxy.Instance.BeginShowKeyboardInput(controller1, LOC.Instance[(HashString)"loc_enter_cheatcode"], LOC.Instance[(HashString)"loc_enter_cheatcode"], new System.AsyncCallback(OnEndKeyboardInput), null);
         }
 
         private void OnEndKeyboardInput(System.IAsyncResult result)
         {
-            string _text = GuideProxy.Instance.EndShowKeyboardInput(result);
-            if (string.IsNullOrEmpty(_text))
+            string text = GuideProxy.Instance.EndShowKeyboardInput(result);
+            if (string.IsNullOrEmpty(text))
             {
                 return;
             }
 
-            switch (new HashString(_text).GetHashCode())
+            switch (new HashString(text).GetHashCode())
             {
                 case 484780502:
                 case 1956797891:
