@@ -88,11 +88,11 @@ namespace Game
                 float v = 1;
                 if (_targetVisibility <= 0)
                 {
-                    v = _blendPeriod <= 0 ? 0 : 1 - _currentBlendPeriod / (float)_blendPeriod;
+                    v = _blendPeriod <= 0 ? 0 : 1 - _currentBlendPeriod / _blendPeriod;
                 }
                 else
                 {
-                    v = _blendPeriod <= 0 ? 1 : _currentBlendPeriod / (float)_blendPeriod;
+                    v = _blendPeriod <= 0 ? 1 : _currentBlendPeriod / _blendPeriod;
                 }
                 v = (float)Math.Pow(v, 1.5f);
                 return v;

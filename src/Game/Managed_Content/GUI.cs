@@ -255,7 +255,7 @@ namespace Game
 			for (var i = 0; i < SLAVECOUNT; i++) {
 				var slave = GetSlave(i);
 				if (!HashString.IsNullOrEmpty(slave)) {
-					var w = Manager.GetWidget(slave) as GUIWidget;
+					var w = Manager.GetWidget(slave);
 					if (w != null) w.ExecPush();
 				}
 			}

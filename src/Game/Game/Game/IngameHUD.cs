@@ -122,7 +122,7 @@ namespace Game
             font.LineColorEnable = false;
             font.DropShadowEnable = true;
             font.Squeezing = Squeezing.Vertical;
-            font.TargetRectangle = new RectangleF(1100, 40, 180, (float)sa.Frames[0].TexFrame.Height);
+            font.TargetRectangle = new RectangleF(1100, 40, 180, sa.Frames[0].TexFrame.Height);
             font.TargetRectangle.Scale(font.Scale);
             font.Text = null;
             font.StringBuilder = _stringBuilder;
