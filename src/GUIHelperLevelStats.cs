@@ -93,13 +93,13 @@ namespace Game
                 if (w != null)
                     w.ComposedText = totalTime;
 
-                var lock1 = _worldStats == null || _worldStats.Locked;
+                var locked = _worldStats == null || _worldStats.Locked;
                 if (Commandline.GetBool("-UnlockLevel", false))
-                    lock1 = false;
+                    locked = false;
 
                 w = _manager.GetWidget((HashString) string.Format("{0}.locked", overviewBasename)) as GUITextWidget;
                 if (w != null)
-                    w.Enabled = !lock1;
+                    w.Enabled = !locked;
             }
 
             if (!string.IsNullOrEmpty(detailBasename))
