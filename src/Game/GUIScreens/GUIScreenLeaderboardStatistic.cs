@@ -293,8 +293,7 @@ namespace Game
                 return 0;
             }
 
-            float round = (float)System.Math.Round((100f * value / max), 0);
-            return round;
+            return (float)System.Math.Round((100f * value / max), 0);
         }
 
         private void Clear()

@@ -153,8 +153,7 @@ namespace Game
                         {
                                 var network = Singleton<GuideProxy>.Instance;
                                 var handler = Singleton<LogicalPlayerHandler>.Instance;
-                                string playerName = network.GetGamertag(handler[LogicalPlayerIndex.One]);
-                                return playerName;
+                                return network.GetGamertag(handler[LogicalPlayerIndex.One]);
                         }
                 }
 
