@@ -12,7 +12,7 @@ namespace Game
 {
         public class GUIScreenLeaderboard
         {
-                private const int PageCount = 10;
+                private const int PageSize = 10;
 
                 private GUIManager _manager;
                 private string _groupName;
@@ -34,7 +34,7 @@ namespace Game
                 private IGameStatisticService _statsService;
 
                 private List<Element> _elements = new List<Element>();
-                private TopScoreEntry[] _page = new TopScoreEntry[PageCount];
+                private TopScoreEntry[] _page = new TopScoreEntry[PageSize];
                 private Stopwatch _autosaveTimer = new Stopwatch();
                 private Stopwatch _autoReconnectTimer = new Stopwatch();
 
@@ -62,7 +62,7 @@ namespace Game
                         _statistic = new GUIScreenLeaderboardStatistic(manager, screenName + "stats");
 
 
-                        for (int index = 0; index < PageCount; index++)
+                        for (int index = 0; index < PageSize; index++)
                         {
                                 Element element = new Element();
                                 int rowIndex = 1 + index;
@@ -153,8 +153,7 @@ namespace Game
                         {
                                 var network = Singleton<GuideProxy>.Instance;
                                 var handler = Singleton<LogicalPlayerHandler>.Instance;
-                                string playerName = network.GetGamertag(handler[LogicalPlayerIndex.One]);
-                                return playerName;
+                                return network.GetGamertag(handler[LogicalPlayerIndex.One]);
                         }
                 }
 
@@ -237,9 +236,9 @@ namespace Game
                         SignedInGamer gamer = Singleton<GuideProxy>.Instance.GetGamer(Singleton<LogicalPlayerHandler>.Instance[LogicalPlayerIndex.One]);
 
                         _entries.Clear();
-                        int myrank = _statsService.GameStatistic.Leaderboards.GetList(_leaderboardNr, gamer, _friendsOnly, this._filter, _entries);
+                        int myPage = _statsService.GameStatistic.Leaderboards.GetList(_leaderboardNr, gamer, _friendsOnly, this._filter, _entries);
 
-                        return myrank;
+                        return myPage;
                 }
 
                 private void OnStats(GUIWidget sender, ref GUIWidgetClickEventArgs args)
@@ -251,7 +250,7 @@ namespace Game
                 private void OnFilter(GUIWidget sender, ref GUIWidgetClickEventArgs args)
                 {
                         _pageNr = 0;
-                        _filter = (TopScoreFilter)(((int)_filter + 1) % 4);
+                        _filter = (TopScoreFilter)(((int)_filter + 1) % (int)TopScoreFilter.Max);
                         FetchData();
                         UpdatePage();
                 }
@@ -351,7 +350,7 @@ namespace Game
 
                         for ( int index = 0; index < _page.Length; index++)
                         {
-                                int lbpos = index + (_pageNr * PageCount);
+                                int lbpos = index + (_pageNr * PageSize);
 
                                 if (lbpos < 0 || lbpos >= _entries.Count)
                                 {
