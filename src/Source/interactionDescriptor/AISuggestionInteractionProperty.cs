@@ -17,7 +17,7 @@ namespace Game
 		
 		public override ulong GetId ()
 		{
-			return 262144ul;
+			return Interactions.AISuggestion;
 		}
 
 		#endregion

@@ -16,7 +16,7 @@ namespace Game
 
 		public override ulong GetId ()
 		{
-			return 32768ul;
+			return Interactions.Bounce;
 		}
 		#endregion
 	

@@ -16,7 +16,7 @@ namespace Game
 		
 		public override ulong GetId ()
 		{
-			return 4096ul;
+			return Interactions.Burn;
 		}
 		#endregion
 		

@@ -16,7 +16,7 @@ namespace Game
 		}
 		public override ulong GetId ()
 		{
-            return 2ul;
+            return Interactions.Collect;
 		}
 		#endregion
 	

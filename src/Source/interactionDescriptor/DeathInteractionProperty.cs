@@ -16,7 +16,7 @@ namespace Game
 		}
 		public override ulong GetId ()
 		{
-			return 524288ul;
+			return Interactions.Death;
 		}
 		#endregion
 
@@ -30,11 +30,11 @@ namespace Game
 		{
 			resultContext = Context.Empty;
 
-			if (interaction.HasAbility(524288ul)) {
+			if (interaction.HasAbility(Interactions.Death)) {
 				bool hasResult = false;
 				for (int index=0; index<interactionResult.Count; ++index) {
 				var obj = interactionResult[index];
-					var prop = obj.GetProperty(524288ul);
+					var prop = obj.GetProperty(Interactions.Death);
 					if (prop != null) {
 						Context context = new Context();
 

@@ -17,7 +17,7 @@ namespace Game
 		
 		public override ulong GetId ()
 		{
-			return 16ul;
+			return Interactions.EnemyFight;
 		}
 
 		#endregion

@@ -17,7 +17,7 @@ namespace Game
 		
 		public override ulong GetId ()
 		{
-			return 65536ul;
+			return Interactions.Grind;
 		}
 		#endregion
 

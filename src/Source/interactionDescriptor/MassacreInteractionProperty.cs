@@ -15,7 +15,7 @@ namespace Game
 		}
 		public override ulong GetId()
 		{
-			return 2048ul;
+			return Interactions.Massacre;
 		}
 
 		#endregion

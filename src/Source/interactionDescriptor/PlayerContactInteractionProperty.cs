@@ -15,7 +15,7 @@ namespace Game
 		}
 		public override ulong GetId()
 		{
-			return 16384ul;
+			return Interactions.PlayerContact;
 		}
 
 		#endregion

@@ -17,7 +17,7 @@ namespace Game
 		
 		public override ulong GetId ()
 		{
-			return 32ul;
+			return Interactions.PlayerFight;
 		}
 		#endregion
 

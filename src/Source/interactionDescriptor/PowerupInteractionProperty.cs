@@ -14,7 +14,7 @@ namespace Game
 		}
 		public override ulong GetId ()
 		{
-			return 512ul;
+			return Interactions.Powerup;
 		}
 		#endregion
 	

@@ -16,7 +16,7 @@ namespace Game
 		
 		public override ulong GetId ()
 		{
-			return 64ul;
+			return Interactions.SpaceWarp;
 		}
 		#endregion
 

@@ -16,7 +16,7 @@ namespace Game
 
 		public override ulong GetId()
 		{
-			return 256ul;
+			return Interactions.Teleport;
 		}
 		#endregion
 

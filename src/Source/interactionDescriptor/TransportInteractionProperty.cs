@@ -16,7 +16,7 @@ namespace Game
 		}
 		public override ulong GetId ()
 		{
-			return 1ul;
+			return Interactions.Transport;
 		}
 		#endregion
 

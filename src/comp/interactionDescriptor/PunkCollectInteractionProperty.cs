@@ -15,7 +15,7 @@ namespace Game
 		}
 		public override ulong GetId ()
 		{
-            return 128ul;
+            return Interactions.PunkCollect;
 		}
 		#endregion
 	

@@ -17,7 +17,7 @@ namespace Game
 		
 		public override ulong GetId ()
 		{
-			return 131072ul;
+			return Interactions.Swing;
 		}
 		#endregion
 
