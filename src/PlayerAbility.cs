@@ -30,7 +30,7 @@ namespace Game
         /// <summary>Jumping into a steered direction.</summary>
         public const ulong DirectionalJump = 1ul << 44;
         /// <summary>The punk powerup: the second set of state definitions is used and bricks break on touch.</summary>
-        public const ulong Punk = 128ul;
+        public const ulong Punk = Interactions.PunkCollect;
     }
 
     /// <summary>

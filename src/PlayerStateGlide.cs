@@ -11,20 +11,20 @@ namespace Game
         public override void Activate(object data)
         {
             base.Activate(data);
-            Interaction.ActivateAbility(16ul);
-            Interaction.ActivateAbility(65536ul);
-            Interaction.ActivateAbility(1ul);
-            Interaction.ActivateAbility(2097152ul);
+            Interaction.ActivateAbility(Interactions.EnemyFight);
+            Interaction.ActivateAbility(Interactions.Grind);
+            Interaction.ActivateAbility(Interactions.Transport);
+            Interaction.ActivateAbility(Interactions.Water);
             PushUseGravity(false);
         }
 
         public override void Deactivate()
         {
             base.Deactivate();
-            Interaction.DeactivateAbility(16ul);
-            Interaction.DeactivateAbility(65536ul);
-            Interaction.DeactivateAbility(1ul);
-            Interaction.DeactivateAbility(2097152ul);
+            Interaction.DeactivateAbility(Interactions.EnemyFight);
+            Interaction.DeactivateAbility(Interactions.Grind);
+            Interaction.DeactivateAbility(Interactions.Transport);
+            Interaction.DeactivateAbility(Interactions.Water);
             PopUseGravity();
             Statistic.Player.GlidePeriod.Submit(StateHandler.ElapsedMilliseconds);
         }

@@ -18,14 +18,14 @@ namespace Game
             base.Activate(data);
 
             // Standing players ride elevators as walking ones do.
-            Interaction.ActivateAbility(1ul);
+            Interaction.ActivateAbility(Interactions.Transport);
         }
 
         public override void Deactivate()
         {
             base.Deactivate();
 
-            Interaction.DeactivateAbility(1ul);
+            Interaction.DeactivateAbility(Interactions.Transport);
         }
 
         public override void Update(GameTime gameTime)

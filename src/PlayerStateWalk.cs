@@ -39,7 +39,7 @@ namespace Game
       base.Activate(data);
 
       // Allow interaction in walk pose.
-      Interaction.ActivateAbility(1ul);
+      Interaction.ActivateAbility(Interactions.Transport);
    }
 
     /// <summary>
@@ -49,7 +49,7 @@ namespace Game
     {
       base.Deactivate();
 
-      Interaction.DeactivateAbility(1ul);
+      Interaction.DeactivateAbility(Interactions.Transport);
       Statistic.Player.WalkPeriod.Submit(StateHandler.ElapsedMilliseconds);
    }
 

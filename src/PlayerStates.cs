@@ -71,7 +71,7 @@ namespace Game
             get
             {
                 PlayerStateDef d = StateDef1;
-                if (Interaction.HasAbility(128ul))
+                if (Interaction.HasAbility(PlayerAbility.Punk))
                     d = StateDef2;
                 return d;
             }
@@ -130,7 +130,7 @@ namespace Game
                     fromAir = true;
                 }
             }
-            if (accel.X < -1E-45f)
+            if (accel.X < -float.Epsilon)
             {
                 if (always || Input.GetPressed("right"))
                 {

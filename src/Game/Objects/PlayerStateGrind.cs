@@ -8,7 +8,7 @@ namespace Game
     public class PlayerStateGrind : PlayerBaseState
     {
         // Interaction ability that lets the player grind.
-        private const ulong GrindAbility = 65536ul;
+        private const ulong GrindAbility = Interactions.Grind;
 
         // Minimum duration to keep up acceleration.
         private float _minAccelerationTime;

@@ -19,7 +19,7 @@ namespace Game
       Statistic.Player.DeathCount += 1;
 
       // disable player stomping
-      Interaction.DeactivateAbility(128ul);
+      Interaction.DeactivateAbility(PlayerAbility.Punk);
 
       // disable every ability/property
       AbilityBackup = Interaction.DeactivateAbility(ulong.MaxValue);
