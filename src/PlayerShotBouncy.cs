@@ -44,7 +44,7 @@ namespace Game
         public void Fire(Vector2 position, Vector2 force)
         {
             this.Position = position;
-            this.FrameName = (HashString)"shot_bouncy";
+            this.FrameName = "shot_bouncy";
             this.ActivationBounds = new RectangleF(-32, -32, 64, 64);
 
             this.ApplyForce(force);

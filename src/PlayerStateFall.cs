@@ -16,21 +16,21 @@ namespace Game
         {
             base.Activate(data);
 
-            Interaction.ActivateAbility((UInt64)PlayerAbility.Wallslide);
-            Interaction.ActivateAbility((UInt64)PlayerAbility.Gliding);
-            Interaction.ActivateAbility((UInt64)PlayerAbility.CanWallJump);
-            Interaction.ActivateAbility((UInt64)PlayerAbility.ActivityDetection);
-            Interaction.ActivateAbility((UInt64)PlayerAbility.Swimming);
+            Interaction.ActivateAbility(PlayerAbility.Wallslide);
+            Interaction.ActivateAbility(PlayerAbility.Gliding);
+            Interaction.ActivateAbility(PlayerAbility.CanWallJump);
+            Interaction.ActivateAbility(PlayerAbility.ActivityDetection);
+            Interaction.ActivateAbility(PlayerAbility.Swimming);
         }
 
         public override void Deactivate()
         {
             base.Deactivate();
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.Wallslide);
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.Gliding);
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.CanWallJump);
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.ActivityDetection);
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.Swimming);
+            Interaction.DeactivateAbility(PlayerAbility.Wallslide);
+            Interaction.DeactivateAbility(PlayerAbility.Gliding);
+            Interaction.DeactivateAbility(PlayerAbility.CanWallJump);
+            Interaction.DeactivateAbility(PlayerAbility.ActivityDetection);
+            Interaction.DeactivateAbility(PlayerAbility.Swimming);
             Acceleration = new Vector2(Acceleration.X, 0.0f);
             FallDataCache.Reset();
         }

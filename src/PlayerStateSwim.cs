@@ -32,9 +32,9 @@ namespace Game
         {
             base.Activate(data);
 
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.Wallslide);
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.CanWallJump);
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.ActivityDetection);
+            Interaction.DeactivateAbility(PlayerAbility.Wallslide);
+            Interaction.DeactivateAbility(PlayerAbility.CanWallJump);
+            Interaction.DeactivateAbility(PlayerAbility.ActivityDetection);
             Acceleration = Owner.SwimDataCache.StartingAcceleration * 0.1f;
         }
 
@@ -42,7 +42,7 @@ namespace Game
         {
             base.Deactivate();
             Acceleration = new Vector2(Acceleration.X, 0.0f);
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.Swimming);
+            Interaction.DeactivateAbility(PlayerAbility.Swimming);
         }
 
         private InteractionObject FindSwimInteractionPartner()
@@ -50,7 +50,7 @@ namespace Game
             for (int i = 0; i < InteractionResult.Count; ++i)
             {
                 InteractionObject other = InteractionResult[i];
-                InteractionProperty prop = other.GetProperty((UInt64)PlayerAbility.Swimming);
+                InteractionProperty prop = other.GetProperty(PlayerAbility.Swimming);
                 if (prop != null)
                     return other;
             }

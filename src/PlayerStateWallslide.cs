@@ -19,7 +19,7 @@ namespace Game
             Acceleration = Vector2.Zero;
             Movement = Vector2.Zero;
             PushUseGravity(false);
-            Interaction.DeactivateAbility((UInt64)PlayerAbility.CanWallJump);
+            Interaction.DeactivateAbility(PlayerAbility.CanWallJump);
         }
 
         public override void Deactivate()

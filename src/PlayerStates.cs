@@ -104,8 +104,7 @@ namespace Game
 
         protected bool IsState(HashString name)
         {
-            bool r = name == Owner.StateHandler.Current;
-            return r;
+            return name == Owner.StateHandler.Current;
         }
 
         protected bool SimulateBrake(GameTime gameTime, bool always, float deceleration, float maximumHorzAcceleration)

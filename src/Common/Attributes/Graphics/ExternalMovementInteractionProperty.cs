@@ -23,7 +23,7 @@ namespace Game
 
         public override ulong GetId()
         {
-            return (ulong)InteractionAbility.ExternalMovement;
+            return InteractionAbility.ExternalMovement;
         }
 
         public struct Context

@@ -23,7 +23,7 @@ namespace Game
 
         public override ulong GetId()
         {
-            return (ulong)InteractionAbility.PlayerGroundPound;
+            return InteractionAbility.PlayerGroundPound;
         }
 
         public struct Context

@@ -23,7 +23,7 @@ namespace Game
 
         public override ulong GetId()
         {
-            return (ulong)InteractionAbility.Water;
+            return InteractionAbility.Water;
         }
 
         public struct Context

@@ -42,24 +42,24 @@ namespace Game
 
             _doubleJump = false;
 
-            Interaction.ActivateAbility((ulong)PlayerAbility.BounceOnEnemy);
-            Interaction.ActivateAbility((ulong)PlayerAbility.PowerJump);
-            Interaction.ActivateAbility((ulong)PlayerAbility.DirectionalJump);
+            Interaction.ActivateAbility(PlayerAbility.BounceOnEnemy);
+            Interaction.ActivateAbility(PlayerAbility.PowerJump);
+            Interaction.ActivateAbility(PlayerAbility.DirectionalJump);
 
-            Interaction.ActivateAbility((ulong)PlayerAbility.Walljump);
-            Interaction.ActivateAbility((ulong)PlayerAbility.Swim);
+            Interaction.ActivateAbility(PlayerAbility.Walljump);
+            Interaction.ActivateAbility(PlayerAbility.Swim);
         }
 
         public override void Deactivate()
         {
             base.Deactivate();
 
-            Interaction.DeactivateAbility((ulong)PlayerAbility.PowerJump);
-            Interaction.DeactivateAbility((ulong)PlayerAbility.BounceOnEnemy);
-            Interaction.DeactivateAbility((ulong)PlayerAbility.DirectionalJump);
+            Interaction.DeactivateAbility(PlayerAbility.PowerJump);
+            Interaction.DeactivateAbility(PlayerAbility.BounceOnEnemy);
+            Interaction.DeactivateAbility(PlayerAbility.DirectionalJump);
 
-            Interaction.DeactivateAbility((ulong)PlayerAbility.Walljump);
-            Interaction.DeactivateAbility((ulong)PlayerAbility.Swim);
+            Interaction.DeactivateAbility(PlayerAbility.Walljump);
+            Interaction.DeactivateAbility(PlayerAbility.Swim);
 
             if (_doubleJump)
             {

@@ -61,7 +61,7 @@ namespace Game
     {
       base.Reset();
 
-      World.Particles.Terminate((HashString)"player_die");
+      World.Particles.Terminate("player_die");
     }
 
     public override void Update(GameTime gameTime)
@@ -71,7 +71,7 @@ namespace Game
       if (StateHandler.ElapsedMilliseconds > 1500.0f)
       {
         var gameState = (IIngameStateService)Owner.Game.Services.GetService(typeof(IIngameStateService));
-        gameState.Switch((HashString)"game", null, activateData =>
+        gameState.Switch("game", null, activateData =>
         {
           Owner.World.CheckpointedHandler.Restore(Owner.World);
         }, GameStateTransitionPreset.CreateSlowFadeIn(Owner.Game.GraphicsDevice), GameStateTransitionPreset.CreateSlowFadeOut(Owner.Game.GraphicsDevice));
