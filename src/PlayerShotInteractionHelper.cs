@@ -72,8 +72,8 @@ namespace Game
                     EnemyFightInteractionProperty.Context context;
                     context.PartnerMovement = Vector2.Zero;
 
-                    EnemyFightInteractionProperty aa = (EnemyFightInteractionProperty)enemyFight;
-                    aa.Execute(Interaction, ref context);
+                    EnemyFightInteractionProperty fight = (EnemyFightInteractionProperty)enemyFight;
+                    fight.Execute(Interaction, ref context);
                 }
             }
 

@@ -215,11 +215,11 @@ namespace Game
             {
                 RectangleF frameBounds = collisionBounds;
                 frameBounds.Inflate(0.01f, 0);
-                var sv = World.CollisionHandler.Intersect(
+                var wall = World.CollisionHandler.Intersect(
                     frameBounds,
                     CollisionType.Terrain);
 
-                if (sv != null && Acceleration.Y > 0 && Balancing.WallslideEnabled && sv.SupportWallslide)
+                if (wall != null && Acceleration.Y > 0 && Balancing.WallslideEnabled && wall.SupportWallslide)
                 {
                     // the switch only happens once the current state has been active for a short while
                     if (Owner.StateHandler.ElapsedMilliseconds > 30)
