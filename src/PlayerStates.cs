@@ -237,7 +237,7 @@ namespace Game
         {
             if (Acceleration.Y > float.Epsilon || Movement.Y > float.Epsilon)
             {
-                if (!HasElevator && !CollisionResult.Bottom) // Issue 48 - Base state Fall might not be compatible with dynamic terrain
+                if (!HasElevator && !CollisionResult.Bottom) // Base state Fall might not be compatible with dynamic terrain
                 {
                     SwitchState("fall", null);
                     return true;
