@@ -71,7 +71,7 @@ namespace Game
             get
             {
                 PlayerStateDef d = StateDef1;
-                if (Interaction.HasAbility(128ul))
+                if (Interaction.HasAbility(PlayerAbility.Punk))
                     d = StateDef2;
                 return d;
             }
@@ -104,8 +104,7 @@ namespace Game
 
         protected bool IsState(HashString name)
         {
-            bool r = name == Owner.StateHandler.Current;
-            return r;
+            return name == Owner.StateHandler.Current;
         }
 
         protected bool SimulateBrake(GameTime gameTime, bool always, float deceleration, float maximumHorzAcceleration)
@@ -130,7 +129,7 @@ namespace Game
                     fromAir = true;
                 }
             }
-            if (accel.X < -1E-45f)
+            if (accel.X < -float.Epsilon)
             {
                 if (always || Input.GetPressed("right"))
                 {
@@ -216,11 +215,11 @@ namespace Game
             {
                 RectangleF frameBounds = collisionBounds;
                 frameBounds.Inflate(0.01f, 0);
-                var sv = World.CollisionHandler.Intersect(
+                var wall = World.CollisionHandler.Intersect(
                     frameBounds,
                     CollisionType.Terrain);
 
-                if (sv != null && Acceleration.Y > 0 && Balancing.WallslideEnabled && sv.SupportWallslide)
+                if (wall != null && Acceleration.Y > 0 && Balancing.WallslideEnabled && wall.SupportWallslide)
                 {
                     // the switch only happens once the current state has been active for a short while
                     if (Owner.StateHandler.ElapsedMilliseconds > 30)
@@ -238,7 +237,7 @@ namespace Game
         {
             if (Acceleration.Y > float.Epsilon || Movement.Y > float.Epsilon)
             {
-                if (!HasElevator && !CollisionResult.Bottom) // Issue 48 - Base state Fall might not be compatible with dynamic terrain
+                if (!HasElevator && !CollisionResult.Bottom) // Base state Fall might not be compatible with dynamic terrain
                 {
                     SwitchState("fall", null);
                     return true;
