@@ -163,7 +163,7 @@ namespace Game
 				}
 				else
 				{
-					name = (HashString)"menu";
+					name = "menu";
 				}
 			}
 
@@ -184,7 +184,7 @@ namespace Game
 			_interactionProperty.Deactivate();
 			Singleton<MusicPlayer>.Instance.Stop();
 
-			HashString target = (HashString)TargetName;
+			HashString target = TargetName;
 
 			switch (TargetMode)
 			{
@@ -197,7 +197,7 @@ namespace Game
 					break;
 
 				case TargetModeEnum.Menu:
-					target = (HashString)"menu";
+					target = "menu";
 					break;
 
 				case TargetModeEnum.Custom:

@@ -47,11 +47,11 @@ namespace Game
       BounceLooptype = SpriteAnimationLoop.Once;
 
       // register states
-      StateHandler.Register((HashString)"idle", State_IdleActivate, null, null, null);
-      StateHandler.Register((HashString)"bounce", State_BounceActivate, null, State_BounceUpdate, null);
+      StateHandler.Register("idle", State_IdleActivate, null, null, null);
+      StateHandler.Register("bounce", State_BounceActivate, null, State_BounceUpdate, null);
 
       // enter state
-      StateHandler.Switch((HashString)"idle");
+      StateHandler.Switch("idle");
     }
 
     public override void Initialize()
@@ -70,7 +70,7 @@ namespace Game
       base.Reset();
 
       // idle state
-      StateHandler.Switch((HashString)"idle");
+      StateHandler.Switch("idle");
 
       // update the rectangles
       UpdateRectangles();
@@ -84,7 +84,7 @@ namespace Game
       base.Activate();
 
       // idle state
-      StateHandler.Switch((HashString)"idle");
+      StateHandler.Switch("idle");
 
       // enable interaction
       Interaction.Enabled = true;
@@ -148,7 +148,7 @@ namespace Game
       if (StateHandler.ElapsedMilliseconds >= 500.0f)
       {
         // idle state
-        StateHandler.Switch((HashString)"idle");
+        StateHandler.Switch("idle");
       }
     }
     #endregion
@@ -159,7 +159,7 @@ namespace Game
       context.Force = this.Force;
 
       // bounce state
-      StateHandler.Switch((HashString)"bounce");
+      StateHandler.Switch("bounce");
     }
     #endregion
   }

@@ -48,11 +48,11 @@ namespace Game
             for ( int i = 0; i < 8; i++ )
             {
                 SpriteAnimatationController ctl = new SpriteAnimatationController();
-                ctl.Play( SpriteSheet[(HashString)"snow"], SpriteAnimationLoop.Circular, -1 );
+                ctl.Play( SpriteSheet["snow"], SpriteAnimationLoop.Circular, -1 );
                 _animators.Add( ctl );
             }
 
-            Animator.Play( SpriteSheet[(HashString)"snow"], SpriteAnimationLoop.Circular );
+            Animator.Play( SpriteSheet["snow"], SpriteAnimationLoop.Circular );
             Sprite.Frame = Animator.Frame;
             Sprite.Position = TransformedPosition;
 
@@ -80,7 +80,7 @@ namespace Game
         public override void Update( GameTime gameTime )
         {
             base.Update( gameTime );
-            Position = ( (GameObject)World.Camera ).Position;
+            Position = World.Camera.Position;
 
             for ( int i = 0; i < _animators.Count; ++i )
             {
@@ -155,7 +155,7 @@ namespace Game
         {
             base.Editor_Update( gameTime );
 
-            Position = ( (GameObject)World.Camera ).Position;
+            Position = World.Camera.Position;
             EditorBounds = new RectangleF( 0, 0, 100, 100 );
         }
 

@@ -81,7 +81,7 @@ namespace Game
             _swingProperty = new SwingInteractionProperty( Interaction, DispatchSwingInteraction );
             Physic.Init( Position, 400, 30f );
 
-            PlayAnimation( (HashString)"grind_item", Looptype );
+            PlayAnimation( "grind_item", Looptype );
         }
 
         /// <summary>
