@@ -95,7 +95,7 @@ namespace Game
 
         public GUIManager()
         {
-            EditorCaption = (HashString)"GUIManager";
+            EditorCaption = "GUIManager";
 
             Priority = GameObjectPriority.Low;
             
@@ -180,8 +180,8 @@ namespace Game
 			FindGroups(_groups);
 
             // key help assets
-            _keyhelpBack = GetWidget((HashString)"keyhelp.back");
-            _keyhelpOk = GetWidget((HashString)"keyhelp.ok");
+            _keyhelpBack = GetWidget("keyhelp.back");
+            _keyhelpOk = GetWidget("keyhelp.ok");
         }
 
         public override void Update(GameTime gameTime)

@@ -90,7 +90,7 @@ namespace Game {
 
         private void OnPushRecommendGame(GUIWidget sender, ref GUIWidgetClickEventArgs args)
         {
-            var recommendtext = LOC.Instance[(HashString)"loc_recommend_game_message"];
+            var recommendtext = LOC.Instance["loc_recommend_game_message"];
             GuideProxy.Instance.ShowComposeMessage(LogicalPlayerHandler.Instance[LogicalPlayerIndex.One], recommendtext);
         }
 
@@ -101,7 +101,7 @@ namespace Game {
 
             var completetext = GameTimeHelper.ToPrettyString((int)gameStatisticWorld.GameCompletiontime);
             var worldname = LOC.Instance[gameStatisticWorld.WorldInfo.Name];
-            var sendtext = string.Format(LOC.Instance[(HashString)"loc_share_score_message"], worldname, completetext);
+            var sendtext = string.Format(LOC.Instance["loc_share_score_message"], worldname, completetext);
             GuideProxy.Instance.ShowComposeMessage(LogicalPlayerHandler.Instance[LogicalPlayerIndex.One], sendtext);
         }
     }

@@ -12,7 +12,7 @@ namespace Game
         public void OnActivate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
         {
             PlayerIndex controller1 = LogicalPlayerHandler.Instance[LogicalPlayerIndex.One];
-            GuideProxy.Instance.BeginShowKeyboardInput(controller1, LOC.Instance[(HashString)"loc_enter_cheatcode"], LOC.Instance[(HashString)"loc_enter_cheatcode"], new System.AsyncCallback(OnEndKeyboardInput), null);
+            GuideProxy.Instance.BeginShowKeyboardInput(controller1, LOC.Instance["loc_enter_cheatcode"], LOC.Instance["loc_enter_cheatcode"], new System.AsyncCallback(OnEndKeyboardInput), null);
         }
 
         private void OnEndKeyboardInput(System.IAsyncResult result)

@@ -41,36 +41,36 @@ namespace Game
             _manager = manager;
             _content = new GameContentManager(manager.Game.Services, "Content");
 
-            _songs.Add(new SongInfo("Sparks", (HashString)"Menu"));
-            _songs.Add(new SongInfo("Horizons", (HashString)"Horizons"));
-            _songs.Add(new SongInfo("Caves", (HashString)"Caves"));
-            _songs.Add(new SongInfo("Hunted", (HashString)"Hunted"));
-            _songs.Add(new SongInfo("Fragments", (HashString)"Fragments"));
+            _songs.Add(new SongInfo("Sparks", "Menu"));
+            _songs.Add(new SongInfo("Horizons", "Horizons"));
+            _songs.Add(new SongInfo("Caves", "Caves"));
+            _songs.Add(new SongInfo("Hunted", "Hunted"));
+            _songs.Add(new SongInfo("Fragments", "Fragments"));
 
-            _manager.ConnectShow((HashString)"jukebox", OnShow);
-            _manager.ConnectUpdate((HashString)"jukebox", Update);
+            _manager.ConnectShow("jukebox", OnShow);
+            _manager.ConnectUpdate("jukebox", Update);
 
-            _manager.ConnectPush((HashString)"jukebox.song1", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
+            _manager.ConnectPush("jukebox.song1", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
             {
                 OnPushSong(_songs[0]);
             });
 
-            _manager.ConnectPush((HashString)"jukebox.song2", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
+            _manager.ConnectPush("jukebox.song2", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
             {
                 OnPushSong(_songs[1]);
             });
 
-            _manager.ConnectPush((HashString)"jukebox.song3", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
+            _manager.ConnectPush("jukebox.song3", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
             {
                 OnPushSong(_songs[2]);
             });
 
-            _manager.ConnectPush((HashString)"jukebox.song4", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
+            _manager.ConnectPush("jukebox.song4", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
             {
                 OnPushSong(_songs[3]);
             });
 
-            _manager.ConnectPush((HashString)"jukebox.song5", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
+            _manager.ConnectPush("jukebox.song5", delegate(GUIWidget sender, ref GUIWidgetClickEventArgs args)
             {
                 OnPushSong(_songs[4]);
             });
@@ -151,13 +151,13 @@ namespace Game
             {
                 if(_playtime.ElapsedMilliseconds >= 1000 || _forceTextUpdate)
                 {
-                    var playingWidget = _manager.GetWidget<GUITextWidget>((HashString)"jukebox.playing");
+                    var playingWidget = _manager.GetWidget<GUITextWidget>("jukebox.playing");
                     if(playingWidget != null)
                     {
                         var songlength = _activeSong.Song.Duration;
                         var playposition = MusicPlayer.Instance.PlayPosition;
                         string playtime = string.Format("{0}:{1:00} / {2}:{3:00}", playposition.Minutes, playposition.Seconds, songlength.Minutes, songlength.Seconds);
-                        playingWidget.ComposedText = string.Format(LOC.Instance[(HashString)"loc_jukebox_nowplaying"], _activeSong.SongName, playtime);
+                        playingWidget.ComposedText = string.Format(LOC.Instance["loc_jukebox_nowplaying"], _activeSong.SongName, playtime);
                         _forceTextUpdate = false;
                     }
                 }
@@ -180,10 +180,10 @@ namespace Game
                 MusicPlayer.Instance.Play(songInfo.AssetName, true);
                 _activeSong = songInfo;
 
-                var playingWidget = _manager.GetWidget<GUITextWidget>((HashString)"jukebox.playing");
+                var playingWidget = _manager.GetWidget<GUITextWidget>("jukebox.playing");
                 if (playingWidget != null)
                 {
-                    playingWidget.ComposedText = string.Format(LOC.Instance[(HashString)"loc_jukebox_nowplaying"], _activeSong.SongName, "..."); ;
+                    playingWidget.ComposedText = string.Format(LOC.Instance["loc_jukebox_nowplaying"], _activeSong.SongName, "..."); ;
                 }
             }
             else
@@ -192,10 +192,10 @@ namespace Game
                 _thread = new Thread(ThreadMethod);
                 _thread.Start();
 
-                var playingWidget = _manager.GetWidget<GUITextWidget>((HashString)"jukebox.playing");
+                var playingWidget = _manager.GetWidget<GUITextWidget>("jukebox.playing");
                 if (playingWidget != null)
                 {
-                    playingWidget.ComposedText = string.Format(LOC.Instance[(HashString)"loc_jukebox_nowplaying"], _requestedSong.SongName, "..."); ;
+                    playingWidget.ComposedText = string.Format(LOC.Instance["loc_jukebox_nowplaying"], _requestedSong.SongName, "..."); ;
                 }
             }
         }

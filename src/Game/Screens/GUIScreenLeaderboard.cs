@@ -183,11 +183,11 @@ namespace Game
 
                                 if (isSending)
                                 {
-                                        _statusWidget.ComposedText = LOC.Instance[(HashString)"loc_leaderboard_sending"];
+                                        _statusWidget.ComposedText = LOC.Instance["loc_leaderboard_sending"];
                                 }
                                 else if (isReceiving)
                                 {
-                                        _statusWidget.ComposedText = LOC.Instance[(HashString)"loc_leaderboard_receiving"];
+                                        _statusWidget.ComposedText = LOC.Instance["loc_leaderboard_receiving"];
                                 }
                                 else
                                 {
