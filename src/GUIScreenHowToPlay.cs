@@ -95,9 +95,9 @@ namespace Game
             public Page(GUIManager manager, string groupName)
             {
                 Group = manager.GetGroup(groupName);
-                Prev = manager.GetWidget((HashString) string.Format("{0}.prev", groupName));
-                Next = manager.GetWidget((HashString) string.Format("{0}.next", groupName));
-                Text = manager.GetWidget((HashString)string.Format("{0}.text", groupName)) as GUITextWidget;
+                Prev = manager.GetWidget(string.Format("{0}.prev", groupName));
+                Next = manager.GetWidget(string.Format("{0}.next", groupName));
+                Text = manager.GetWidget(string.Format("{0}.text", groupName)) as GUITextWidget;
             }
         }
     }

@@ -34,31 +34,31 @@ namespace Game
             _manager.Connect(screenName, OnShowSettings);
 
             // Search for widgets
-            _soundVolumeWidget = _manager.GetWidget((HashString) string.Format("{0}.soundvolume.value", screenName)) as GUIIntValueWidget;
-            _languageWidget = _manager.GetWidget((HashString) string.Format("{0}.language.value", screenName)) as GUIIntValueWidget;
+            _soundVolumeWidget = _manager.GetWidget(string.Format("{0}.soundvolume.value", screenName)) as GUIIntValueWidget;
+            _languageWidget = _manager.GetWidget(string.Format("{0}.language.value", screenName)) as GUIIntValueWidget;
 
-            _musicVolumeWidget = _manager.GetWidget((HashString) string.Format("{0}.musicvolume.value", screenName)) as GUIIntValueWidget;
+            _musicVolumeWidget = _manager.GetWidget(string.Format("{0}.musicvolume.value", screenName)) as GUIIntValueWidget;
 
-            _vibrationWidget = _manager.GetWidget((HashString) string.Format("{0}.vibration.value", screenName)) as GUIIntValueWidget;
+            _vibrationWidget = _manager.GetWidget(string.Format("{0}.vibration.value", screenName)) as GUIIntValueWidget;
             if (_vibrationWidget != null)
             {
-                _vibrationWidget.OnFocus += sender => sender.World.Vibrations.Play((HashString) "vibration_enabled");
+                _vibrationWidget.OnFocus += sender => sender.World.Vibrations.Play("vibration_enabled");
                 _vibrationWidget.OnUnfocus += sender => sender.World.Vibrations.Reset();
                 _vibrationWidget.OnValueChange += sender =>
                 {
                     if (sender.Group.Visibility >= 1.0f)
                     {
                         sender.World.Vibrations.Reset();
-                        sender.World.Vibrations.Play((HashString) "vibration_enabled");
+                        sender.World.Vibrations.Play("vibration_enabled");
                     }
                 };
             }
 
-            _safeAreaWidget = _manager.GetWidget((HashString) string.Format("{0}.safearea.value", screenName)) as GUIIntValueWidget;
+            _safeAreaWidget = _manager.GetWidget(string.Format("{0}.safearea.value", screenName)) as GUIIntValueWidget;
 
-            _brightnessWidget = _manager.GetWidget((HashString) string.Format("{0}.brightness.value", screenName)) as GUIIntValueWidget;
+            _brightnessWidget = _manager.GetWidget(string.Format("{0}.brightness.value", screenName)) as GUIIntValueWidget;
 
-            _ghostWidget = _manager.GetWidget((HashString) string.Format("{0}.ghost.value", screenName)) as GUIIntValueWidget;
+            _ghostWidget = _manager.GetWidget(string.Format("{0}.ghost.value", screenName)) as GUIIntValueWidget;
 
             _saveOnLeave = saveOnLeave;
         }

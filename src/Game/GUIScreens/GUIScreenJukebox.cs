@@ -82,7 +82,7 @@ namespace Game
             {
                 for (int i = 0; i < _songs.Count; i++)
                 {
-                    var songnamewidget = _manager.GetWidget<GUITextWidget>((HashString)string.Format("jukebox.song{0}", (1 + i)));
+                    var songnamewidget = _manager.GetWidget<GUITextWidget>(string.Format("jukebox.song{0}", (1 + i)));
                     if (songnamewidget != null)
                     {
                         songnamewidget.ComposedText = _songs[i].SongName;
@@ -117,7 +117,7 @@ namespace Game
 
                 if(_activeSong != null && _activeSong.AssetName != (HashString)_manager.Music)
                 {
-                    MusicPlayer.Instance.Play((HashString)_manager.Music, true);
+                    MusicPlayer.Instance.Play(_manager.Music, true);
                 }
                 _activeSong = null;
             }

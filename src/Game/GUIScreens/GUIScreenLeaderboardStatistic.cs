@@ -39,7 +39,7 @@ namespace Game
             }
 
             var levelname = LOC.Instance[gameStatisticService.GameStatistic.WorldInfos[LevelNr].Name];
-            var widget = _manager.GetWidget<GUITextWidget>((HashString)(_groupName + ".level"));
+            var widget = _manager.GetWidget<GUITextWidget>(_groupName + ".level");
             if (widget != null)
             {
                 widget.ComposedText = string.Format("{0} ({1})", levelname, 0);
@@ -145,7 +145,7 @@ namespace Game
             GUITextWidget textWidget = null;
             string level = LOC.Instance[gameStatisticService.GameStatistic.WorldInfos[LevelNr].Name];
 
-            textWidget = _manager.GetWidget<GUITextWidget>((HashString)(_groupName + ".level"));
+            textWidget = _manager.GetWidget<GUITextWidget>(_groupName + ".level");
             if (textWidget != null)
             {
                 textWidget.ComposedText = string.Format("{0} ({1})", level, count);
