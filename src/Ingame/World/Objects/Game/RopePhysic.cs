@@ -163,10 +163,10 @@ namespace Game
             Bounds = new RectangleF( tmin.X - 16f, tmin.Y - 16f, tmax.X - tmin.X + 32f, tmax.Y - tmin.Y + 32f );
         }
 
-        private Vector2 ComputeForce( int aa, int bb )
+        private Vector2 ComputeForce( int indexA, int indexB )
         {
-            SpringNode a = Nodes[aa];
-            SpringNode b = Nodes[bb];
+            SpringNode a = Nodes[indexA];
+            SpringNode b = Nodes[indexB];
             Vector2 diff = b.Position - a.Position;
             float dist = diff.Length();
             if ( dist < 0.001f )
